@@ -80,10 +80,11 @@ namespace ChartControl
                     };
             gp.AddPolygon(flank);
             
-            // A new Region is infinite, so XOR with the two corner triangles leaves everything
-            // except them. The fill below then stays inside the bevelled outline. The clip is not
-            // reset in this method, so the rest of its drawing is also kept out of those corners.
-            Region ClippingZone = new Region();
+            // The region starts as the visible bounds (an infinite region fails to XOR under
+            // libgdiplus), so XOR with the two corner triangles leaves everything except them. The
+            // fill below then stays inside the bevelled outline. The clip is not reset in this
+            // method, so the rest of its drawing is also kept out of those corners.
+            Region ClippingZone = new Region(g.VisibleClipBounds);
             ClippingZone.Xor(gp);
             g.Clip = ClippingZone;
             
