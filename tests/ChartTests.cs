@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using ChartControl;
+using Xunit;
+
+public class ChartTests
+{
+    internal static Chart makeChart(int type, params decimal[] values)
+    {
+        Chart chart = new Chart();
+        chart.data = new DataTable();
+        chart.data.Columns.Add("labels", typeof(string));
+        chart.data.Columns.Add("sales", typeof(decimal));
+        chart.data.Columns.Add("costs", typeof(decimal));
+        for (int i = 0; i < values.Length; i++)
+            chart.data.Rows.Add("r" + i, values[i], values[i] / 2);
+        chart.x.Add(new DataItem("sales"));
+        chart.x.Add(new DataItem("costs"));
+        chart.col.Add(new ColorItem(Color.Red));
+        chart.col.Add(new ColorItem(Color.Blue));
+        chart.LegendLabels.Add(new LegendItem("Sales"));
+        chart.LegendLabels.Add(new LegendItem("Costs"));
+        chart.type = type;
+        return chart;
+    }
+
+    static bool isRed(Color c)
+    {
+        return c.R > 200 && c.G < 130 && c.B < 130;
+    }
+
+    /// <summary>
+    /// The red runs of each bar, left to right: for every bar, the rows of its tallest column.
+    /// </summary>
+    static List<List<int>> barRows(Bitmap b)
+    {
+        List<List<int>> bars = new List<List<int>>();
+        bool inBar = false;
+        for (int x = 0; x < b.Width; x++)
+        {
+            List<int> rows = new List<int>();
+            for (int y = 0; y < b.Height; y++)
+                if (isRed(b.GetPixel(x, y))) rows.Add(y);
+            if (rows.Count > 0 && !inBar) bars.Add(rows);
+            else if (inBar && rows.Count > bars[bars.Count - 1].Count) bars[bars.Count - 1] = rows;
+            inBar = rows.Count > 0;
+        }
+        return bars;
+    }
+
+    [Fact]
+    public void barsLandWhereTheDataSays()
+    {
+        List<List<int>> bars = barRows(makeChart(0, 10, 20, 30).draw());
+
+        Assert.Equal(3, bars.Count);
+        Assert.InRange(bars[1].Count / (double)bars[0].Count, 1.9, 2.1);
+        Assert.InRange(bars[2].Count / (double)bars[0].Count, 2.9, 3.1);
+        // The bars stand on one base line.
+        Assert.Equal(bars[0][bars[0].Count - 1], bars[2][bars[2].Count - 1]);
+    }
+
+    [Fact]
+    public void everyChartTypeButTheMapsDraws()
+    {
+        for (int type = 0; type <= 38; type++)
+        {
+            if (type == 16 || type == 31) continue;
+            Chart chart = makeChart(type, 10, 20, 30);
+            chart.ValueLabelsFormatString = "{0}";
+            Bitmap b = chart.draw();
+            Assert.Equal(600, b.Width);
+        }
+    }
+
+    [Fact]
+    public void scaleBreakCutsTheRangeOutOfTheTallBar()
+    {
+        Chart chart = makeChart(0, 10, 20, 1000);
+        chart.ScaleBreakMinV = 30;
+        chart.ScaleBreakMaxV = 900;
+        List<List<int>> bars = barRows(chart.draw());
+
+        // 1000 stands at 1000 - 900 + 30 = 130 on the cut axis, 13 times the first bar.
+        List<int> tall = bars[2];
+        Assert.InRange(tall.Count / (double)bars[0].Count, 11.5, 14.5);
+        // The break band crosses the tall bar, leaving a gap in its red.
+        Assert.NotEqual(tall[tall.Count - 1] - tall[0] + 1, tall.Count);
+
+        // A pie has no axis to cut: the break is ignored and the same chart draws as without it.
+        Chart pie = makeChart(1, 10, 20, 1000);
+        pie.ScaleBreakMinV = 30;
+        pie.ScaleBreakMaxV = 900;
+        pie.draw();
+    }
+
+    [Fact]
+    public void valueLabelsStayInsideThePlotAndClearOfEachOther()
+    {
+        Bitmap b = new Bitmap(300, 100);
+        Graphics g = Graphics.FromImage(b);
+        g.Clear(Color.White);
+        Font font = new Font("Verdana", 8);
+        SizeF size = g.MeasureString("8888", font);
+        List<ChartControl.Label> labels = new List<ChartControl.Label>();
+        labels.Add(new ChartControl.Label("8888", 20, 60, size));
+        labels.Add(new ChartControl.Label("8888", 22, 62, size));
+        labels.Add(new ChartControl.Label("8888", 140, 60, size));
+        ChartControl.Label.DrawList(labels, g, font, Brushes.Black, 150, 90, 0, 10);
+
+        int top = b.Height, bottom = 0, right = 0;
+        for (int x = 0; x < b.Width; x++)
+            for (int y = 0; y < b.Height; y++)
+                if (b.GetPixel(x, y).R < 128)
+                {
+                    if (x < 100) { top = Math.Min(top, y); bottom = Math.Max(bottom, y); }
+                    right = Math.Max(right, x);
+                }
+        // The second label went up above the first one instead of covering it.
+        Assert.True(bottom - top + 1 > size.Height * 1.5);
+        Assert.True(top < 60);
+        // The one past the plot's right edge was moved inside it.
+        Assert.True(right < 150);
+    }
+
+    [Fact]
+    public void saveImageWritesTheJpegAndDeleteImagesRemovesIt()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "charttest" + Guid.NewGuid().ToString("N"));
+        Chart chart = makeChart(0, 10, 20, 30);
+        chart.radacina = root;
+        string fullPath;
+        string url = chart.saveImage(out fullPath);
+
+        Assert.StartsWith("TempGraph/", url);
+        Assert.EndsWith(".jpeg", url);
+        Assert.Equal(Path.GetFullPath(Path.Combine(root, url)), Path.GetFullPath(fullPath));
+        using (Image saved = Image.FromFile(fullPath))
+        {
+            Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg, saved.RawFormat);
+            Assert.Equal(600, saved.Width);
+        }
+
+        chart.deleteImages(true);
+        Assert.False(File.Exists(fullPath));
+        Directory.Delete(root, true);
+    }
+
+    [Fact]
+    public void xmlOutputListsTheShapesOfTheChart()
+    {
+        Chart chart = makeChart(0, 10, 20, 30);
+        chart.flash.UseFlash = true;
+        chart.draw();
+        XmlChart xml = (XmlChart)typeof(Chart).GetField("xmlChart", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+        string path = Path.GetTempFileName();
+        xml.SaveChart(path);
+        XmlDocument doc = new XmlDocument();
+        doc.Load(path);
+        File.Delete(path);
+
+        XmlNodeList bars = doc.SelectNodes("/chart/bar[@phase='Ellements' and @color='0xFF0000']");
+        Assert.Equal(3, bars.Count);
+        double first = double.Parse(bars[0].Attributes["height"].Value);
+        Assert.InRange(double.Parse(bars[2].Attributes["height"].Value) / first, 2.9, 3.1);
+        // The axes' background lies in the mask of the plot's outline.
+        Assert.NotNull(doc.SelectSingleNode("/chart/mask[@points]/bar[@phase='Background']"));
+        Assert.NotNull(doc.SelectSingleNode("/chart/label[@text='Chart Title']"));
+        Assert.NotNull(doc.SelectSingleNode("/chart/code[@licensed]"));
+    }
+}
