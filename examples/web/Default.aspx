@@ -22,23 +22,58 @@
         return table;
     }
 
+    // maps/: the regions of a picture (type 16) and places by latitude and longitude (type 31).
+    DataTable readMapData(string file)
+    {
+        DataSet data = new DataSet();
+        data.ReadXml(Server.MapPath("~/maps/" + file));
+        return data.Tables[0];
+    }
+
     protected void Page_Load(object sender, EventArgs e)
     {
         int type;
         if (int.TryParse(Request.QueryString["type"], out type))
             chart.Chart.type = type;
         chart.UseFlash = Request.QueryString["flash"] == "1";
-        chart.Chart.Title = "Sales and cost";
-        chart.Chart.XName = "Month";
-        chart.Chart.YName = "Amount";
-        chart.Chart.XAxisLabels = "month";
-        chart.Chart.IDField = "month";
         chart.Chart.col.Add(new ColorItem(Color.SteelBlue));
         chart.Chart.col.Add(new ColorItem(Color.IndianRed));
-        chart.Chart.LegendLabels.Add(new LegendItem("Sales"));
-        chart.Chart.LegendLabels.Add(new LegendItem("Cost"));
-        chart.setDataSeries("sales", "cost");
-        chart.DataSource = readData();
+        if (type == 16 || type == 31)
+        {
+            chart.Chart.Title = type == 16 ? "Regions" : "Places";
+            chart.Chart.XAxisLabels = "labels";
+            chart.Chart.IDField = "ID";
+            if (type == 16)
+            {
+                chart.Chart.mapXMlPath = Server.MapPath("~/maps/regions.xml");
+                chart.UserImage = "~/maps/regions.png";
+                chart.Chart.ValueLabelsFormatString = "{0}";
+                chart.setDataSeries("value");
+            }
+            else
+            {
+                // With &wms=1 the map comes from the WMS server that maps/wms.xml names.
+                if (Request.QueryString["wms"] == "1")
+                    chart.Chart.mapXMlPath = Server.MapPath("~/maps/wms.xml");
+                else
+                    chart.UserImage = "~/maps/world.png";
+                chart.Chart.pointImages.Add(new ImageItem("~/maps/pin.png"));
+                chart.setDataSeries("lat", "lon");
+            }
+            chart.DataSource = readMapData(type == 16 ? "regions-data.xml" : "points-data.xml");
+        }
+        else
+        {
+            chart.Chart.Title = "Sales and cost";
+            chart.Chart.XName = "Month";
+            chart.Chart.YName = "Amount";
+            chart.Chart.XAxisLabels = "month";
+            chart.Chart.IDField = "month";
+            chart.Chart.LegendLabels.Add(new LegendItem("Sales"));
+            chart.Chart.LegendLabels.Add(new LegendItem("Cost"));
+            chart.setDataSeries("sales", "cost");
+            chart.DataSource = readData();
+        }
         chart.DataBind();
     }
 
@@ -55,7 +90,8 @@
     <p>
         <a href="?type=0">Bars</a> | <a href="?type=2">3D bars</a> | <a href="?type=4">Multi bars</a> |
         <a href="?type=1">Pie</a> | <a href="?type=6">Multi line</a> | <a href="?type=12">Cylinders</a> |
-        <a href="?type=0&amp;flash=1">Bars as Flash XML</a>
+        <a href="?type=0&amp;flash=1">Bars as Flash XML</a> |
+        <a href="?type=16">Region map</a> | <a href="?type=31">Places</a> | <a href="?type=31&amp;wms=1">Places on the WMS map</a>
     </p>
     <cc:ChartCustomControl ID="chart" runat="server" Width="640px" Height="420px"
         FlashMovie="~/chart.swf" OnClick="chart_Click" />

@@ -18,7 +18,7 @@ static class Program
     {
         if (args.Length < 3)
         {
-            Console.Error.WriteLine("usage: ChartWin.exe <type> <data.xml> <series>...");
+            Console.Error.WriteLine("usage: ChartWin.exe <type> <data.xml> <series>... [--map map.xml] [--image picture] [--pin picture]");
             return 1;
         }
         // A DataSet XML file; its first table holds a "labels" column and the series' columns.
@@ -29,11 +29,22 @@ static class Program
         control.Dock = DockStyle.Fill;
         control.Chart.type = int.Parse(args[0]);
         control.Chart.Title = Path.GetFileNameWithoutExtension(args[1]);
-        control.Chart.IDField = control.Chart.XAxisLabels;
+        // Map data keys its rows by an ID column, the map's regions and places.
+        control.Chart.IDField = ds.Tables[0].Columns.Contains("ID") ? "ID" : control.Chart.XAxisLabels;
         control.DataSource = ds.Tables[0];
-        string[] series = new string[args.Length - 2];
+        // The series run up to the first option: --map (the map's XML: regions, or the WMS
+        // server), --image (the picture of a map) and --pin (the picture of a map's points).
+        int options = Array.FindIndex(args, a => a.StartsWith("--"));
+        if (options < 0) options = args.Length;
+        string[] series = new string[options - 2];
         Array.Copy(args, 2, series, 0, series.Length);
         control.setDataSeries(series);
+        for (int i = options; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--map") control.MapXml = File.ReadAllText(args[i + 1]);
+            if (args[i] == "--image") control.UserImage = Image.FromFile(args[i + 1]);
+            if (args[i] == "--pin") control.PointImages.Images.Add(Image.FromFile(args[i + 1]));
+        }
         foreach (Color c in palette) control.Colors.Add(new ColorItem(c));
         foreach (string s in series) control.LegendLabels.Add(new LegendItem(s));
         control.ChartClick += (sender, e) => Console.WriteLine(e.PostBackValue);
