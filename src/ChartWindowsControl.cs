@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Globalization;
 using System.Web.UI.WebControls;
 using System.Windows.Forms;
 
@@ -177,31 +175,13 @@ namespace ChartControl
             }
         }
 
+        /// <summary>
+        /// The charts leave rectangle hotspots only.
+        /// </summary>
         private static bool contains(HotSpot hs, int x, int y)
         {
-            if (hs is RectangleHotSpot)
-            {
-                RectangleHotSpot r = (RectangleHotSpot)hs;
-                return x >= r.Left && x <= r.Right && y >= r.Top && y <= r.Bottom;
-            }
-            if (hs is CircleHotSpot)
-            {
-                CircleHotSpot c = (CircleHotSpot)hs;
-                return (x - c.X) * (x - c.X) + (y - c.Y) * (y - c.Y) <= c.Radius * c.Radius;
-            }
-            PolygonHotSpot p = hs as PolygonHotSpot;
-            if (p == null || p.Coordinates == null) return false;
-            // Coordinates is "x1,y1,x2,y2,...".
-            string[] coords = p.Coordinates.Split(',');
-            PointF[] points = new PointF[coords.Length / 2];
-            if (points.Length < 3) return false;
-            for (int i = 0; i < points.Length; i++)
-                points[i] = new PointF(float.Parse(coords[2 * i], CultureInfo.InvariantCulture), float.Parse(coords[2 * i + 1], CultureInfo.InvariantCulture));
-            using (GraphicsPath path = new GraphicsPath())
-            {
-                path.AddPolygon(points);
-                return path.IsVisible(x, y);
-            }
+            RectangleHotSpot r = hs as RectangleHotSpot;
+            return r != null && x >= r.Left && x <= r.Right && y >= r.Top && y <= r.Bottom;
         }
     }
 }
