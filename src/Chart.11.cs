@@ -90,7 +90,9 @@ namespace ChartControl
 				Brush backgroundBrush = new SolidBrush(Color.FromArgb(70, Color.Black));
                 for (int i = 0; i < noData; i++)
                 {
-                    float sweept = Convert.ToSingle(Convert.ToDouble(data.Rows[i][(string)x[0]]) / TotalData * 360);
+                    // A value of 0 or less, left out of the total, sweeps nothing.
+                    double value = Convert.ToDouble(data.Rows[i][(string)x[0]]);
+                    float sweept = value > 0 ? Convert.ToSingle(value / TotalData * 360) : 0;
                     // The slice is moved along its bisector. GDI+ angles run clockwise because y
                     // points down, so a positive sine moves the slice downward, matching FillPie.
                     double alfa = ((stAngle + sweept / 2) * Math.PI) / 180;
@@ -106,7 +108,9 @@ namespace ChartControl
 			for (int i = 0; i < noData; i++)
 			{
 				//deseneaza partea sectorului
-				float sweep = Convert.ToSingle(Convert.ToDouble(data.Rows[i][(string)x[0]]) / TotalData * 360);
+				// A value of 0 or less, left out of the total, sweeps nothing.
+				double value = Convert.ToDouble(data.Rows[i][(string)x[0]]);
+				float sweep = value > 0 ? Convert.ToSingle(value / TotalData * 360) : 0;
 				double alpha = ((stAngle + sweep / 2) * Math.PI) / 180;
                 int x1 = Convert.ToInt32(regionExploded * Math.Cos(alpha));
                 int x2 = Convert.ToInt32(regionExploded * Math.Sin(alpha));
@@ -131,9 +135,9 @@ namespace ChartControl
 				//pot adauga un fel de valoare in dreptul fiecarui sector
 				if (ValueLabelsFormatString != null && ValueLabelsFormatString != string.Empty)
 				{
-					// The number passed to the format string is the slice's sweep in degrees, not
-					// the data value. A slice holding a quarter of the total formats as 90.
-					string text = string.Format(ValueLabelsFormatString, sweep);
+					// The slice's share of the circle is formatted, as on the other pies. A slice
+					// holding a quarter of the total formats as 0.25.
+					string text = string.Format(ValueLabelsFormatString, sweep / 360);
 					SizeF sizef = g.MeasureString(text, ValueLabelsFont);
 					// The label sits penx/3 from the slice centre, which is two thirds of the
 					// radius. With penx 230, that is 76 px out from a centre 115 px in. Both
@@ -384,6 +388,11 @@ namespace ChartControl
 				}
 			}
 			#endregion
+			// A picture read from its file here is released, so the file is not kept locked.
+			if (WinUserImage == null)
+			{
+				NASPicture.Dispose();
+			}
 
 			return graphImg;
 		}
@@ -455,6 +464,7 @@ namespace ChartControl
                     g.SmoothingMode = smoothingMode;
                     Image NASAImage = Image.FromFile(userImagePath); //image may be very very large
                     g.DrawImage(NASAImage, new Rectangle(0, 0, graphWidth, graphHeight), 0, 0, NASAImage.Width, NASAImage.Height, GraphicsUnit.Pixel);
+                    NASAImage.Dispose();
                 }
             }
             else //Windows Control
@@ -591,6 +601,14 @@ namespace ChartControl
             {
                 // Outside a web request, the collection is replaced only when one is already set.
                 colectieHotspoturi = hsc;
+            }
+            // The marker pictures read from their files are released; the image list's stay.
+            if (!windowsControl)
+            {
+                foreach (Image marker in imgList)
+                {
+                    marker.Dispose();
+                }
             }
             return graphImg;
         }

@@ -116,7 +116,10 @@ namespace ChartControl
       // After this loop, the index i is a draw position and dataItemNo maps it back to the row.
       for (int i = 0; i < NoOfItemsPerSerie; i++)
       {
-        float SweepAngle = (float)(Convert.ToDouble(data.Rows[i][(string)x[0]]) / suma * 360);
+        // A value of 0 or less has no share, as it has none of the total, so its slice sweeps
+        // nothing, and a series without a positive value divides nothing by zero.
+        double value = Convert.ToDouble(data.Rows[i][(string)x[0]]);
+        float SweepAngle = value > 0 ? (float)(value / suma * 360) : 0;
         if (StartAngle < 90)
         {
           arcStart.Add(StartAngle);
@@ -347,7 +350,7 @@ namespace ChartControl
         }
 
 
-        xmlChart.AddDonut3D(sStart, sSweep, dOriginal / 2, d0 / 2, 2 * H3D, cx + px, cy + py, col[itemNo % col.Count], alpha, getNavigateUrl(getID(i) + "||" + i), getToolTip(i));
+        xmlChart.AddDonut3D(sStart, sSweep, dOriginal / 2, d0 / 2, 2 * H3D, cx + px, cy + py, col[itemNo % col.Count], alpha, getNavigateUrl(getID(itemNo) + "||" + itemNo), getToolTip(itemNo));
 
         if (ValueLabelsFont != null && ValueLabelsFormatString != string.Empty)
         {
@@ -366,6 +369,10 @@ namespace ChartControl
 
       // The height is doubled to match the halved y scale.
       Label.DrawList(labels, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight * 2, 0, 0);
+      g.Dispose();
+      pen.Dispose();
+      dimBorderPen.Dispose();
+      Shadow.Dispose();
 
       return bm;
     }

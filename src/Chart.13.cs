@@ -65,8 +65,10 @@ namespace ChartControl
             for (int i = 0; i < nrElementsDS; i++)
             {
                 // Each slice gets its share of 360 degrees. Values 1 and 3 give a sum of 4 and
-                // arcs of 90 and 270.
-                float arc = (float)(Convert.ToDouble(data.Rows[i][x[0]]) / sum * 360);
+                // arcs of 90 and 270. A value of 0 or less, left out of the sum, gets no arc, so
+                // none sweeps backwards and a zero sum divides nothing.
+                double value = Convert.ToDouble(data.Rows[i][x[0]]);
+                float arc = value > 0 ? (float)(value / sum * 360) : 0;
 
                 gr.FillPie(new SolidBrush(col[i % col.Count]), (float)left, (float)y, (float)d, (float)d, offset, arc);
                 gr.DrawPie(p, (float)left, (float)y, (float)d, (float)d, offset, arc);
@@ -269,6 +271,9 @@ namespace ChartControl
             }
             //draw value labels
             Label.DrawList(labelList, gr, ValueLabelsFont, Brushes.Black, this.graphWidth, this.graphHeight, yAxisSpace, 10);
+            // A picture read from its file here is released, so the file is not kept locked.
+            if (this.WinUserImage == null)
+                userimg.Dispose();
             //saving a collection of  clickable areas
             if (HttpContext.Current != null)
                 HttpContext.Current.Session[rez] = HC;
@@ -428,8 +433,9 @@ namespace ChartControl
                 }
                 else
                 {
-                    gr.DrawImage(Image.FromFile(pointImagesReal[i % pointImagesReal.Count]),
-                        new Rectangle(5 + crtCol * colWidth, 5 + (i % rows) * (Convert.ToInt32(proportion.Height) + 5), sqwidth, sqwidth));
+                    using (Image pointImage = Image.FromFile(pointImagesReal[i % pointImagesReal.Count]))
+                        gr.DrawImage(pointImage,
+                            new Rectangle(5 + crtCol * colWidth, 5 + (i % rows) * (Convert.ToInt32(proportion.Height) + 5), sqwidth, sqwidth));
                 }
 
                 gr.DrawString(values[i], fnt, br, 10 + sqwidth + crtCol * colWidth, 5 + (i % rows) * (proportion.Height + 5));

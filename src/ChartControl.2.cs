@@ -590,10 +590,13 @@ namespace ChartControl
 
 
                 // GDI+ sweeps clockwise from the positive x axis. Example: a value of 25 out of
-                // 100 gives 90 degrees.
-                float currValueAngle = (float)(Convert.ToDouble(data.Rows[i][(string)x[0]]) / total * 360);
+                // 100 gives 90 degrees. A value of 0 or less, left out of the total, sweeps
+                // nothing, so no slice runs backwards and a zero total divides nothing.
+                double value = Convert.ToDouble(data.Rows[i][(string)x[0]]);
+                float currValueAngle = value > 0 ? (float)(value / total * 360) : 0;
 
-                g.FillPie(new SolidBrush((Color)col[i % col.Count]), startY, startX, size, size, currentAngle, currValueAngle);
+                using (SolidBrush sliceBrush = new SolidBrush((Color)col[i % col.Count]))
+                    g.FillPie(sliceBrush, startY, startX, size, size, currentAngle, currValueAngle);
                 g.DrawPie(BorderPen, startY, startX, size, size, currentAngle, currValueAngle);
 
                 // add the new bar to the code-behind control
@@ -621,6 +624,8 @@ namespace ChartControl
             Label.DrawList(Labels, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, 0, 0);
             // The light image is drawn last, so it also covers the slices and labels.
             g.DrawImage(bImage, new Rectangle(startY, startX, size, size), new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel);
+            g.Dispose();
+            BorderPen.Dispose();
             return imag;
         }
     }

@@ -151,10 +151,11 @@ public class ChartTests
         Directory.Delete(root, true);
     }
 
-    [Fact]
-    public void xmlOutputListsTheShapesOfTheChart()
+    /// <summary>
+    /// Draws the chart with its XML shape list on and reads the list back.
+    /// </summary>
+    internal static XmlDocument xmlOf(Chart chart)
     {
-        Chart chart = makeChart(0, 10, 20, 30);
         chart.flash.UseFlash = true;
         chart.draw();
         XmlChart xml = (XmlChart)typeof(Chart).GetField("xmlChart", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
@@ -163,6 +164,57 @@ public class ChartTests
         XmlDocument doc = new XmlDocument();
         doc.Load(path);
         File.Delete(path);
+        return doc;
+    }
+
+    static bool sameImage(Bitmap a, Bitmap b)
+    {
+        for (int x = 0; x < a.Width; x++)
+            for (int y = 0; y < a.Height; y++)
+                if (a.GetPixel(x, y) != b.GetPixel(x, y)) return false;
+        return true;
+    }
+
+    [Fact]
+    public void piesShareTheCircleAmongThePositiveValues()
+    {
+        foreach (int type in new int[] { 1, 3, 13, 17, 29, 30 })
+        {
+            // The negative value gets no slice; the last slice starts at 90 degrees, where the 3D
+            // pies begin drawing in another order than the rows'.
+            Chart chart = makeChart(type, 10, -10, 10, 20);
+            chart.XAxisLabels = "labels";
+            double circle = 0;
+            foreach (XmlElement slice in xmlOf(chart).SelectNodes("/chart/donut[@phase='Ellements'] | /chart/donut3D"))
+            {
+                double sweep = slice.Name == "donut"
+                    ? double.Parse(slice.GetAttribute("endAngle")) - double.Parse(slice.GetAttribute("startAngle"))
+                    : double.Parse(slice.GetAttribute("sweepAngle")) - double.Parse(slice.GetAttribute("startAngle"));
+                Assert.InRange(sweep, 0, 360);
+                circle += sweep;
+                // Each slice carries its own row's tooltip: the colours alternate by row.
+                int row = int.Parse(slice.GetAttribute("hint").Substring(1));
+                Assert.Equal(row % 2 == 0 ? "0xFF0000" : "0x0000FF", slice.GetAttribute("color"));
+            }
+            Assert.Equal(360, circle, 3);
+
+            // Nothing positive to share: the pie and its labels still draw.
+            Chart zero = makeChart(type, 0, 0);
+            zero.ValueLabelsFormatString = "{0}";
+            zero.draw();
+        }
+
+        // The exploded pie labels each slice with its share, as the others do: with a format that
+        // shows no digit for a share under one half, it draws as if unlabelled.
+        Chart labelled = makeChart(17, 10, 10, 10);
+        labelled.ValueLabelsFormatString = "{0:#}";
+        Assert.True(sameImage(makeChart(17, 10, 10, 10).draw(), labelled.draw()));
+    }
+
+    [Fact]
+    public void xmlOutputListsTheShapesOfTheChart()
+    {
+        XmlDocument doc = xmlOf(makeChart(0, 10, 20, 30));
 
         XmlNodeList bars = doc.SelectNodes("/chart/bar[@phase='Ellements' and @color='0xFF0000']");
         Assert.Equal(3, bars.Count);
