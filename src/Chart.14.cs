@@ -115,13 +115,15 @@ namespace ChartControl
                 decimal min = stripe.MinValue;
                 decimal max = stripe.MaxValue;
 
+                // An end inside the break snaps to its edge: the stripe shows from the top of the
+                // break up, or from below up to the break.
                 if (min > ScaleBreakMin && min < ScaleBreakMax)
                 {
-                    min += ScaleBreakMax;
+                    min = ScaleBreakMax;
                 }
                 if (max > ScaleBreakMin && max < ScaleBreakMax)
                 {
-                    min += ScaleBreakMin;
+                    max = ScaleBreakMin;
                 }
 
                 if (min >= ScaleBreakMax)
@@ -144,6 +146,9 @@ namespace ChartControl
                     minYstripe -= ScaleBreakHeight;
                 if (maxYstripe < ScaleBreakPos && ScaleBreakMax != ScaleBreakMin)
                     maxYstripe -= ScaleBreakHeight;
+                // Lifted by negativeOffset, as the ticks and grid lines are.
+                minYstripe -= negativeOffset;
+                maxYstripe -= negativeOffset;
 
                 // Equal rows mean a zero-height stripe, drawn as a 3-pixel line instead of a band.
                 if (minYstripe != maxYstripe) // if its a stripe
@@ -156,8 +161,11 @@ namespace ChartControl
                                 new Point(xAxis + 5 + depth, maxYstripe - depth),
                                 new Point(xAxis + 5 + depth,minYstripe - depth)                    
                                 };
-                    g.FillPolygon(new SolidBrush(stripe.BrushColor),stripeShapePoints);
-                    g.FillRectangle(new SolidBrush(stripe.BrushColor), xAxis + 5 + depth, maxYstripe - depth, graphWidth + offsetX - depth, minYstripe - maxYstripe);
+                    using (SolidBrush stripeBrush = new SolidBrush(stripe.BrushColor))
+                    {
+                        g.FillPolygon(stripeBrush, stripeShapePoints);
+                        g.FillRectangle(stripeBrush, xAxis + 5 + depth, maxYstripe - depth, graphWidth + offsetX - depth, minYstripe - maxYstripe);
+                    }
 
                    
                     xmlChart.addBar(maxYstripe - minYstripe,  graphWidth  - depth , xAxis + 5 +depth, minYstripe - depth,new ColorItem(stripe.BrushColor).ToString() , stripe.BrushColor.A,0,0,string.Empty,string.Empty);
@@ -175,6 +183,7 @@ namespace ChartControl
                             new Point(xAxis + 5+depth, maxYstripe - depth),
                             new Point(xAxis + 5 + graphWidth + offsetX - depth, maxYstripe - depth));
                     xmlChart.addLine(xAxis + 5 + depth, maxYstripe - depth, xAxis + 5 + graphWidth + offsetX - depth, maxYstripe - depth, 3, new ColorItem(stripe.BrushColor).ToString(), stripe.BrushColor.A);
+                    striptPen.Dispose();
                 }
             }
 
@@ -612,7 +621,7 @@ namespace ChartControl
                          new Point(Convert.ToInt32(xc + Math.Sin(tetha) * maxY), Convert.ToInt32(yc + Math.Cos(tetha) * maxY))
                            };
                         g.FillPolygon(new SolidBrush(stripe.BrushColor), skirt);
-                        xmlChart.addQuadrilater(skirt[0].X, skirt[0].Y, skirt[1].X, skirt[1].Y, skirt[2].X, skirt[2].Y, skirt[3].X, skirt[3].Y, 1, new ColorItem(stripe.BrushColor).ToString(), BackColor.A);
+                        xmlChart.addQuadrilater(skirt[0].X, skirt[0].Y, skirt[1].X, skirt[1].Y, skirt[2].X, skirt[2].Y, skirt[3].X, skirt[3].Y, 1, new ColorItem(stripe.BrushColor).ToString(), stripe.BrushColor.A);
                     }
                     else
                     {

@@ -70,6 +70,7 @@ namespace ChartControl
                 path = getFullPath(ticks + ".xml");
                 xmlChart.SaveChart(path);
                 xmlChart = null;
+                bitmap.Dispose();
                 return rez;
             }
 
@@ -98,6 +99,7 @@ namespace ChartControl
             }
 
             bitmap.Save(path, codecInfo, encoderParameters);
+            bitmap.Dispose();
             fullPath = path;
             return rez;
 		}//saveImage function

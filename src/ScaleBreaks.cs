@@ -66,6 +66,7 @@ namespace ChartControl
             xmlchart.addLine(x + h3D + 1, ScaleBreakPos, x, ScaleBreakPos + h3D, 1, "0", 255);
             g.DrawLine(myPen1, x + h3D + 1, ScaleBreakPos - ScaleBreakHeigh, x, ScaleBreakPos - ScaleBreakHeigh + h3D);
             xmlchart.addLine(x + h3D + 1, ScaleBreakPos - ScaleBreakHeigh, x, ScaleBreakPos - ScaleBreakHeigh + h3D, 1, "0", 255);
+            backBrush.Dispose();
         }
         public static bool UsesScaleBreaks(int ChartType)
         {

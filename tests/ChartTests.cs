@@ -99,6 +99,44 @@ public class ChartTests
         pie.draw();
     }
 
+    static Rectangle stripe(Chart chart, decimal min, decimal max, Color color)
+    {
+        chart.BackgroundStripes.Add(new BackgroundStripe { MinValue = min, MaxValue = max, BrushColor = color });
+        return MapTests.bounds(chart.draw(), c => Math.Abs(c.R - color.R) < 40 && Math.Abs(c.G - color.G) < 40 && Math.Abs(c.B - color.B) < 40);
+    }
+
+    [Fact]
+    public void stripesLieOnTheAxisScale()
+    {
+        // The bars of the same chart without stripes give the rows of the values.
+        List<List<int>> bars = barRows(makeChart(0, -10, 20, 30).draw());
+        int zero = bars[1][bars[1].Count - 1];
+        double ten = bars[1].Count / 2.0;
+        Rectangle lime = stripe(makeChart(0, -10, 20, 30), 0, 10, Color.Lime);
+        Assert.InRange(lime.Bottom - 1 - zero, -2, 2);
+        Assert.InRange(zero - lime.Top - ten, -2, 2);
+
+        // On a cut axis, a stripe ending inside the break ends at its foot, and one starting
+        // inside it starts at its top.
+        Chart plain = makeChart(0, 10, 20, 1000);
+        plain.ScaleBreakMinV = 30;
+        plain.ScaleBreakMaxV = 900;
+        bars = barRows(plain.draw());
+        int foot = bars[0][bars[0].Count - 1];
+        ten = bars[1].Count / 2.0;
+        Chart cut = makeChart(0, 10, 20, 1000);
+        cut.ScaleBreakMinV = 30;
+        cut.ScaleBreakMaxV = 900;
+        lime = stripe(cut, 10, 100, Color.Lime);
+        Assert.InRange(foot - (lime.Bottom - 1) - ten, -2, 2);
+        Assert.InRange(foot - lime.Top - 3 * ten, -2, 2);
+        cut.BackgroundStripes.Clear();
+        // 950 stands 50 below the tall bar's 1000.
+        Rectangle cyan = stripe(cut, 100, 950, Color.Cyan);
+        Assert.InRange(cyan.Top - bars[2][0] - 5 * ten, -3, 3);
+        Assert.True(cyan.Bottom < foot - 3 * ten);
+    }
+
     [Fact]
     public void valueLabelsStayInsideThePlotAndClearOfEachOther()
     {

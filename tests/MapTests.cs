@@ -91,7 +91,7 @@ public class MapTests
         Assert.InRange(point.Y + point.Height / 2.0 - (map.Y + map.Height * 0.25), -2, 2);
     }
 
-    static Rectangle bounds(Bitmap b, Func<Color, bool> match)
+    internal static Rectangle bounds(Bitmap b, Func<Color, bool> match)
     {
         int left = b.Width, top = b.Height, right = -1, bottom = -1;
         for (int x = 0; x < b.Width; x++)
