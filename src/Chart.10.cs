@@ -63,10 +63,12 @@ namespace ChartControl
                 }
             #endregion
             
-            // Keeps zero inside the range so that positive bars grow from a zero baseline. ymax is
-            // not raised, so an all-negative table keeps a negative ymax.
+            // Keeps zero inside the range so that the bars grow from a zero baseline, also in an
+            // all-negative table.
             if (ymin > 0)
                 ymin = 0;
+            if (ymax < 0)
+                ymax = 0;
 
             Bitmap BitmapChart = new Bitmap(graphWidth, graphHeight);
             Graphics GraphicsChart = Graphics.FromImage(BitmapChart);

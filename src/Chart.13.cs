@@ -148,9 +148,12 @@ namespace ChartControl
                 if (Convert.ToDecimal(r[x[0]]) > maxim)
                     maxim = Convert.ToDecimal(r[x[0]]);
             }
-            // If every value is positive, the axis still starts at zero.
+            // If every value is positive, the axis still starts at zero, and if every value is
+            // negative, it still ends at zero.
             if (minim > 0)
                 minim = 0;
+            if (maxim < 0)
+                maxim = 0;
 
             Bitmap img = new Bitmap(graphWidth, graphHeight);
             Graphics gr = Graphics.FromImage(img);

@@ -57,6 +57,8 @@ namespace ChartControl
             // min sa fie max 0
             if (min > 0)
                 min = 0;
+            if (max < 0)
+                max = 0;
 
             // The bitmap takes the full size. graphWidth and graphHeight are then cut down in
             // place to the plot area, and everything below works with the reduced values.
@@ -85,6 +87,8 @@ namespace ChartControl
             drawYAxis(g, min, max, startY, offsetYBottom, YAxisSpace, cylinderHeight);
             // drawXAxis 
             drawXAxis(g, YAxisSpace, (float)width, cylinderHeight, graphHeight, startY, StartingOffset, false);
+            // The axes are drawn with the unshifted startY; the stacks stand on the zero line.
+            startY -= negativeOffset;
             Pen pen = new Pen(Color.Black);
             Brush[] br = new Brush[nSeries];
             for (int i = 0; i < nSeries; i++)
@@ -162,9 +166,6 @@ namespace ChartControl
                     path.AddPie(cylinderPosX, cylinderY - cylinderHeight / 2, cylinderWidth, cylinderHeight, 00, 180);
 
                     g.Clip = new Region(path);
-                    // startY shrinks by negativeOffset once per drawn segment, so later segments
-                    // and the final label pass use the shifted value.
-                    startY -= negativeOffset;
                     g.FillRectangle(br[i], cylinderPosX, cylinderY, cylinderWidth, cylinderH + cylinderHeight / 2);
                     // A parameterless Region is infinite, which removes the clip before the
                     // outlines are drawn.
@@ -217,6 +218,7 @@ namespace ChartControl
                 colectieHotspoturi = hots;
             }
 
+            g.Dispose();
             return graphImage;
         }
         private Bitmap drawFullStackedCylinders()
@@ -263,6 +265,7 @@ namespace ChartControl
             drawYAxis(g, 0, max, startY, offsetYBottom, YAxisSpace, cylinderHeight);
             // drawXAxis 
             drawXAxis(g, YAxisSpace, (float)width, cylinderHeight, graphHeight, startY, StartingOffset, false);
+            startY -= negativeOffset;
 
 
             Pen pen = new Pen(ForeColor);
@@ -351,7 +354,6 @@ namespace ChartControl
                     path.AddPie(cylinderPosX, cylinderY - cylinderHeight / 2f, cylinderWidth, cylinderHeight, 00, 180);
 
                     g.Clip = new Region(path);
-                    startY -= negativeOffset;
                     g.FillRectangle(br[i], cylinderPosX, cylinderY, cylinderWidth, cylinderH + cylinderHeight / 2);
                     g.Clip = new Region();
                     g.DrawArc(pen, cylinderPosX, cylinderY - cylinderHeight / 2 + cylinderH, cylinderWidth, cylinderHeight, 0, 180);
@@ -392,6 +394,7 @@ namespace ChartControl
                 colectieHotspoturi = hots;
             }
 
+            g.Dispose();
             return graphImage;
         }
         private Bitmap drawMultiCylinders()
@@ -430,6 +433,8 @@ namespace ChartControl
             // min sa fie max 0
             if (min > 0)
                 min = 0;
+            if (max < 0)
+                max = 0;
 
             Bitmap graphImage = new Bitmap(graphWidth, graphHeight);
             Graphics g = Graphics.FromImage(graphImage);
@@ -467,7 +472,7 @@ namespace ChartControl
             drawYAxis(g, min, max, startY, offsetYBottom, YAxisSpace, cylinderHeight);
             // drawXAxis 
             drawXAxis(g, YAxisSpace, (float)width, cylinderHeight, graphHeight, startY, StartingOffset, false);
-            // Unlike the stacked charts, startY is shifted only once, before drawing.
+            // As in the stacked charts, startY is shifted only once, before drawing.
             startY -= negativeOffset;
             Pen pen = new Pen(ForeColor);
             Brush[] br = new Brush[nSeries];
@@ -585,6 +590,7 @@ namespace ChartControl
             {
                 colectieHotspoturi = hots;
             }
+            g.Dispose();
             return graphImage;
         }
     }

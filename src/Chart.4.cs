@@ -210,13 +210,12 @@ namespace ChartControl
                                     new Point(posX, posY),
                                     new Point(posX, cyClose),
                                     new Point(prevX, cyClose)});
-
-                        if (ValueLabelsFormatString != string.Empty)
-                        {
-                            string label = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[seriesNo][(string)x[row]]));
-                            SizeF sz = g.MeasureString(label, ValueLabelsFont);
-                            labels.Add(new Label(label, posX - sz.Width / 2, posY, sz));
-                        }
+                    }
+                    if (ValueLabelsFormatString != string.Empty)
+                    {
+                        string label = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[seriesNo][(string)x[row]]));
+                        SizeF sz = g.MeasureString(label, ValueLabelsFont);
+                        labels.Add(new Label(label, posX - sz.Width / 2, posY, sz));
                     }
                     prevX = posX;
                     prevY = posY;

@@ -314,7 +314,7 @@ namespace ChartControl
                             xmlChart.addLine(lastPointx, lastPointy, pointx, pointy, Convert.ToInt32(pen.Width), new ColorItem(pen.Color).ToString(), alpha);
                             xmlChart.addBar(
                                     LineGraphsDataPointSize * 2 + 1, LineGraphsDataPointSize * 2 + 1, lastPointx - LineGraphsDataPointSize, 
-                                                            lastPointy - LineGraphsDataPointSize, new ColorItem(pen.Color).ToString(), alpha,0,1,getNavigateUrl(getID(i) + "|" + x[j].str + "|" + i),getToolTip(i));
+                                                            lastPointy - LineGraphsDataPointSize, new ColorItem(pen.Color).ToString(), alpha,0,1,getNavigateUrl(getID(i - 1) + "|" + x[j].str + "|" + (i - 1)),getToolTip(i - 1));
                         }
                         // The last point has no following segment, so its marker is drawn here.
                         // This branch also covers a table with a single row.

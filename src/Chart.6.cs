@@ -228,6 +228,7 @@ namespace ChartControl
             }
 
             if (min > 0) min = 0; //zero always on Y
+            if (max < 0) max = 0;
 
             Bitmap bm = new Bitmap(graphWidth, graphHeight);
 
@@ -332,9 +333,9 @@ namespace ChartControl
                                 // row's running total.
                                 l.Add(new Label(s, xaa[k] - size.Width / 2f, yaa[k] + 1, size));
                             }
-                            // This is the only label placed at the final row, since no later row
-                            // labels it.
-                            if (k == numOfColumns - 1 && ValueLabelsFormatString != string.Empty)
+                            // The final row's points are labelled here, since no later row
+                            // labels them.
+                            if (i == numOfPoints - 1 && ValueLabelsFormatString != string.Empty)
                             {
                                 string s = string.Format(ValueLabelsFormatString, yy[k]);
                                 SizeF size = g.MeasureString(s, ValueLabelsFont);
@@ -436,8 +437,9 @@ namespace ChartControl
                     xa[k] = Convert.ToInt32((i + 0.5) * stepping + sp) + offsetYleft;
                     ya[k] = graphHeight - y + offsetYTop;
                     // Stored as a fraction, between 0 and 1 for non-negative data, not as a
-                    // percentage, and this fraction is what the labels format.
-                    yy[k] = sum2 / sum;
+                    // percentage, and this fraction is what the labels format. A row total of zero
+                    // shows 0.
+                    yy[k] = sum != 0 ? sum2 / sum : 0;
 
                     if (xaa[0] != Int32.MinValue)
                     {

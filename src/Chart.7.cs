@@ -80,11 +80,14 @@ namespace ChartControl
 
             #region handling exceptions
 
-            // Only min is clamped, so the scale always includes zero from below. With all-negative
-            // data, max stays below zero.
+            // Both ends are clamped, so the scale always includes zero.
             if (min > 0)
             {
                 min = 0;
+            }
+            if (max < 0)
+            {
+                max = 0;
             }
             #endregion
 
@@ -215,9 +218,9 @@ namespace ChartControl
                         else
                         {
                             if (ShadowIsDrawn)
-                                if (height < imgGreyLight.Height)
+                                if (-height < imgGreyLight.Height)
                                     g1.DrawImage(imgGreyLight, new Rectangle(posX + ShadowOffset.X, y + height + ShadowOffset.Y, barWidth, -height - ShadowOffset.Y),
-                                        new Rectangle(0, height, imgGreyLight.Width, -height - ShadowOffset.Y), GraphicsUnit.Pixel);
+                                        new Rectangle(0, 0, imgGreyLight.Width, -height - ShadowOffset.Y), GraphicsUnit.Pixel);
                                 else g1.DrawImage(imgGreyLight, new Rectangle(posX + ShadowOffset.X, y + height + ShadowOffset.Y, barWidth, -height - ShadowOffset.Y));
                             g1.FillRectangle(brush[j], posX, y + height, barWidth, -height);
                             g1.DrawImage(imgLight, new Rectangle(posX, y + height, barWidth, -height), 0, 0, imgLight.Width, imgLight.Height, GraphicsUnit.Pixel, imageAttributes);
@@ -384,6 +387,10 @@ namespace ChartControl
             {
                 min = 0;
             }
+            if (max < 0)
+            {
+                max = 0;
+            }
             #endregion
 
             Bitmap b = new Bitmap(graphWidth, graphHeight); //create a 'virtual' canvas
@@ -415,6 +422,8 @@ namespace ChartControl
 
             drawYAxis(g1, min, max, offsetYTop, offsetYBottom, offsetYLeft, 0);
             drawXAxis(g1, offsetYLeft, (float)presetWidth, 0, graphHeight, offsetYTop, offsetXLeft, false);
+            // As in the multi bar chart, the stacks stand on the zero line.
+            offsetYTop -= negativeOffset;
 
             Brush[] brush = new Brush[nrBars];
             for (i = 0; i < nrBars; i++)

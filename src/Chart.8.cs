@@ -85,8 +85,8 @@ namespace ChartControl
                         gph.DrawImage(imShadow, new Rectangle(barX + this.ShadowOffset.X, yoffsetted + this.ShadowOffset.Y, barwidth, y - this.ShadowOffset.Y));
                     }
                 }
-                // The row total is the divisor for every segment. If all series in the row are
-                // zero, the decimal division below throws DivideByZeroException.
+                // The row total is the divisor for every segment. A row whose series add up to
+                // zero has nothing to share, so its segments get no height and show 0.
                 decimal SumaParts = 0M;
                 for (int j = 0; j < NOS; j++)
                 {
@@ -99,7 +99,7 @@ namespace ChartControl
                     // Each segment's height is rounded on its own, so the stacked total can differ
                     // from graphHeight by a few pixels. For example, three equal parts in 100 px
                     // give 33 each, which stacks to 99.
-                    y = Convert.ToInt32((decimal) ((Convert.ToDecimal(data.Rows[i][(string) x[j]]) / SumaParts) * graphHeight));
+                    y = SumaParts != 0 ? Convert.ToInt32((decimal) ((Convert.ToDecimal(data.Rows[i][(string) x[j]]) / SumaParts) * graphHeight)) : 0;
                     // Segments stack upward from the axis. yoffset holds the height already used
                     // by earlier series, so series 0 sits at the bottom.
                     yoffsetted = (graphHeight - y) - yoffset + offsetYtop;
@@ -109,7 +109,7 @@ namespace ChartControl
                     {
                         // pValue is a fraction between 0 and 1, not a percentage. A percent format
                         // such as {0:P0} turns 0.25 into 25 %.
-                        pValue = Convert.ToDecimal(data.Rows[i][(string) x[j]]) / SumaParts;
+                        pValue = SumaParts != 0 ? Convert.ToDecimal(data.Rows[i][(string) x[j]]) / SumaParts : 0M;
                         string stringOfLabelToPrint = string.Format(ValueLabelsFormatString, pValue);
                         SizeF _sizelabel = gph.MeasureString(stringOfLabelToPrint, ValueLabelsFont);
                         // A label is drawn only if it fits inside the segment's height and the
@@ -191,10 +191,11 @@ namespace ChartControl
                 }
 
             }
-            // The axis always includes zero. maxBound is not clamped, so with all-negative data it
-            // stays negative.
+            // The axis always includes zero, also with all-negative data.
             if (minBound > 0)
                 minBound = 0;
+            if (maxBound < 0)
+                maxBound = 0;
             #endregion
             Bitmap bmp = new Bitmap(graphWidth, graphHeight);
             Graphics gph = Graphics.FromImage(bmp);

@@ -49,6 +49,8 @@ namespace ChartControl
 			// is still scaled from zero.
 			if (minValY > 0)
 				minValY = 0;
+			if (maxValY < 0)
+				maxValY = 0;
 
 			Bitmap bm = new Bitmap(graphWidth, graphHeight);
 
@@ -288,6 +290,7 @@ namespace ChartControl
 				// collection.
 				this.colectieHotspoturi = colHotSpots;
 			}
+			g.Dispose();
 			return bm;
 		}
 	}

@@ -290,11 +290,15 @@ namespace ChartControl
                     }
                 }
 
-                // The scale always includes zero. Values 5 to 40 give a 0 to 40 axis. The max is
-                // not raised, so all-negative data keeps a negative max.
+                // The scale always includes zero. Values 5 to 40 give a 0 to 40 axis, and -40 to -5
+                // a -40 to 0 axis.
                 if (minValue > 0)
                 {
                     minValue = 0;
+                }
+                if (maxValue < 0)
+                {
+                    maxValue = 0;
                 }
 
                 //create a bitmap with proper dimensions
@@ -490,6 +494,10 @@ namespace ChartControl
                 if (minValue > 0)
                 {
                     minValue = 0;
+                }
+                if (maxValue < 0)
+                {
+                    maxValue = 0;
                 }
 
                 Bitmap bitmap = new Bitmap(graphWidth, graphHeight);				

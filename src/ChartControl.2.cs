@@ -60,9 +60,11 @@ namespace ChartControl
 
 
             // The axis always includes zero. When every row sum is positive, the range runs from 0
-            // to the largest sum.
+            // to the largest sum, and when every one is negative, from the smallest to 0.
             if (minYAxisValue > 0)
                 minYAxisValue = 0;
+            if (maxYAxisValue < 0)
+                maxYAxisValue = 0;
             Bitmap imag = new Bitmap(graphWidth, graphHeight);
             Graphics g = Graphics.FromImage(imag);
             g.SmoothingMode = smoothingMode;
@@ -93,7 +95,8 @@ namespace ChartControl
                 drawYAxis(g, minYAxisValue, maxYAxisValue, bottomMargin, offsetYBottom, initialYoffset, offset3D);
 
                 drawXAxis(g, initialYoffset, (float)barPlace, offset3D, graphHeight, bottomMargin, leftOffset, false);
-
+                // The axes are drawn with the unshifted margin; the stacks stand on the zero line.
+                bottomMargin -= negativeOffset;
 
                 Brush[] front = new Brush[nrDataSeries];
                 Brush[] left = new Brush[nrDataSeries];
@@ -221,7 +224,10 @@ namespace ChartControl
 
 
                         g.FillPolygon(left[i], array3);
-                        g.DrawImage(bImage, ImagePointsArrayArray3, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
+                        // A segment of no height has a flat side face, onto which the light cannot
+                        // be mapped (libgdiplus aborts the process).
+                        if (curHeight != 0)
+                            g.DrawImage(bImage, ImagePointsArrayArray3, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
 
 
                         Point[] array2 ={
@@ -386,7 +392,8 @@ namespace ChartControl
             System.Drawing.Image bsImage = LoadImage(string.Format("barShadow.png"));
             for (int row = 0; row < nrRows; row++)
             {
-                // Row total is the divisor for every segment of this row.
+                // Row total is the divisor for every segment of this row. A row that adds up to
+                // zero has nothing to share, so its segments get no height and show 0.
                 Decimal total = 0;
                 for (int i = 0; i < nrDataSeries; i++)
                 {
@@ -424,7 +431,7 @@ namespace ChartControl
                 for (int i = 0; i < nrDataSeries; i++)
                 {
                     // the height of the segment
-                    curHeight = Convert.ToInt32(Convert.ToDecimal(data.Rows[row][(string)x[i]]) / total * graphHeight);
+                    curHeight = total != 0 ? Convert.ToInt32(Convert.ToDecimal(data.Rows[row][(string)x[i]]) / total * graphHeight) : 0;
                     // Segments are rounded one by one, so a stack can miss graphHeight by a few
                     // pixels. Example: three equal shares of 100 px give 33 each, 99 in total.
                     currentHeight = graphHeight - curHeight - yOffset + bottomMargin;
@@ -446,7 +453,9 @@ namespace ChartControl
 
 
                     g.FillPolygon(left[i], array3);
-                    g.DrawImage(bImage, ImagePointsArrayArray3, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
+                    // As in drawStackedBars3D, a flat side face gets no light.
+                    if (curHeight != 0)
+                        g.DrawImage(bImage, ImagePointsArrayArray3, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
 
 
                     Point[] array2 ={
@@ -474,7 +483,7 @@ namespace ChartControl
                     {
                         // current is a fraction from 0 to 1, so the format string decides how it
                         // shows as a percent. Example: 30 of 120 gives 0.25.
-                        current = Convert.ToDecimal(data.Rows[row][(string)x[i]]) / total;
+                        current = total != 0 ? Convert.ToDecimal(data.Rows[row][(string)x[i]]) / total : 0;
                         string sValue = string.Format(ValueLabelsFormatString, current);
 
                         SizeF labelsSize = g.MeasureString(sValue, ValueLabelsFont);

@@ -230,6 +230,14 @@ namespace ChartControl
             {
                 this.colectieHotspoturi = spots;
             }
+            // The point pictures read from their files are released; the image list's stay.
+            if (!this.windowsControl)
+            {
+                foreach (System.Drawing.Image pointImage in imageArray)
+                {
+                    pointImage.Dispose();
+                }
+            }
             return image;
         }
 
@@ -547,6 +555,8 @@ namespace ChartControl
                             Label item = new Label(str, curX[series] - (textSize.Width / 2f), curY[series] - (textSize.Height / 2f), textSize);
                             list.Add(item);
                         }
+                        seriesBrush.Dispose();
+                        seriesPen.Dispose();
                     }
                 }
                 // Previous points are updated only after all series of the row are drawn, because

@@ -176,12 +176,13 @@ namespace ChartControl
         }
 
         /// <summary>
-        /// The charts leave rectangle hotspots only.
+        /// The charts leave rectangle hotspots only. A bar below zero has its Top under its
+        /// Bottom, which an image map's rectangle allows.
         /// </summary>
         private static bool contains(HotSpot hs, int x, int y)
         {
             RectangleHotSpot r = hs as RectangleHotSpot;
-            return r != null && x >= r.Left && x <= r.Right && y >= r.Top && y <= r.Bottom;
+            return r != null && x >= r.Left && x <= r.Right && y >= Math.Min(r.Top, r.Bottom) && y <= Math.Max(r.Top, r.Bottom);
         }
     }
 }

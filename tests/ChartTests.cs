@@ -71,10 +71,49 @@ public class ChartTests
         for (int type = 0; type <= 38; type++)
         {
             if (type == 16 || type == 31) continue;
-            Chart chart = makeChart(type, 10, 20, 30);
+            // The last row is all zeros: a stack or share of nothing.
+            Chart chart = makeChart(type, 10, 20, 30, 0);
             chart.ValueLabelsFormatString = "{0}";
             Bitmap b = chart.draw();
             Assert.Equal(600, b.Width);
+        }
+    }
+
+    static double number(XmlNode node, string attribute)
+    {
+        return double.Parse(((XmlElement)node).GetAttribute(attribute));
+    }
+
+    [Fact]
+    public void barsStandOnTheZeroLine()
+    {
+        // All negative: the axis ends at zero, so the bars hang inside the plot.
+        foreach (int type in new int[] { 0, 2, 11 })
+        {
+            XmlDocument doc = xmlOf(makeChart(type, -10, -20, -30));
+            XmlNode wall = doc.SelectSingleNode("/chart/mask/bar[@phase='Background']");
+            double top = number(wall, "y"), foot = top + number(wall, "height");
+            foreach (XmlNode bar in doc.SelectNodes("/chart/bar[@phase='Ellements']"))
+            {
+                Assert.InRange(number(bar, "y"), top, foot);
+                Assert.InRange(number(bar, "y") + number(bar, "height"), top, foot);
+            }
+        }
+
+        // Sums of 15, 30 and -45 put zero 45 of the 75 units above the plot's foot; the stacks
+        // stand on it, each segment on the one below.
+        foreach (int type in new int[] { 7, 9, 33 })
+        {
+            XmlDocument doc = xmlOf(makeChart(type, 10, 20, -30));
+            XmlNode wall = doc.SelectSingleNode("/chart/mask/bar[@phase='Background']");
+            XmlNodeList s = doc.SelectNodes("/chart/*[@phase='Ellements' and (name()='bar' or name()='cylinder')]");
+            double unit = (number(s[2], "height") + number(s[3], "height")) / 30;
+            // A cylinder's body starts half its ellipse above the line.
+            double ellipse = type == 33 ? number(s[0], "ellipseHeight") / 2 : 0;
+            double foot = number(wall, "y") + number(wall, "height");
+            Assert.InRange(number(s[0], "y") + number(s[0], "height") - (foot - ellipse - 45 * unit), -2, 2);
+            Assert.Equal(number(s[0], "y") + number(s[0], "height"), number(s[2], "y") + number(s[2], "height"));
+            Assert.Equal(number(s[0], "y"), number(s[1], "y") + number(s[1], "height"));
         }
     }
 
@@ -247,6 +286,30 @@ public class ChartTests
         Chart labelled = makeChart(17, 10, 10, 10);
         labelled.ValueLabelsFormatString = "{0:#}";
         Assert.True(sameImage(makeChart(17, 10, 10, 10).draw(), labelled.draw()));
+    }
+
+    [Fact]
+    public void eachRowsPointCarriesItsOwnLinkAndLabel()
+    {
+        // Every marker of the line holds its own row's tooltip, the first and the last too.
+        Chart line = makeChart(6, 10, 20, 30);
+        line.XAxisLabels = "labels";
+        XmlNodeList markers = xmlOf(line).SelectNodes("/chart/bar[@phase='Ellements' and @style='1' and @color='0xFF0000']");
+        Assert.Equal(3, markers.Count);
+        for (int i = 0; i < 3; i++)
+            Assert.Equal("r" + i, ((XmlElement)markers[i]).GetAttribute("hint"));
+
+        // The stacked surface labels the last row of the first series too, just below its top.
+        Chart surface = makeChart(25, 10, 20);
+        surface.ValueLabelsFormatString = "{0}";
+        XmlNode band = xmlOf(surface).SelectSingleNode("/chart/quadrilater[@phase='Ellements']");
+        int x = (int)number(band, "x1"), y = (int)number(band, "y1");
+        Bitmap b = surface.draw();
+        bool text = false;
+        for (int i = x - 10; i <= x + 10; i++)
+            for (int j = y + 2; j <= y + 12; j++)
+                text |= b.GetPixel(i, j).R < 80 && b.GetPixel(i, j).G < 80 && b.GetPixel(i, j).B < 80;
+        Assert.True(text);
     }
 
     [Fact]
