@@ -24,7 +24,7 @@ namespace ChartControl
                 }
                 else if (d < 0)
                 {
-                    return decimal.MinValue;
+                    return 0;
                 }
                 else
                 {

@@ -238,11 +238,10 @@ namespace ChartControl
                 ar += tmp == 0 ? 0 : 1 / tmp;
             }
             // Mean of the reciprocals, e.g. 1, 2, 4 gives 1.75 / 3 ≈ 0.583, so the result is ≈
-            // 1.714. Only a positive mean is inverted on the next line. Otherwise it is written as
-            // is.
+            // 1.714. Only a mean of 0 is not inverted on the next line; it is written as is.
             if (dt.Rows.Count > 0) ar = ((double)1 / dt.Rows.Count) * ar;
             //daca e 0 de eroare  1/0!!
-            if (ar > 0) ar = 1 / ar;
+            if (ar != 0) ar = 1 / ar;
 
             foreach (DataRow dr in dt.Rows)
             {
@@ -282,13 +281,13 @@ namespace ChartControl
                 // Sorting copies of the values leaves the row order in dt unchanged.
                 arr.Sort();
                 // Odd count takes the middle value, e.g. 3, 1, 2 gives 2. Even count averages the
-                // two middle values, e.g. 4, 1, 3, 2 gives 2.5. An empty list takes the even
-                // branch and indexes -1, which throws.
+                // two middle values, e.g. 4, 1, 3, 2 gives 2.5. An empty list has no middle and
+                // no rows to fill.
                 if ((arr.Count % 2) == 1)
                 {//imperar
                     med = arr[arr.Count / 2];
                 }
-                else
+                else if (arr.Count > 0)
                 {//epar
                     med = (arr[arr.Count / 2 - 1] + arr[arr.Count / 2]) / 2;
 
@@ -334,8 +333,9 @@ namespace ChartControl
 
             }
             {
-                // The highest count is seeded from the first row, so an empty table throws here.
-                int maxx = arr[dt.Rows[0][tmpBase].ToString()];
+                // The highest count starts at 0, below any value's count, so an empty table has
+                // no mode and no rows to fill.
+                int maxx = 0;
                 foreach (string d in arr.Keys)
                     if (maxx < arr[d]) maxx = arr[d];
                 {
@@ -387,7 +387,8 @@ namespace ChartControl
 
             // A window of zero or less is treated as 1.
             if (n <= 0) n = 1;
-            tmp = tmp.Replace(n + "_", "");
+            // The base name is all that follows the window's underscore.
+            tmp = tmp.Substring(k + 1);
 
             if (tmp == null) return;
             //verific daca exista colana de baza in datatable!
@@ -398,13 +399,14 @@ namespace ChartControl
                 dt.Columns.Add(colName, System.Type.GetType("System.Decimal"));
             decimal tmpa = new decimal(0);
             // Keeps a sliding sum: add the new row, then drop the row n places back. For n = 3 and
-            // values 1, 2, 3, 4, 5, rows 3 and 4 get 9 / 3 = 3 and 12 / 3 = 4.
+            // values 1, 2, 3, 4, 5, rows 2, 3 and 4 get 6 / 3 = 2, 9 / 3 = 3 and 12 / 3 = 4.
             for (int c = 0; c < dt.Rows.Count; c++)
             {
                 tmpa += Convert.ToDecimal(dt.Rows[c][tmp]);
                 if (c >= n) tmpa -= Convert.ToDecimal(dt.Rows[c - n][tmp]);
-                // Rows before index n are written as 0, not as a partial average.
-                dt.Rows[c][colName] = c < n ? 0 : tmpa / n;
+                // Rows before index n - 1, whose window is not full yet, are written as 0, not as
+                // a partial average.
+                dt.Rows[c][colName] = c < n - 1 ? 0 : tmpa / n;
             }
         }
         internal static String getRunningAverageBaseColumn(String colName)
@@ -414,7 +416,7 @@ namespace ChartControl
             int n, k;
             // An unparsable window yields null here instead of an exception.
             try { k = tmp.IndexOf("_"); n = int.Parse(tmp.Substring(0, k)); } catch { return null; }
-            return tmp = tmp.Replace(n + "_", "");
+            return tmp = tmp.Substring(k + 1);
 
         }
     }
@@ -554,7 +556,7 @@ namespace ChartControl
             k = tmp.IndexOf("_");
             // "_RegrLogarithmic_10_Sales" gives f = 10 and base "Sales". With no underscore, k is
             // -1, Substring throws inside the try, and the name is rejected.
-            try { f = int.Parse(tmp.Substring(0, k)); tmp = tmp.Replace(f.ToString() + "_", ""); } catch { f = 2; return null; }
+            try { f = int.Parse(tmp.Substring(0, k)); tmp = tmp.Substring(k + 1); } catch { f = 2; return null; }
             return tmp;
 
         }
@@ -604,7 +606,7 @@ namespace ChartControl
             k = tmp.IndexOf("_");
             // The number must parse as an int. A name built by getName from a fractional f is
             // therefore not recognised.
-            try { f = int.Parse(tmp.Substring(0, k)); tmp = tmp.Replace(f.ToString() + "_", ""); } catch { f = 2; return null; }
+            try { f = int.Parse(tmp.Substring(0, k)); tmp = tmp.Substring(k + 1); } catch { f = 2; return null; }
             return tmp;
 
         }
@@ -656,7 +658,7 @@ namespace ChartControl
             {
                 int k = tmp.IndexOf("_");
                 order = int.Parse(tmp.Substring(0, k));
-                tmp = tmp.Replace(order.ToString() + "_", "");
+                tmp = tmp.Substring(k + 1);
             }
             catch { order = 1; return null; }
             return tmp;

@@ -71,11 +71,13 @@ public class StatisticsTests
     [InlineData("_Median_sales", 7.0, 3.0)]
     [InlineData("_Mode_sales", 7.0, 2.3333333333333335)]
     [InlineData("_RunningAvg_2_sales", 3.0, 3.0)]
+    [InlineData("_RunningAvg_2_sales", 1.0, 1.0)]
     public void averagesFillTheirSeries(string series, double row, double expected)
     {
         // The product 3072 has the 8th root 2.7285; the mean of the reciprocals is 0.474; the
         // median of 1, 1, 2, 2, 4, 4, 6, 8 is 3; 1, 2 and 4 tie as the mode, so it is 7 / 3; the
-        // running average of 2 at row 3 is (2 + 4) / 2.
+        // running average of 2 at row 3 is (2 + 4) / 2, and at row 1, its first full window,
+        // (1 + 1) / 2.
         double[] values = { 1, 1, 2, 4, 2, 4, 8, 6 };
         LegendItem legend;
         DataTable dt = derive(series, x => values[(int)x], values.Length, out legend);
