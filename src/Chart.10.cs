@@ -421,6 +421,16 @@ namespace ChartControl
                 if (colectieHotspoturi != null)
                     this.colectieHotspoturi = chotspotcol;
 
+            GraphicsChart.Dispose();
+            ImageAtt.Dispose();
+            effectImg.Dispose();
+            barShadow.Dispose();
+            for (int i = 0; i < nrData; i++)
+            {
+                barBrush[i].Dispose();
+                barBrushTop[i].Dispose();
+                barBrushBack[i].Dispose();
+            }
             return BitmapChart;
         }
 

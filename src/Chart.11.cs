@@ -101,6 +101,7 @@ namespace ChartControl
                     g.FillPie(backgroundBrush, px + a1 + ShadowOffset.X, py + a2 + ShadowOffset.Y, penx, penx, stAngle, sweept);
                     stAngle += sweept;
                 }
+                backgroundBrush.Dispose();
 			}
 			#endregion
 			#region DrawPies
@@ -125,11 +126,10 @@ namespace ChartControl
 				xmlChart.AddDonut(-stAngle - sweep + 90, -stAngle + 90, penx / 2, 0, px + penx / 2 + x1, py + penx / 2 + x2, col[i % col.Count], this.alpha, getNavigateUrl(getID(i) + "||" + i), 1, false, getToolTip(i));
                 
                 //adaugam imagini
-                g.Clip = new Region(path);   
+                g.SetClip(path);
                 g.DrawImage(NASPicture, new Rectangle(px + x1, py + x2, penx, penx), new Rectangle(0, 0, NASPicture.Width, NASPicture.Height), GraphicsUnit.Pixel);
-				// A parameterless Region is infinite, so this removes the clip before the next
-				// slice is drawn.
-				g.Clip = new Region();
+				// The clip is removed before the next slice is drawn.
+				g.ResetClip();
 
 				#region drawLabels
 				//pot adauga un fel de valoare in dreptul fiecarui sector
@@ -147,12 +147,16 @@ namespace ChartControl
 					labels.Add(new Label(text, c1 - sizef.Width / 2, c2 - sizef.Height / 2 + 1, sizef));
 				}
 				stAngle += sweep;
+				path.Dispose();
 			}
 			// Labels are gathered during the loop and drawn after all slices, so no slice is
 			// painted over an earlier label.
 			Label.DrawList(labels, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, 0, 0);
 			#endregion
 			#endregion
+			g.Dispose();
+			pen.Dispose();
+			NASPicture.Dispose();
 
 			return graphImg;
 		}

@@ -166,6 +166,7 @@ namespace ChartControl
           gp.CloseFigure();
 
           g.FillPath(Shadow, gp);
+          gp.Dispose();
         }
       }
 
@@ -259,7 +260,8 @@ namespace ChartControl
         gp.CloseFigure();
         region.Union(new Region(gp));
 
-        g.FillRegion(new SolidBrush(Color.FromArgb(alpha, (Color)col[itemNo % col.Count])), region);
+        using (Brush sliceBrush = new SolidBrush(Color.FromArgb(alpha, (Color)col[itemNo % col.Count])))
+          g.FillRegion(sliceBrush, region);
 
         g.DrawPath(pen, gp);
 
@@ -313,6 +315,8 @@ namespace ChartControl
           borderPen = dimBorderPen;
         }
         g.DrawLine(borderPen, cx + x3, cy + y3 + H3D, cx + x3, cy - H3D + y3);
+        region.Dispose();
+        gp.Dispose();
 
 
         // Adding 90 makes the angles count from the top. atan2(sin, -cos) maps an angle θ to 180 -

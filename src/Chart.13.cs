@@ -101,7 +101,7 @@ namespace ChartControl
             GraphicsPath path = new GraphicsPath();
             path.AddEllipse(left + d / 4, y + d / 4, d / 2, d / 2);
             // Clipping to the hole lets the second shadow pass show only inside the centre.
-            gr.Clip = new Region(path);
+            gr.SetClip(path);
             gr.FillEllipse(new SolidBrush(this.BackColor), left + d / 4, y + d / 4, d / 2, d / 2);
 
             if (ShadowIsDrawn)
@@ -110,12 +110,17 @@ namespace ChartControl
                     GraphicsUnit.Pixel);
 
             // restore clipping region            
-            gr.Clip = new Region();
+            gr.ResetClip();
             // The outline is drawn after the clip is reset, so its outer half is not cut off.
             gr.DrawEllipse(p, left + d / 4, y + d / 4, d / 2, d / 2);
 
             //drawValueLabels
             Label.DrawList(labelList, gr, ValueLabelsFont, Brushes.Black, this.graphWidth, this.graphHeight, 0, 0);
+            gr.Dispose();
+            p.Dispose();
+            path.Dispose();
+            imgPieLight.Dispose();
+            imgDonoughtShadow.Dispose();
             return img;
         }
 
@@ -313,6 +318,8 @@ namespace ChartControl
             Pen p = new Pen(Color.Black, 2);
             SizeF proportion = gr.MeasureString(elem[ind], fnt);
             int sqwidth = Convert.ToInt32(proportion.Height);
+            gr.Dispose();
+            img.Dispose();
             // Width is a 5 px margin, the square, a 5 px gap, the text and 5 px more. Each row is
             // the text height plus 5 px.
             img = new Bitmap(15 + sqwidth + Convert.ToInt32(proportion.Width), Convert.ToInt32(length * (proportion.Height + 5) + 5));
@@ -329,6 +336,9 @@ namespace ChartControl
                 xmlChart.addBar(sqwidth, sqwidth, 5, (int)(5 + i * (proportion.Height + 5)), new ColorItem(col[i % col.Count]).ToString(), 255, 0, 2, string.Empty, elem[i].hint);
                 xmlChart.AddLabel(elem[i], 10 + sqwidth, 5 + i * (proportion.Height + 5), 0, fnt, false);
             }
+            gr.Dispose();
+            p.Dispose();
+            br.Dispose();
             return img;
         }
 
@@ -359,6 +369,8 @@ namespace ChartControl
             int columns = Convert.ToInt32(Math.Ceiling(nrElementsDS / (float)(rows)));
             int colWidth = Convert.ToInt32(15 + sqwidth + proportion.Width);
 
+            gr.Dispose();
+            img.Dispose();
             img = new Bitmap(colWidth * columns, Convert.ToInt32(rows * (proportion.Height + 5) + 5));
             gr = Graphics.FromImage(img);
 
@@ -382,6 +394,9 @@ namespace ChartControl
                 xmlChart.AddLabel(yAxlabel, 10 + sqwidth + crtCol * colWidth, 5 + (i % rows) * (proportion.Height + 5), 0, fnt, false);
             }
 
+            gr.Dispose();
+            p.Dispose();
+            br.Dispose();
             return img;
         }
 
@@ -419,6 +434,8 @@ namespace ChartControl
             int rows = Convert.ToInt32((this.graphHeight - 20) / (sqwidth + 5));
             int columns = Convert.ToInt32(Math.Ceiling(length / (float)(rows)));
             int colWidth = Convert.ToInt32(15 + sqwidth + proportion.Width);
+            gr.Dispose();
+            img.Dispose();
             img = new Bitmap(colWidth * columns, Convert.ToInt32(rows * (proportion.Height + 5) + 5));
             gr = Graphics.FromImage(img);
             Brush br = new SolidBrush(Color.Black);
@@ -443,6 +460,9 @@ namespace ChartControl
 
                 gr.DrawString(values[i], fnt, br, 10 + sqwidth + crtCol * colWidth, 5 + (i % rows) * (proportion.Height + 5));
             }
+            gr.Dispose();
+            p.Dispose();
+            br.Dispose();
             return img;
 
         }

@@ -305,6 +305,12 @@ namespace ChartControl
                 g.ResetTransform();
 
             }
+            // g keeps its own copy of the clip, so the zone is released with the rest.
+            blackBrush.Dispose();
+            greyBrush.Dispose();
+            blackPen.Dispose();
+            gp.Dispose();
+            ClippingZone.Dispose();
         }
 
         /// <summary>
@@ -620,7 +626,8 @@ namespace ChartControl
                          new Point(Convert.ToInt32(xc + Math.Sin(tetha_phi) * maxY), Convert.ToInt32(yc + Math.Cos(tetha_phi) * maxY)),
                          new Point(Convert.ToInt32(xc + Math.Sin(tetha) * maxY), Convert.ToInt32(yc + Math.Cos(tetha) * maxY))
                            };
-                        g.FillPolygon(new SolidBrush(stripe.BrushColor), skirt);
+                        using (SolidBrush stripeBrush = new SolidBrush(stripe.BrushColor))
+                            g.FillPolygon(stripeBrush, skirt);
                         xmlChart.addQuadrilater(skirt[0].X, skirt[0].Y, skirt[1].X, skirt[1].Y, skirt[2].X, skirt[2].Y, skirt[3].X, skirt[3].Y, 1, new ColorItem(stripe.BrushColor).ToString(), stripe.BrushColor.A);
                     }
                     else
@@ -630,6 +637,7 @@ namespace ChartControl
                             new Point(Convert.ToInt32(xc + Math.Sin(tetha) * minY), Convert.ToInt32(yc + Math.Cos(tetha) * minY)),
                             new Point(Convert.ToInt32(xc + Math.Sin(tetha_phi) * minY), Convert.ToInt32(yc + Math.Cos(tetha_phi) * minY)));
                         xmlChart.addLine(Convert.ToInt32(xc + Math.Sin(tetha) * minY), Convert.ToInt32(yc + Math.Cos(tetha) * minY), Convert.ToInt32(xc + Math.Sin(tetha_phi) * minY), Convert.ToInt32(yc + Math.Cos(tetha_phi) * minY), 3, new ColorItem(stripe.BrushColor).ToString(), stripe.BrushColor.A);
+                        striptPen.Dispose();
                     }
                 }               
                 
@@ -727,6 +735,12 @@ namespace ChartControl
                  }
              }
              xmlChart.CurrentPhase = Phase.Ellements;
+             blackBrush.Dispose();
+             transparentBrush.Dispose();
+             greyBrush.Dispose();
+             bkgrBrush.Dispose();
+             bkgrPen.Dispose();
+             blackPen.Dispose();
         }
 
         private Image LoadImage(string file)

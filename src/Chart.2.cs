@@ -165,11 +165,11 @@ namespace ChartControl
                     path.AddPie(cylinderPosX, cylinderY + cylinderH - cylinderHeight / 2, cylinderWidth, cylinderHeight, 00, 180);
                     path.AddPie(cylinderPosX, cylinderY - cylinderHeight / 2, cylinderWidth, cylinderHeight, 00, 180);
 
-                    g.Clip = new Region(path);
+                    g.SetClip(path);
                     g.FillRectangle(br[i], cylinderPosX, cylinderY, cylinderWidth, cylinderH + cylinderHeight / 2);
-                    // A parameterless Region is infinite, which removes the clip before the
-                    // outlines are drawn.
-                    g.Clip = new Region();
+                    // The clip is removed before the outlines are drawn.
+                    g.ResetClip();
+                    path.Dispose();
                     g.DrawArc(pen, cylinderPosX, cylinderY - cylinderHeight / 2 + cylinderH, cylinderWidth, cylinderHeight, 0, 180);
                     g.DrawEllipse(pen, cylinderPosX, cylinderY - cylinderHeight / 2, cylinderWidth, cylinderHeight);
 
@@ -219,6 +219,10 @@ namespace ChartControl
             }
 
             g.Dispose();
+            pen.Dispose();
+            shadowImage.Dispose();
+            foreach (Brush cylinderBrush in br)
+                cylinderBrush.Dispose();
             return graphImage;
         }
         private Bitmap drawFullStackedCylinders()
@@ -353,9 +357,10 @@ namespace ChartControl
                     path.AddPie(cylinderPosX, cylinderY + cylinderH - cylinderHeight / 2f, cylinderWidth, cylinderHeight, 00, 180);
                     path.AddPie(cylinderPosX, cylinderY - cylinderHeight / 2f, cylinderWidth, cylinderHeight, 00, 180);
 
-                    g.Clip = new Region(path);
+                    g.SetClip(path);
                     g.FillRectangle(br[i], cylinderPosX, cylinderY, cylinderWidth, cylinderH + cylinderHeight / 2);
-                    g.Clip = new Region();
+                    g.ResetClip();
+                    path.Dispose();
                     g.DrawArc(pen, cylinderPosX, cylinderY - cylinderHeight / 2 + cylinderH, cylinderWidth, cylinderHeight, 0, 180);
                     g.DrawEllipse(pen, cylinderPosX, cylinderY - cylinderHeight / 2, cylinderWidth, cylinderHeight);
                     xmlChart.addCylinder(cylinderH, cylinderWidth, cylinderPosX, cylinderY, col[i % col.Count].ToString(), alpha, cylinderHeight, 1, getNavigateUrl(getID(k) + "||" + k), getToolTip(k));
@@ -395,6 +400,10 @@ namespace ChartControl
             }
 
             g.Dispose();
+            pen.Dispose();
+            shadowImage.Dispose();
+            foreach (Brush cylinderBrush in br)
+                cylinderBrush.Dispose();
             return graphImage;
         }
         private Bitmap drawMultiCylinders()
@@ -543,12 +552,13 @@ namespace ChartControl
                         path.AddPie(cylinderPosX, cylinderY + cylinderH, cylinderWidth, cylinderHeight, 00, 180);
                         path.AddPie(cylinderPosX, cylinderY, cylinderWidth, cylinderHeight, 00, 180);
 
-                        g.Clip = new Region(path);
+                        g.SetClip(path);
                         if (cylinderH > 0)
                             g.FillRectangle(br[i], cylinderPosX, cylinderY, cylinderWidth, cylinderH + cylinderHeight / 2);
                         else
                             g.FillRectangle(br[i], cylinderPosX, cylinderY + cylinderH, cylinderWidth, -cylinderH + cylinderHeight / 2);
-                        g.Clip = new Region();
+                        g.ResetClip();
+                        path.Dispose();
                         g.DrawArc(pen, cylinderPosX, cylinderY + cylinderH, cylinderWidth, cylinderHeight, 0, 180);
                         g.DrawEllipse(pen, cylinderPosX, cylinderY, cylinderWidth, cylinderHeight);
                         xmlChart.addCylinder(cylinderH, cylinderWidth, cylinderPosX, cylinderY, col[i % col.Count].ToString(), alpha, cylinderHeight, 1, getNavigateUrl(getID(k) + "||" + k), getToolTip(k));
@@ -591,6 +601,10 @@ namespace ChartControl
                 colectieHotspoturi = hots;
             }
             g.Dispose();
+            pen.Dispose();
+            shadowImage.Dispose();
+            foreach (Brush cylinderBrush in br)
+                cylinderBrush.Dispose();
             return graphImage;
         }
     }

@@ -68,7 +68,7 @@ namespace ChartControl {
 
             GraphicsPath gp = new GraphicsPath();
             gp.AddRectangle(new Rectangle(0, 0, graphWidth, graphHeight));
-            gr.Clip = new Region(gp);
+            gr.SetClip(gp);
 
             drawRadarAxis(gr, centerX, centerY, R, yMax, seriesRecords);
             List<Label> labels = new List<Label>();
@@ -185,8 +185,14 @@ namespace ChartControl {
                     lastY = yg;
                 }
                 Label.DrawList(labels, gr, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, 0, 0);
-
+                colBrush.Dispose();
+                colPen.Dispose();
             }
+            gr.Dispose();
+            shadowBrush.Dispose();
+            shadowpen.Dispose();
+            spokesPen.Dispose();
+            gp.Dispose();
             return imgMap;
         }
 
@@ -269,7 +275,7 @@ namespace ChartControl {
 
             GraphicsPath gp = new GraphicsPath();
             gp.AddRectangle(new RectangleF(offsetYAxis, offsetYTop, graphWidth, graphHeight));
-            gr.Clip = new Region(gp);
+            gr.SetClip(gp);
 
             offsetYTop -= negativeOffset;
 
@@ -337,8 +343,12 @@ namespace ChartControl {
 
                 }
 
-            // Resets the clip to an unbounded region so later drawing on gr is not clipped.
-            gr.Clip = new Region();
+            // Resets the clip so later drawing on gr is not clipped.
+            gr.ResetClip();
+            gr.Dispose();
+            colBrush.Dispose();
+            shadowBrush.Dispose();
+            gp.Dispose();
             return imgMap;
 
         }
@@ -407,7 +417,7 @@ namespace ChartControl {
             // offsets but reaches past the right and bottom edges of the bitmap; only its left and
             // top limits take effect.
             gp.AddRectangle(new RectangleF(offsetYAxis, offsetYTop, graphWidth, graphHeight));
-            gr.Clip = new Region(gp);
+            gr.SetClip(gp);
 
             graphHeight -= offsetYBottom + offsetYTop;
             graphWidth -= offsetYAxis;
@@ -549,7 +559,13 @@ namespace ChartControl {
                     gr.DrawString(labelText, ValueLabelsFont, Brushes.Black,
                         seriesX - lengthSF.Width / 2, seriesY - (lengthSF.Height) + 1);
                 }
-            gr.Clip = new Region();
+            gr.ResetClip();
+            gr.Dispose();
+            colBrush.Dispose();
+            backBrush.Dispose();
+            shadowBrush.Dispose();
+            black.Dispose();
+            gp.Dispose();
             return imgMap;
         }
     }

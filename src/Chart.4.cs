@@ -71,7 +71,7 @@ namespace ChartControl
             // Clip drawing to the area right of and below the axis margins.
             GraphicsPath gp = new GraphicsPath();
             gp.AddRectangle(new RectangleF(offsetXLeft, offsetYTop, graphWidth, graphHeight));
-            g.Clip = new Region(gp);
+            g.SetClip(gp);
 
             // From here on graphHeight and graphWidth hold the plot area, not the bitmap size, and
             // every position below relies on the reduced values.
@@ -222,8 +222,17 @@ namespace ChartControl
                 }
                 Label.DrawList(labels, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, offsetXLeft, offsetYTop);
             }
-            // An empty Region is infinite, so this removes the clip before the bitmap is returned.
-            g.Clip = new Region();
+            // The clip is removed before the bitmap is returned.
+            g.ResetClip();
+            g.Dispose();
+            blackPen.Dispose();
+            shadowBrush.Dispose();
+            gp.Dispose();
+            for (int seriesNo = 0; seriesNo < noSeries; seriesNo++)
+            {
+                brushArray[seriesNo].Dispose();
+                brushArrayDark[seriesNo].Dispose();
+            }
             return bmp;
         }
 
@@ -275,7 +284,7 @@ namespace ChartControl
 
             GraphicsPath gp = new GraphicsPath();
             gp.AddRectangle(new RectangleF(offsetXLeft, offsetYTop, graphWidth, graphHeight));
-            g.Clip = new Region(gp);
+            g.SetClip(gp);
 
             // Unlike the layered chart, the shift is applied before the height is reduced and
             // before the axes are drawn, so axes and areas share one top.
@@ -500,7 +509,16 @@ namespace ChartControl
             }
             // All labels are drawn once, after every band, so no band can cover them.
             Label.DrawList(labels, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, offsetXLeft, 10);
-            g.Clip = new Region();
+            g.ResetClip();
+            g.Dispose();
+            blackPen.Dispose();
+            shadowBrush.Dispose();
+            gp.Dispose();
+            for (int seriesNo = 0; seriesNo < noSeries; seriesNo++)
+            {
+                brushArray[seriesNo].Dispose();
+                brushArrayDark[seriesNo].Dispose();
+            }
             return bmp;
         }
 

@@ -87,7 +87,7 @@ namespace ChartControl
                 // The clip keeps drawing out of the y-axis label column on the left. It is built
                 // from the unshifted offsetYTop.
                 g4path.AddRectangle(new RectangleF(offsetXLeft, 0, graphWidth, graphHeight + offsetYTop));
-                g.Clip = new Region(g4path);
+                g.SetClip(g4path);
                 offsetYTop -= negativeOffset;
 
 
@@ -188,11 +188,13 @@ namespace ChartControl
                         }
                         Label.DrawList(lbls, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, offsetXLeft, 10);
                     }
-
+                    brush.Dispose();
                 }
-                // Replacing the clip with an unbounded region lets later drawing on this Graphics
-                // reach the axis area again.
-                g.Clip = new Region();
+                // Resetting the clip lets later drawing on this Graphics reach the axis area again.
+                g.ResetClip();
+                g.Dispose();
+                shadowBrush.Dispose();
+                g4path.Dispose();
                 
                  return b;
         }
@@ -255,7 +257,7 @@ namespace ChartControl
 //-----------CLIPPING ZONE, to hide glitch -----------
                 GraphicsPath g4path = new GraphicsPath();
                 g4path.AddRectangle(new Rectangle(offsetXLeft, 0, graphWidth, graphHeight+ offsetYTop));
-                g.Clip = new Region(g4path);
+                g.SetClip(g4path);
                 offsetYTop -= negativeOffset;
 //---------------------------------------------------
 
@@ -376,6 +378,8 @@ namespace ChartControl
                        
                     }
                     Label.DrawList(lbls, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, offsetXLeft, 10);
+                    brush.Dispose();
+                    pen.Dispose();
                 }
                 // Hotspots go into session state under the key held in rez, one rectangle for
                 // every point of every series. Without a current HTTP context they are kept on
@@ -387,6 +391,11 @@ namespace ChartControl
 
                 else if(this.colectieHotspoturi!=null)
                      colectieHotspoturi = col;
+                g.Dispose();
+                shadowBrush.Dispose();
+                pendot.Dispose();
+                pendotb.Dispose();
+                g4path.Dispose();
 
                 return b;
         }
@@ -455,7 +464,7 @@ namespace ChartControl
             //-----------CLIPPING ZONE, to hide glitch -----------
             GraphicsPath g4path = new GraphicsPath();
             g4path.AddRectangle(new Rectangle(offsetXLeft, 0, graphWidth, graphHeight + offsetYTop));
-            g.Clip = new Region(g4path);
+            g.SetClip(g4path);
             offsetYTop -= negativeOffset;
             //---------------------------------------------------
 
@@ -548,7 +557,11 @@ namespace ChartControl
                     }
                     Label.DrawList(lbls, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, offsetXLeft, 10);
                 }
+                brush.Dispose();
             }
+            g.Dispose();
+            shadowBrush.Dispose();
+            g4path.Dispose();
             return b;
         }
     }

@@ -95,7 +95,7 @@ namespace ChartControl
             // The clip starts at y 0 and includes the top margin, so markers and labels of points
             // near the maximum are not cut off.
             clippingPath.AddRectangle(new Rectangle(offsetYleft, 0, graphWidth, graphHeight + offsetYTop));
-            g.Clip = new Region(clippingPath);
+            g.SetClip(clippingPath);
 
             // The axes and the clip have already used the unshifted top offset. Only the plotted
             // points, and the stacked baseline, move by negativeOffset.
@@ -175,7 +175,8 @@ namespace ChartControl
                     j++;
                 }
                 Label.DrawList(l, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, offsetYleft,10);
-
+                b.Dispose();
+                pen.Dispose();
             }
             // Outside a web request the hotspots are kept only when colectieHotspoturi already
             // holds a collection.
@@ -183,6 +184,11 @@ namespace ChartControl
                 HttpContext.Current.Session[rez] = hs;
             else if (colectieHotspoturi != null)
              colectieHotspoturi = hs;
+            g.Dispose();
+            shadowBrush.Dispose();
+            pSh.Dispose();
+            p1.Dispose();
+            clippingPath.Dispose();
 
             return bm;
         }
@@ -255,7 +261,7 @@ namespace ChartControl
             // Unlike the line chart, the clip starts at offsetYTop, so nothing is drawn in the top
             // margin.
             clippingPath.AddRectangle(new RectangleF(offsetYleft, offsetYTop, graphWidth, graphHeight));
-            g.Clip = new Region(clippingPath);
+            g.SetClip(clippingPath);
 
             offsetYTop -= negativeOffset;
 
@@ -341,6 +347,7 @@ namespace ChartControl
                                 SizeF size = g.MeasureString(s, ValueLabelsFont);
                                 l.Add(new Label(s, xa[k] - size.Width / 2f, ya[k] + 1, size));
                             }
+                        b.Dispose();
                     }
                 }
                 // Copied only after all series are drawn, because band k still reads the previous
@@ -353,8 +360,11 @@ namespace ChartControl
                 }
             }
             Label.DrawList(l, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, offsetYleft, 10);
-            // An empty Region is infinite, so clipping is cleared before the bitmap is returned.
-            g.Clip = new Region();
+            // Clipping is cleared before the bitmap is returned.
+            g.ResetClip();
+            g.Dispose();
+            shadowBrush.Dispose();
+            clippingPath.Dispose();
             return bm;
         }
 
@@ -399,7 +409,7 @@ namespace ChartControl
 
             GraphicsPath clippingPath = new GraphicsPath();
             clippingPath.AddRectangle(new RectangleF(offsetYleft, offsetYTop, graphWidth, graphHeight));
-            g.Clip = new Region(clippingPath);
+            g.SetClip(clippingPath);
 
             offsetYTop -= negativeOffset;
 
@@ -454,6 +464,7 @@ namespace ChartControl
                             g.FillPolygon(b, new Point[] { new Point(xa[k], ya[k]), new Point(xaa[k], yaa[k]), new Point(xaa[k], p), new Point(xa[k], p) });
                             xmlChart.addQuadrilater(xa[k], ya[k], xaa[k], yaa[k], xaa[k], p, xa[k], p, 0, new ColorItem(((SolidBrush)b).Color).ToString(), alpha);
                         }
+                        b.Dispose();
                     }
                 }
                 
@@ -480,7 +491,9 @@ namespace ChartControl
                     }
                 }
             }
-            g.Clip = new Region();
+            g.ResetClip();
+            g.Dispose();
+            clippingPath.Dispose();
             return bm;
         }
     }

@@ -305,6 +305,12 @@ namespace ChartControl
                 if (colectieHotspoturi != null)
                     colectieHotspoturi = hsc;
 
+            g1.Dispose();
+            imageAttributes.Dispose();
+            imgLight.Dispose();
+            imgGreyLight.Dispose();
+            foreach (Brush barBrush in brush)
+                barBrush.Dispose();
             return b; //return the canvas
 
             #endregion
@@ -539,6 +545,12 @@ namespace ChartControl
                 if (colectieHotspoturi != null)
                     colectieHotspoturi = hsc;
 
+            g1.Dispose();
+            imageAttributes.Dispose();
+            imgLight.Dispose();
+            imgGreyLight.Dispose();
+            foreach (Brush barBrush in brush)
+                barBrush.Dispose();
             return b; //return the canvas
         }
         #endregion

@@ -152,6 +152,12 @@ namespace ChartControl
             {
                 this.colectieHotspoturi = hp;
             }
+            gph.Dispose();
+            imageAttributes.Dispose();
+            effectImage.Dispose();
+            imShadow.Dispose();
+            foreach (Brush segmentBrush in brushCol)
+                segmentBrush.Dispose();
             return bmp;
         }
 
@@ -350,6 +356,13 @@ namespace ChartControl
             {
                 this.colectieHotspoturi = hp;
             }
+            gph.Dispose();
+            imageAttributes.Dispose();
+            effectImage.Dispose();
+            imShadow.Dispose();
+            releasePerspective.Dispose();
+            shadowPerspective.Dispose();
+            backPerspective.Dispose();
             return bmp;
         }
     }

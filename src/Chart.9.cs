@@ -291,6 +291,13 @@ namespace ChartControl
 				this.colectieHotspoturi = colHotSpots;
 			}
 			g.Dispose();
+			imgAtt.Dispose();
+			img1.Dispose();
+			img2.Dispose();
+			b.Dispose();
+			b1.Dispose();
+			b2.Dispose();
+			p.Dispose();
 			return bm;
 		}
 	}

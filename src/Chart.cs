@@ -256,6 +256,12 @@ namespace ChartControl
             }
             else
                 xmlChart.addCode(0, 0, ValueLabelsFont, true);
+            graphics.Dispose();
+            nb.Dispose();
+            legend.Dispose();
+            // The map with points hands back the Windows control's own picture, which stays.
+            if (b != WinUserImage)
+                b.Dispose();
             return bitmap;
         }// draw function
         /// <summary>
@@ -460,6 +466,11 @@ namespace ChartControl
                 }
                 else
                     if (this.colectieHotspoturi != null) this.colectieHotspoturi = collectionHot;
+                graphics.Dispose();
+                brush.Dispose();
+                iA.Dispose();
+                image.Dispose();
+                shadow.Dispose();
                 return bitmap;
             }
             /// <summary>
@@ -600,7 +611,7 @@ namespace ChartControl
                         p.AddPie(x, y  - cylinderHeight / 2, width, cylinderHeight, 0, 180);
                         // set a clip region to the graphix to the created path in order to cut the image that will be drawn inside the rectangle
                         // actually we will cut the first half of the ellipse
-                        graphics.Clip = new Region(p);
+                        graphics.SetClip(p);
 
                         // draw the rectangle behind a portion of the ellipse
                        	if (height > 0)
@@ -613,7 +624,8 @@ namespace ChartControl
                         graphics.DrawImage(image, new Rectangle(x, y, width, height + cylinderHeight / 2), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, iA);
 
                         // draw the rest of ellipses
-                        graphics.Clip = new Region();
+                        graphics.ResetClip();
+                        p.Dispose();
                         // The outlines are drawn after the clip is cleared: the front half of the
                         // bottom rim, then the full top ellipse over the body.
                         graphics.DrawArc(pen, x, y - cylinderHeight / 2 + height, width, cylinderHeight, 0, 180);
@@ -655,6 +667,12 @@ namespace ChartControl
                 }
                 else
                     if (this.colectieHotspoturi != null) this.colectieHotspoturi = collectionHot;
+                graphics.Dispose();
+                brush.Dispose();
+                iA.Dispose();
+                image.Dispose();
+                shadow.Dispose();
+                pen.Dispose();
                 return bitmap;
             }
 

@@ -295,6 +295,16 @@ namespace ChartControl
                         colectieHotspoturi = ColectieHotspoturi;
                 }
 
+                g.Dispose();
+                attributes.Dispose();
+                bImage.Dispose();
+                bsImage.Dispose();
+                for (int i = 0; i < nrDataSeries; i++)
+                {
+                    front[i].Dispose();
+                    left[i].Dispose();
+                    top[i].Dispose();
+                }
                 return imag;
             
 
@@ -527,6 +537,16 @@ namespace ChartControl
             {
                 if (colectieHotspoturi != null)
                     colectieHotspoturi = ColectieHotspoturi;
+            }
+            g.Dispose();
+            attributes.Dispose();
+            bImage.Dispose();
+            bsImage.Dispose();
+            for (int i = 0; i < nrDataSeries; i++)
+            {
+                front[i].Dispose();
+                left[i].Dispose();
+                top[i].Dispose();
             }
             return imag;
 

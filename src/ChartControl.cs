@@ -103,7 +103,7 @@ namespace ChartControl
             // Clips drawing to the plot area right of the Y axis, including the top margin, so
             // points and lines cannot spill over the axis labels.
             path.AddRectangle(new Rectangle(width, 0, this.graphWidth, this.graphHeight + topOffset));
-            graphics.Clip = new Region(path);
+            graphics.SetClip(path);
             // Shifted after the clip is set, so the clip still uses the unshifted margin of 10.
             topOffset -= this.negativeOffset;
             for (int i = 0; i < count; i++)
@@ -238,6 +238,13 @@ namespace ChartControl
                     pointImage.Dispose();
                 }
             }
+            graphics.Dispose();
+            brush.Dispose();
+            pen.Dispose();
+            shadowBrush.Dispose();
+            shadowPen.Dispose();
+            borderPen.Dispose();
+            path.Dispose();
             return image;
         }
 
@@ -292,7 +299,7 @@ namespace ChartControl
             Pen borderPen = new Pen(Color.Black, 1f);
             GraphicsPath path = new GraphicsPath();
             path.AddRectangle(new Rectangle(0, 0, this.graphWidth, this.graphHeight));
-            graphics.Clip = new Region(path);
+            graphics.SetClip(path);
             // The axis is drawn first so the data shapes cover it.
             this.drawRadarAxis(graphics, centerX, centerY, radius, maxValue, count);
             int x = -2147483648;
@@ -387,6 +394,13 @@ namespace ChartControl
                 y = pointY;
             }
             Label.DrawList(list, graphics, this.ValueLabelsFont, Brushes.Black, this.graphWidth, this.graphHeight, 0, 0);
+            graphics.Dispose();
+            brush.Dispose();
+            pen.Dispose();
+            shadowBrush.Dispose();
+            shadowPen.Dispose();
+            borderPen.Dispose();
+            path.Dispose();
             return image;
         }
 
@@ -446,7 +460,7 @@ namespace ChartControl
             Pen borderPen = new Pen(Color.Black, 1f);
             GraphicsPath path = new GraphicsPath();
             path.AddRectangle(new Rectangle(0, 0, this.graphWidth, this.graphHeight));
-            graphics.Clip = new Region(path);
+            graphics.SetClip(path);
             this.drawRadarAxis(graphics, centerX, centerY, radius, maxValue, rowCount);
             int x = -2147483648;
             int y = -2147483648;
@@ -568,6 +582,11 @@ namespace ChartControl
                 }
             }
             Label.DrawList(list, graphics, this.ValueLabelsFont, Brushes.Black, this.graphWidth, this.graphHeight, 0, 0);
+            graphics.Dispose();
+            shadowBrush.Dispose();
+            shadowPen.Dispose();
+            borderPen.Dispose();
+            path.Dispose();
             return image;
         }
     }
