@@ -31,7 +31,7 @@ namespace ChartControl
             if (diffY == 0)
                 diffY = 1;
 
-            int intervalY = determineYInterval(diffY, (decimal)(graphHeight - ScaleBreakHeight), 30);
+            int intervalY = determineYInterval(diffY, graphHeight - ScaleBreakHeight, 30);
 
             negativeOffset = 0;
             if (lowest < 0)
@@ -208,7 +208,7 @@ namespace ChartControl
                 // interval. Skipped ticks do not advance Counter.
                 if(rCeil > ScaleBreakMin && rCeil< ScaleBreakMax)
                 {
-                    rCeil += Math.Ceiling((ScaleBreakMax - rCeil) / (decimal)intervalY) * intervalY;
+                    rCeil += Math.Ceiling((ScaleBreakMax - rCeil) / intervalY) * intervalY;
                     continue;
                 }
 

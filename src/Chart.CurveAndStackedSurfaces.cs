@@ -109,7 +109,7 @@ namespace ChartControl
             for (int k = 0; k < numOfColumns; k++)
             {
                 // Colors repeat when there are more series than entries in col.
-                Brush b = new SolidBrush((Color)col[k % col.Count]);
+                Brush b = new SolidBrush(col[k % col.Count]);
                 Pen pen = new Pen(b, LineGraphsLineSize);
 
                 for (int i = 0; i < numOfPoints; i++)
@@ -122,7 +122,7 @@ namespace ChartControl
                         // 100. If max equals min, as when every value is zero, the division throws
                         // and the catch leaves y at 0, so the point sits on the baseline. An Int32
                         // overflow ends the same way.
-                        y = Convert.ToInt32(Convert.ToDecimal(data.Rows[i][x[k]]) / (max - min) * (decimal)graphHeight);
+                        y = Convert.ToInt32(Convert.ToDecimal(data.Rows[i][x[k]]) / (max - min) * graphHeight);
                     }
                     catch { }
 
@@ -288,7 +288,7 @@ namespace ChartControl
                         // The running total is used so each series is drawn on top of the ones
                         // before it. A zero range throws and the catch puts the point on the
                         // baseline.
-                        y = Convert.ToInt32(sum2 / (max - min) * (decimal)graphHeight);
+                        y = Convert.ToInt32(sum2 / (max - min) * graphHeight);
                     }
                     catch { }
 
@@ -298,7 +298,7 @@ namespace ChartControl
 
                     if (xaa[0] != int.MinValue)
                     {
-                        Brush b = new SolidBrush(Color.FromArgb(alpha, (Color)col[k % col.Count]));
+                        Brush b = new SolidBrush(Color.FromArgb(alpha, col[k % col.Count]));
                         if (ShadowIsDrawn)
                         {
                             // Band k lies between the tops of series k and k-1 at the previous and
@@ -440,7 +440,7 @@ namespace ChartControl
                         // and 3 with graphHeight 400 give tops 100 and 400 above the baseline. A
                         // row total of zero throws and the catch puts that row's points on the
                         // baseline.
-                        y = Convert.ToInt32(sum2 / sum * (decimal)graphHeight);
+                        y = Convert.ToInt32(sum2 / sum * graphHeight);
                     }
                     catch { }
 
@@ -453,7 +453,7 @@ namespace ChartControl
 
                     if (xaa[0] != Int32.MinValue)
                     {
-                        Brush b = new SolidBrush(Color.FromArgb(alpha, (Color)col[k % col.Count]));
+                        Brush b = new SolidBrush(Color.FromArgb(alpha, col[k % col.Count]));
                         if (k > 0) { 
                             g.FillPolygon(b, new Point[] { new Point(xa[k], ya[k]), new Point(xaa[k], yaa[k]), new Point(xaa[k - 1], yaa[k - 1]),                                               new Point(xa[k - 1], ya[k - 1]) });
                             xmlChart.addQuadrilater(xa[k], ya[k], xaa[k], yaa[k], xaa[k - 1], yaa[k - 1], xa[k - 1], ya[k - 1], 0, new ColorItem(((SolidBrush)b).Color).ToString(), alpha);

@@ -93,7 +93,7 @@ namespace ChartControl
             Brush[] br = new Brush[nSeries];
             for (int i = 0; i < nSeries; i++)
             {
-                Color c = (Color)col[i % col.Count];
+                Color c = col[i % col.Count];
                 br[i] = new SolidBrush(Color.FromArgb(alpha, c));
             }
             // colectie de hotspoturi
@@ -276,7 +276,7 @@ namespace ChartControl
             Brush[] br = new Brush[nSeries];
             for (int i = 0; i < nSeries; i++)
             {
-                Color c = (Color)col[i % col.Count];
+                Color c = col[i % col.Count];
                 br[i] = new SolidBrush(Color.FromArgb(alpha, c));
             }
             // colectie de hotspoturi
@@ -487,7 +487,7 @@ namespace ChartControl
             Brush[] br = new Brush[nSeries];
             for (int i = 0; i < nSeries; i++)
             {
-                Color c = (Color)col[i % col.Count];
+                Color c = col[i % col.Count];
                 br[i] = new SolidBrush(Color.FromArgb(alpha, c));
             }
             // colectie de hotspoturi

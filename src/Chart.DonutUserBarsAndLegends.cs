@@ -70,8 +70,8 @@ namespace ChartControl
                 double value = Convert.ToDouble(data.Rows[i][x[0]]);
                 float arc = value > 0 ? (float)(value / sum * 360) : 0;
 
-                gr.FillPie(new SolidBrush(col[i % col.Count]), (float)left, (float)y, (float)d, (float)d, offset, arc);
-                gr.DrawPie(p, (float)left, (float)y, (float)d, (float)d, offset, arc);
+                gr.FillPie(new SolidBrush(col[i % col.Count]), left, y, d, d, offset, arc);
+                gr.DrawPie(p, left, y, d, d, offset, arc);
                 // The vector copy takes the slice as 90 minus the GDI+ angles, so the sweep comes
                 // out mirrored and turned by 90 degrees. A first slice with offset 0 and arc 90
                 // becomes 0 to 90. The radii d/2 and d/4 match the drawn ring and the hole.

@@ -41,14 +41,14 @@ namespace ChartControl
 
       foreach (DataRow row in data.Rows)
       {
-        if (row[(string)x[0]] == System.DBNull.Value)
+        if (row[x[0]] == System.DBNull.Value)
         {
-          throw new Exception("ERROR: DataItem '" + (string)x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+          throw new Exception("ERROR: DataItem '" + x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
         }
         // Only positive values count toward the total that sets the slice angles.
-        if (Convert.ToDouble(row[(string)x[0]]) > 0)
+        if (Convert.ToDouble(row[x[0]]) > 0)
         {
-          suma += Convert.ToDouble(row[(string)x[0]]);
+          suma += Convert.ToDouble(row[x[0]]);
         }
       }
 
@@ -118,7 +118,7 @@ namespace ChartControl
       {
         // A value of 0 or less has no share, as it has none of the total, so its slice sweeps
         // nothing, and a series without a positive value divides nothing by zero.
-        double value = Convert.ToDouble(data.Rows[i][(string)x[0]]);
+        double value = Convert.ToDouble(data.Rows[i][x[0]]);
         float SweepAngle = value > 0 ? (float)(value / suma * 360) : 0;
         if (StartAngle < 90)
         {
@@ -260,7 +260,7 @@ namespace ChartControl
         gp.CloseFigure();
         region.Union(new Region(gp));
 
-        using (Brush sliceBrush = new SolidBrush(Color.FromArgb(alpha, (Color)col[itemNo % col.Count])))
+        using (Brush sliceBrush = new SolidBrush(Color.FromArgb(alpha, col[itemNo % col.Count])))
           g.FillRegion(sliceBrush, region);
 
         g.DrawPath(pen, gp);

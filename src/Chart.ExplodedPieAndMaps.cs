@@ -46,14 +46,14 @@ namespace ChartControl
 			foreach (DataRow r in data.Rows)
 			{
 				// A null in the first series column aborts the whole chart.
-				if (r[(string)x[0]] == DBNull.Value)
+				if (r[x[0]] == DBNull.Value)
 				{
-					throw new Exception("ERROR: DataItem '" + (string)x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+					throw new Exception("ERROR: DataItem '" + x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 				}
 				// Only positive values count toward the total.
-				if (Convert.ToDouble(r[(string)x[0]]) > 0)
+				if (Convert.ToDouble(r[x[0]]) > 0)
 				{
-					TotalData += Convert.ToDouble(r[(string)x[0]]);
+					TotalData += Convert.ToDouble(r[x[0]]);
 				}
 			}
 
@@ -91,7 +91,7 @@ namespace ChartControl
                 for (int i = 0; i < noData; i++)
                 {
                     // A value of 0 or less, left out of the total, sweeps nothing.
-                    double value = Convert.ToDouble(data.Rows[i][(string)x[0]]);
+                    double value = Convert.ToDouble(data.Rows[i][x[0]]);
                     float sweept = value > 0 ? Convert.ToSingle(value / TotalData * 360) : 0;
                     // The slice is moved along its bisector. GDI+ angles run clockwise because y
                     // points down, so a positive sine moves the slice downward, matching FillPie.
@@ -110,12 +110,12 @@ namespace ChartControl
 			{
 				//deseneaza partea sectorului
 				// A value of 0 or less, left out of the total, sweeps nothing.
-				double value = Convert.ToDouble(data.Rows[i][(string)x[0]]);
+				double value = Convert.ToDouble(data.Rows[i][x[0]]);
 				float sweep = value > 0 ? Convert.ToSingle(value / TotalData * 360) : 0;
 				double alpha = ((stAngle + sweep / 2) * Math.PI) / 180;
                 int x1 = Convert.ToInt32(regionExploded * Math.Cos(alpha));
                 int x2 = Convert.ToInt32(regionExploded * Math.Sin(alpha));
-                g.FillPie(new SolidBrush((Color)col[i % col.Count]), px + x1, py + x2, penx, penx, stAngle, sweep);
+                g.FillPie(new SolidBrush(col[i % col.Count]), px + x1, py + x2, penx, penx, stAngle, sweep);
                 g.DrawPie(pen, px + x1, py + x2, penx, penx, stAngle, sweep);
 
 				GraphicsPath path = new GraphicsPath();
@@ -236,9 +236,9 @@ namespace ChartControl
 			double maxim = double.MinValue;
 			foreach (DataRow r in data.Rows)
 			{
-				if (Convert.ToDouble(r[(string)x[0]]) > maxim)
+				if (Convert.ToDouble(r[x[0]]) > maxim)
 				{
-					maxim = Convert.ToDouble(r[(string)x[0]]);
+					maxim = Convert.ToDouble(r[x[0]]);
 				}
 			}
 			#endregion
@@ -267,7 +267,7 @@ namespace ChartControl
 						// against a maximum of 200 gives 63.75, which rounds to 64. If the maximum
 						// is 0, the division is not finite, the conversion throws and the alpha
 						// stays 0.
-						valoare = Convert.ToInt32(Convert.ToDouble(data.Rows[i][(string)x[0]]) / maxim * 255);
+						valoare = Convert.ToInt32(Convert.ToDouble(data.Rows[i][x[0]]) / maxim * 255);
 					}
 					catch
 					{ 
@@ -373,7 +373,7 @@ namespace ChartControl
 							}
 							if (ValueLabelsFormatString != null && ValueLabelsFormatString != string.Empty) // if value labels are set
 							{
-								string text = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][(string)x[0]]));
+								string text = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[0]]));
 								SizeF sizef = g.MeasureString(text, LabelsFont);
 								int X = Convert.ToInt32((int)dr["X"] * graphWidth / NASPicture.Width - sizef.Width / 2);
 								int Y = Convert.ToInt32((int)dr["Y"] * graphHeight / NASPicture.Height);
@@ -518,8 +518,8 @@ namespace ChartControl
             HotSpotCollection hsc = new HotSpotCollection();
             for (int i = 0; i < noData; i++) // go through each element
             {
-                decimal val1 = Convert.ToDecimal(data.Rows[i][(string)x[0]]); // get latitude
-                decimal val2 = Convert.ToDecimal(data.Rows[i][(string)x[1]]); // get longitude
+                decimal val1 = Convert.ToDecimal(data.Rows[i][x[0]]); // get latitude
+                decimal val2 = Convert.ToDecimal(data.Rows[i][x[1]]); // get longitude
                 if (val2 > 180)
                 {
                     // Longitudes above 180 are shifted into the -180 to 180 range, so 270 becomes

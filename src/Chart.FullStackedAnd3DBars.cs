@@ -26,7 +26,7 @@ namespace ChartControl
             {
                 throw new Exception("No Data Found!");
             }
-            int NOS = this.x.Count;
+            int nSeries = this.x.Count;
             Bitmap bmp = new Bitmap(graphWidth, graphHeight);
             Graphics gph = Graphics.FromImage(bmp);
             gph.SmoothingMode = this.smoothingMode;
@@ -37,24 +37,24 @@ namespace ChartControl
             // The width is split into rows + 1 slots, and bar i starts at (0.5 + i) slots, which
             // leaves half a slot free at each end. For example, 500 px and 4 rows give sp = 100,
             // with bars at 50, 150, 250 and 350.
-            double sp = (double) (((float) graphWidth) / ((float) (numberofdatapairs + 1)));
+            double sp = ((float) graphWidth) / ((float) (numberofdatapairs + 1));
             this.offsetYBottom = ComputeXAxisSpace(gph, Convert.ToInt32(sp));
             int offsetYtop = 10;
             graphHeight -= this.offsetYBottom + offsetYtop;
             // For example, sp = 100 and PercentWidth = 0.6 give a 60 px bar with 20 px of empty
             // space on each side.
-            int barwidth = Convert.ToInt32((double) (sp * this.PercentWidth));
-            int emptyspace = Convert.ToInt32((double) (sp - barwidth)) / 2;
+            int barwidth = Convert.ToInt32(sp * this.PercentWidth);
+            int emptyspace = Convert.ToInt32(sp - barwidth) / 2;
             // axele sunt desenate
             drawYAxis(gph, 0M, 100M, offsetYtop, this.offsetYBottom, yaxisspace, 0);
             drawXAxis(gph, yaxisspace, (float) sp, 0, graphHeight, offsetYtop, emptyspace, false);
-            this.ShadowOffset.X = Convert.ToInt32((double) (0.5 * barwidth));
+            this.ShadowOffset.X = Convert.ToInt32(0.5 * barwidth);
             // culorile sunt incarcate
-            Brush[] brushCol = new Brush[NOS];
-            for (int h = 0; h < NOS; h++)
+            Brush[] brushCol = new Brush[nSeries];
+            for (int h = 0; h < nSeries; h++)
             {
                 // Colors repeat modulo col.Count when there are more series than colors.
-                brushCol[h] = new SolidBrush((Color) this.col[h % this.col.Count]);
+                brushCol[h] = new SolidBrush(this.col[h % this.col.Count]);
             }
             // This matrix leaves RGB unchanged and multiplies only alpha by effectopacity, which
             // fades the light overlay.
@@ -88,18 +88,18 @@ namespace ChartControl
                 // The row total is the divisor for every segment. A row whose series add up to
                 // zero has nothing to share, so its segments get no height and show 0.
                 decimal SumaParts = 0M;
-                for (int j = 0; j < NOS; j++)
+                for (int j = 0; j < nSeries; j++)
                 {
-                    SumaParts += Convert.ToDecimal(data.Rows[i][(string) x[j]]);
+                    SumaParts += Convert.ToDecimal(data.Rows[i][x[j]]);
                 }
                 int yoffset = 0;
                 decimal pValue = 0M;
-                for (int j = 0; j < NOS; j++)
+                for (int j = 0; j < nSeries; j++)
                 {
                     // Each segment's height is rounded on its own, so the stacked total can differ
                     // from graphHeight by a few pixels. For example, three equal parts in 100 px
                     // give 33 each, which stacks to 99.
-                    y = SumaParts != 0 ? Convert.ToInt32((decimal) ((Convert.ToDecimal(data.Rows[i][(string) x[j]]) / SumaParts) * graphHeight)) : 0;
+                    y = SumaParts != 0 ? Convert.ToInt32(Convert.ToDecimal(data.Rows[i][x[j]]) / SumaParts * graphHeight) : 0;
                     // Segments stack upward from the axis. yoffset holds the height already used
                     // by earlier series, so series 0 sits at the bottom.
                     yoffsetted = (graphHeight - y) - yoffset + offsetYtop;
@@ -109,7 +109,7 @@ namespace ChartControl
                     {
                         // pValue is a fraction between 0 and 1, not a percentage. A percent format
                         // such as {0:P0} turns 0.25 into 25 %.
-                        pValue = SumaParts != 0 ? Convert.ToDecimal(data.Rows[i][(string) x[j]]) / SumaParts : 0M;
+                        pValue = SumaParts != 0 ? Convert.ToDecimal(data.Rows[i][x[j]]) / SumaParts : 0M;
                         string stringOfLabelToPrint = string.Format(ValueLabelsFormatString, pValue);
                         SizeF _sizelabel = gph.MeasureString(stringOfLabelToPrint, ValueLabelsFont);
                         // A label is drawn only if it fits inside the segment's height and the
@@ -183,17 +183,17 @@ namespace ChartControl
             }
             foreach (DataRow row in data.Rows)
             {
-                if (row[(string) x[0]] == System.DBNull.Value)
+                if (row[x[0]] == System.DBNull.Value)
                 {
-                    throw new Exception("ERROR: DataItem '" + (string) x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    throw new Exception("ERROR: DataItem '" + x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
                 }
-                if (Convert.ToDecimal(row[(string) x[0]]) < minBound)
+                if (Convert.ToDecimal(row[x[0]]) < minBound)
                 {
-                    minBound = Convert.ToDecimal(row[(string) x[0]]);
+                    minBound = Convert.ToDecimal(row[x[0]]);
                 }
-                if (Convert.ToDecimal(row[(string) x[0]]) > maxBound)
+                if (Convert.ToDecimal(row[x[0]]) > maxBound)
                 {
-                    maxBound = Convert.ToDecimal(row[(string) x[0]]);
+                    maxBound = Convert.ToDecimal(row[x[0]]);
                 }
 
             }
@@ -208,33 +208,33 @@ namespace ChartControl
             gph.SmoothingMode = this.smoothingMode;
             int maxvalLength = ComputeYAxisSpace(gph, maxBound);
             // width-ul graficului este redus prin scaderea spatiului pentru axa y
-            double sp = (double) (((float) graphWidth) / ((float) (numberofdatapairs + 1)));
-            int barwidth = Convert.ToInt32((double) (sp * this.PercentWidth));
+            double sp = ((float) graphWidth) / ((float) (numberofdatapairs + 1));
+            int barwidth = Convert.ToInt32(sp * this.PercentWidth);
 
             // This first pass uses the full width only to estimate the 3D depth. The depth widens
             // the y-axis margin and the top margin, and then the slot and bar sizes are recomputed
             // from the reduced width.
-            int threedcoef = Convert.ToInt32((double) (barwidth * this.Percent3D));
+            int threedcoef = Convert.ToInt32(barwidth * this.Percent3D);
             maxvalLength += threedcoef;
             int yOffsetTop = threedcoef + 10;
             this.offsetYBottom = ComputeXAxisSpace(gph, Convert.ToInt32(sp));
             graphHeight -= this.offsetYBottom + yOffsetTop;
             graphWidth -= maxvalLength;
-            sp = (double) (((float) graphWidth) / ((float) (numberofdatapairs + 1)));
-            barwidth = Convert.ToInt32((double) (sp * this.PercentWidth));
-            this.ShadowOffset.X = Convert.ToInt32((double) (0.5 * barwidth));
-            threedcoef = Convert.ToInt32((double) (barwidth * this.Percent3D));
+            sp = ((float) graphWidth) / ((float) (numberofdatapairs + 1));
+            barwidth = Convert.ToInt32(sp * this.PercentWidth);
+            this.ShadowOffset.X = Convert.ToInt32(0.5 * barwidth);
+            threedcoef = Convert.ToInt32(barwidth * this.Percent3D);
             // The depth is taken out of the bar, so the front face plus the side face fit within
             // barwidth.
             barwidth -= threedcoef;
-            int emptyspace = Convert.ToInt32((double) (sp - barwidth)) / 2;
+            int emptyspace = Convert.ToInt32(sp - barwidth) / 2;
             // axele sunt desenate
             drawYAxis(gph, minBound, maxBound, yOffsetTop, this.offsetYBottom, maxvalLength, threedcoef);
             drawXAxis(gph, maxvalLength, (float) sp, threedcoef, graphHeight, yOffsetTop, emptyspace, false);
             // negativeOffset is applied after the axes are drawn, so it moves only the bars and
             // labels.
             yOffsetTop -= this.negativeOffset;
-            Color color = (Color) this.col[0];
+            Color color = this.col[0];
             // The front face uses full alpha, the side 3/4 and the top 1/2. For example, alpha 200
             // gives 200, 150 and 100.
             Brush releasePerspective = new SolidBrush(Color.FromArgb(this.alpha, color));
@@ -246,7 +246,7 @@ namespace ChartControl
             imageAttributes.SetColorMatrix(matrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
             HotSpotCollection hp = new HotSpotCollection();
             System.Drawing.Image effectImage = LoadImage(string.Format("light{0}.png", this.effect));
-            System.Drawing.Image imShadow = LoadImage(string.Format("barShadow.png", new object[0]));
+            System.Drawing.Image imShadow = LoadImage("barShadow.png");
             System.Collections.Generic.List<Label> etichete = new System.Collections.Generic.List<Label>();
             for (int i = 0; i < numberofdatapairs; i++)
             {
@@ -257,7 +257,7 @@ namespace ChartControl
                     // span, since ScaleBreakMin - ScaleBreakMax is negative when a break is set,
                     // and the height shrinks by ScaleBreakHeight. Any exception, including a zero
                     // range, leaves y at 0.
-                    y = Convert.ToInt32((decimal) ((ScaleBreaks.ValRec(data.Rows[i][(string) x[0]], this.ScaleBreakMin, this.ScaleBreakMax) / ((maxBound - minBound) + (this.ScaleBreakMin - this.ScaleBreakMax))) * (graphHeight - this.ScaleBreakHeight)));
+                    y = Convert.ToInt32(ScaleBreaks.ValRec(data.Rows[i][x[0]], this.ScaleBreakMin, this.ScaleBreakMax) / ((maxBound - minBound) + (this.ScaleBreakMin - this.ScaleBreakMax)) * (graphHeight - this.ScaleBreakHeight));
                 }
                 catch
                 {
@@ -321,11 +321,11 @@ namespace ChartControl
                     this.xmlChart.addBar(y, barwidth, barX, yoffsetted, new ColorItem(((SolidBrush) releasePerspective).Color).ToString(), ((SolidBrush) releasePerspective).Color.A, threedcoef, 0, getNavigateUrl(getID(i) + "||" + i), getToolTip(i));
                     if (this.ValueLabelsFormatString != string.Empty)
                     {
-                        string stringOfLabelToPrint = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][(string) x[0]]));
+                        string stringOfLabelToPrint = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[0]]));
                         SizeF _sizelabel = gph.MeasureString(stringOfLabelToPrint, ValueLabelsFont);
                         // Labels are collected here and drawn after the scale break, so they stay
                         // on top. Each label is placed just above the bar.
-                        etichete.Add(new Label(stringOfLabelToPrint, barX + (barwidth - _sizelabel.Width) / 2f, (yoffsetted - _sizelabel.Height) + 0f, _sizelabel));
+                        etichete.Add(new Label(stringOfLabelToPrint, barX + (barwidth - _sizelabel.Width) / 2f, yoffsetted - _sizelabel.Height, _sizelabel));
                     }
                     RectangleHotSpot rspot = new RectangleHotSpot();
                     if ((XAxisLabels != string.Empty) && (XAxisLabels != null))

@@ -21,8 +21,8 @@ namespace ChartControl
         {
             // The maximum starts at the lowest decimal and the minimum at the highest, so the
             // first row sets both.
-            decimal maxValue = -79228162514264337593543950335M;
-            decimal minValue = 79228162514264337593543950335M;
+            decimal maxValue = decimal.MinValue;
+            decimal minValue = decimal.MaxValue;
             if (this.data == null)
             {
                 throw new Exception("ERROR: No Data Source Found! Use either DataSource or DataSourceID properties to set the datasource.");
@@ -39,17 +39,17 @@ namespace ChartControl
             foreach (DataRow row in this.data.Rows)
             {
                 // A null cell stops the whole chart, because Convert.ToDecimal cannot read DBNull.
-                if (row[(string) this.x[0]] == DBNull.Value)
+                if (row[this.x[0]] == DBNull.Value)
                 {
-                    throw new Exception("ERROR: DataItem '" + (string) this.x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    throw new Exception("ERROR: DataItem '" + this.x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
                 }
-                if (Convert.ToDecimal(row[(string) this.x[0]]) < minValue)
+                if (Convert.ToDecimal(row[this.x[0]]) < minValue)
                 {
-                    minValue = Convert.ToDecimal(row[(string) this.x[0]]);
+                    minValue = Convert.ToDecimal(row[this.x[0]]);
                 }
-                if (Convert.ToDecimal(row[(string) this.x[0]]) > maxValue)
+                if (Convert.ToDecimal(row[this.x[0]]) > maxValue)
                 {
-                    maxValue = Convert.ToDecimal(row[(string) this.x[0]]);
+                    maxValue = Convert.ToDecimal(row[this.x[0]]);
                 }
             }
             // The scale always includes zero. A positive minimum drops to 0, but a negative
@@ -61,19 +61,19 @@ namespace ChartControl
             Bitmap image = new Bitmap(this.graphWidth, this.graphHeight);
             Graphics graphics = Graphics.FromImage(image);
             graphics.SmoothingMode = this.smoothingMode;
-            int width = this.ComputeYAxisSpace(graphics, maxValue);
+            int offsetXLeft = this.ComputeYAxisSpace(graphics, maxValue);
             // From here on graphWidth holds only the plot width, without the Y axis labels. The
             // clip, the point positions and the hotspots all rely on this.
-            this.graphWidth -= width;
+            this.graphWidth -= offsetXLeft;
             // Splits the plot width into count + 1 columns, which leaves room on the right. E.g.
             // 500 px and 4 rows give 100 px per column.
             double columnWidth = this.graphWidth / (count + 1f);
-            int halfColumn = Convert.ToInt32((double) (columnWidth / 2.0));
+            int halfColumn = Convert.ToInt32(columnWidth / 2.0);
             int topOffset = 10;
             this.offsetYBottom = this.ComputeXAxisSpace(graphics, Convert.ToInt32(columnWidth));
             this.graphHeight -= this.offsetYBottom + topOffset;
-            this.drawYAxis(graphics, minValue, maxValue, topOffset, this.offsetYBottom, width, 0);
-            this.drawXAxis(graphics, width, (float) columnWidth, 0, this.graphHeight, topOffset, Convert.ToInt32((double) (columnWidth / 2.0)), true);
+            this.drawYAxis(graphics, minValue, maxValue, topOffset, this.offsetYBottom, offsetXLeft, 0);
+            this.drawXAxis(graphics, offsetXLeft, (float) columnWidth, 0, this.graphHeight, topOffset, halfColumn, true);
             System.Drawing.Image[] imageArray = this.windowsControl ? new System.Drawing.Image[(this.pointImageList as ImageList).Images.Count] : new System.Drawing.Image[this.pointImagesReal.Count];
             if (this.windowsControl)
             {
@@ -89,20 +89,20 @@ namespace ChartControl
                     imageArray[n] = System.Drawing.Image.FromFile(this.pointImagesReal[n].Image);
                 }
             }
-            Brush brush = new SolidBrush((Color) this.col[0]);
-            Pen pen = new Pen((Color) this.col[0], (float) this.LineGraphsLineSize);
+            Brush brush = new SolidBrush(this.col[0]);
+            Pen pen = new Pen(this.col[0], this.LineGraphsLineSize);
             Brush shadowBrush = new SolidBrush(Color.FromArgb(50, Color.Black));
-            Pen shadowPen = new Pen(shadowBrush, (float) (this.LineGraphsLineSize + 1));
+            Pen shadowPen = new Pen(shadowBrush, this.LineGraphsLineSize + 1);
             Pen borderPen = new Pen(Color.Black, 1f);
             // int.MinValue marks that there is no previous point yet, so no line is drawn before
             // the first row.
-            int x = -2147483648;
-            int y = -2147483648;
+            int lastX = int.MinValue;
+            int lastY = int.MinValue;
             HotSpotCollection spots = new HotSpotCollection();
             GraphicsPath path = new GraphicsPath();
             // Clips drawing to the plot area right of the Y axis, including the top margin, so
             // points and lines cannot spill over the axis labels.
-            path.AddRectangle(new Rectangle(width, 0, this.graphWidth, this.graphHeight + topOffset));
+            path.AddRectangle(new Rectangle(offsetXLeft, 0, this.graphWidth, this.graphHeight + topOffset));
             graphics.SetClip(path);
             // Shifted after the clip is set, so the clip still uses the unshifted margin of 10.
             topOffset -= this.negativeOffset;
@@ -114,7 +114,7 @@ namespace ChartControl
                     // Scales the value to the plot height, e.g. 30 with max 60, min 0 and height
                     // 200 gives 100 px. If max equals min (all values zero), the decimal division
                     // throws, the catch swallows it and the height stays 0.
-                    valueHeight = Convert.ToInt32((decimal) ((Convert.ToDecimal(this.data.Rows[i][(string) this.x[0]]) / (maxValue - minValue)) * this.graphHeight));
+                    valueHeight = Convert.ToInt32(Convert.ToDecimal(this.data.Rows[i][this.x[0]]) / (maxValue - minValue) * this.graphHeight);
                 }
                 catch
                 {
@@ -122,7 +122,7 @@ namespace ChartControl
                 // Point sits at (i + 0.5) columns plus half a column, right of the Y axis. E.g.
                 // columnWidth 100 and halfColumn 50 put row 0 at 100 and row 3 at 400, plus the
                 // axis width.
-                int pointX = Convert.ToInt32((double) (((i + 0.5) * columnWidth) + halfColumn)) + width;
+                int pointX = Convert.ToInt32((i + 0.5) * columnWidth + halfColumn) + offsetXLeft;
                 int pointY = (this.graphHeight - valueHeight) + topOffset;
                 // Shadows are drawn only for plain square markers, never when point images are
                 // used.
@@ -135,29 +135,29 @@ namespace ChartControl
                 // Each pass draws the line to the current point first and then the marker of the
                 // previous point. That way the marker covers the ends of both segments that meet
                 // at it. The last marker is drawn after the loop.
-                if (x != -2147483648)
+                if (lastX != int.MinValue)
                 {
                     if (this.ShadowIsDrawn && (imageArray.Length == 0))
                     {
-                        graphics.DrawLine(shadowPen, x + this.ShadowOffset.X, y - this.ShadowOffset.Y, pointX + this.ShadowOffset.X, pointY - this.ShadowOffset.Y);
+                        graphics.DrawLine(shadowPen, lastX + this.ShadowOffset.X, lastY - this.ShadowOffset.Y, pointX + this.ShadowOffset.X, pointY - this.ShadowOffset.Y);
                     }
-                    graphics.DrawLine(pen, x, y, pointX, pointY);
-                    this.xmlChart.addLine(x, y, pointX, pointY, 4, this.col[0].ToString(), this.col[0].color.A);
+                    graphics.DrawLine(pen, lastX, lastY, pointX, pointY);
+                    this.xmlChart.addLine(lastX, lastY, pointX, pointY, 4, this.col[0].ToString(), this.col[0].color.A);
                     if (imageArray.Length == 0)
                     {
-                        graphics.FillRectangle(brush, x - this.LineGraphsDataPointSize, y - this.LineGraphsDataPointSize, (this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1);
+                        graphics.FillRectangle(brush, lastX - this.LineGraphsDataPointSize, lastY - this.LineGraphsDataPointSize, (this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1);
                         if (this.LineGraphsDataPointSize > 0)
                         {
-                            graphics.DrawRectangle(borderPen, x - this.LineGraphsDataPointSize, y - this.LineGraphsDataPointSize, (this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1);
+                            graphics.DrawRectangle(borderPen, lastX - this.LineGraphsDataPointSize, lastY - this.LineGraphsDataPointSize, (this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1);
                         }
                         // Uses index i - 1 because this marker belongs to the previous point, not
                         // to row i.
-                        this.xmlChart.addBar((this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1, x - this.LineGraphsDataPointSize, y - this.LineGraphsDataPointSize, this.col[0].ToString(), this.col[0].color.A, 0, 1, this.getNavigateUrl(this.getID(i - 1) + "||" + (i - 1)), this.getToolTip(i - 1));
+                        this.xmlChart.addBar((this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1, lastX - this.LineGraphsDataPointSize, lastY - this.LineGraphsDataPointSize, this.col[0].ToString(), this.col[0].color.A, 0, 1, this.getNavigateUrl(this.getID(i - 1) + "||" + (i - 1)), this.getToolTip(i - 1));
                     }
                     else
                     {
                         // Only the first image in the list is used, for every point.
-                        graphics.DrawImage(imageArray[0], (int) (x - (imageArray[0].Width / 2)), (int) (y - (imageArray[0].Height / 2)));
+                        graphics.DrawImage(imageArray[0], lastX - imageArray[0].Width / 2, lastY - imageArray[0].Height / 2);
                     }
                 }
                 RectangleHotSpot item = new RectangleHotSpot();
@@ -173,23 +173,23 @@ namespace ChartControl
                 item.Top = (pointY + this.graphstartsY) - 5;
                 item.Bottom = (pointY + 6) + this.graphstartsY;
                 spots.Add(item);
-                x = pointX;
-                y = pointY;
+                lastX = pointX;
+                lastY = pointY;
             }
-            if (x != -2147483648)
+            if (lastX != int.MinValue)
             {
                 if (imageArray.Length == 0)
                 {
-                    graphics.FillRectangle(brush, x - this.LineGraphsDataPointSize, y - this.LineGraphsDataPointSize, (this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1);
+                    graphics.FillRectangle(brush, lastX - this.LineGraphsDataPointSize, lastY - this.LineGraphsDataPointSize, (this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1);
                     if (this.LineGraphsDataPointSize > 0)
                     {
-                        graphics.DrawRectangle(borderPen, x - this.LineGraphsDataPointSize, y - this.LineGraphsDataPointSize, (this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1);
+                        graphics.DrawRectangle(borderPen, lastX - this.LineGraphsDataPointSize, lastY - this.LineGraphsDataPointSize, (this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1);
                     }
-                    this.xmlChart.addBar((this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1, x - this.LineGraphsDataPointSize, y - this.LineGraphsDataPointSize, this.col[0].ToString(), this.col[0].color.A, 0, 1, this.getNavigateUrl(this.getID(count - 1) + "||" + (count - 1)), this.getToolTip(count - 1));
+                    this.xmlChart.addBar((this.LineGraphsDataPointSize * 2) + 1, (this.LineGraphsDataPointSize * 2) + 1, lastX - this.LineGraphsDataPointSize, lastY - this.LineGraphsDataPointSize, this.col[0].ToString(), this.col[0].color.A, 0, 1, this.getNavigateUrl(this.getID(count - 1) + "||" + (count - 1)), this.getToolTip(count - 1));
                 }
                 else
                 {
-                    graphics.DrawImage(imageArray[0], (int) (x - (imageArray[0].Width / 2)), (int) (y - (imageArray[0].Height / 2)));
+                    graphics.DrawImage(imageArray[0], lastX - imageArray[0].Width / 2, lastY - imageArray[0].Height / 2);
                 }
             }
             // Labels sit 5 px above the point, or half the image height above it when point images
@@ -208,16 +208,16 @@ namespace ChartControl
                     int labelHeight = 0;
                     try
                     {
-                        labelHeight = Convert.ToInt32((decimal) ((Convert.ToDecimal(this.data.Rows[j][(string) this.x[0]]) / (maxValue - minValue)) * this.graphHeight));
+                        labelHeight = Convert.ToInt32(Convert.ToDecimal(this.data.Rows[j][this.x[0]]) / (maxValue - minValue) * this.graphHeight);
                     }
                     catch
                     {
                     }
-                    int labelX = Convert.ToInt32((double) (((j + 0.5) * columnWidth) + halfColumn)) + width;
+                    int labelX = Convert.ToInt32((j + 0.5) * columnWidth + halfColumn) + offsetXLeft;
                     int labelY = (this.graphHeight - labelHeight) + topOffset;
-                    string s = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(this.data.Rows[j][(string) this.x[0]]));
+                    string s = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(this.data.Rows[j][this.x[0]]));
                     SizeF textSize = graphics.MeasureString(s, this.ValueLabelsFont);
-                    graphics.DrawString(s, this.ValueLabelsFont, Brushes.Black, (float) (labelX - (textSize.Width / 2f)), (float) ((labelY - textSize.Height) - labelOffset));
+                    graphics.DrawString(s, this.ValueLabelsFont, Brushes.Black, labelX - textSize.Width / 2f, labelY - textSize.Height - labelOffset);
                 }
             }
             // In a web request the hotspots go to the session under rez. Otherwise they replace
@@ -250,8 +250,8 @@ namespace ChartControl
 
         private Bitmap drawRadar(bool full)
         {
-            decimal maxValue = -79228162514264337593543950335M;
-            decimal minValue = 79228162514264337593543950335M;
+            decimal maxValue = decimal.MinValue;
+            decimal minValue = decimal.MaxValue;
             if (this.data == null)
             {
                 throw new Exception("ERROR: No Data Source Found! Use either DataSource or DataSourceID properties to set the datasource.");
@@ -267,17 +267,17 @@ namespace ChartControl
             }
             foreach (DataRow row in this.data.Rows)
             {
-                if (row[(string) this.x[0]] == DBNull.Value)
+                if (row[this.x[0]] == DBNull.Value)
                 {
-                    throw new Exception("ERROR: DataItem '" + (string) this.x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    throw new Exception("ERROR: DataItem '" + this.x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
                 }
-                if (Convert.ToDecimal(row[(string) this.x[0]]) < minValue)
+                if (Convert.ToDecimal(row[this.x[0]]) < minValue)
                 {
-                    minValue = Convert.ToDecimal(row[(string) this.x[0]]);
+                    minValue = Convert.ToDecimal(row[this.x[0]]);
                 }
-                if (Convert.ToDecimal(row[(string) this.x[0]]) > maxValue)
+                if (Convert.ToDecimal(row[this.x[0]]) > maxValue)
                 {
-                    maxValue = Convert.ToDecimal(row[(string) this.x[0]]);
+                    maxValue = Convert.ToDecimal(row[this.x[0]]);
                 }
             }
             if (minValue > 0M)
@@ -292,8 +292,8 @@ namespace ChartControl
             int radius = (Math.Min(this.graphHeight, this.graphWidth) - 80) / 2;
             int centerX = this.graphWidth / 2;
             int centerY = this.graphHeight / 2;
-            Brush brush = new SolidBrush(Color.FromArgb(this.alpha, (Color) this.col[0]));
-            Pen pen = new Pen((Color) this.col[0], 4f);
+            Brush brush = new SolidBrush(Color.FromArgb(this.alpha, this.col[0]));
+            Pen pen = new Pen(this.col[0], 4f);
             Brush shadowBrush = new SolidBrush(Color.FromArgb(50, Color.Black));
             Pen shadowPen = new Pen(shadowBrush, 5f);
             Pen borderPen = new Pen(Color.Black, 1f);
@@ -302,8 +302,8 @@ namespace ChartControl
             graphics.SetClip(path);
             // The axis is drawn first so the data shapes cover it.
             this.drawRadarAxis(graphics, centerX, centerY, radius, maxValue, count);
-            int x = -2147483648;
-            int y = -2147483648;
+            int lastX = int.MinValue;
+            int lastY = int.MinValue;
             // The shadow is drawn before the series so the series covers it.
             if (this.ShadowIsDrawn)
             {
@@ -317,7 +317,7 @@ namespace ChartControl
                     {
                         // A distance of 0 (for example, when max equals min) collapses the point
                         // onto the center.
-                        distance = Convert.ToInt32((decimal) ((Convert.ToDecimal(this.data.Rows[index][(string) this.x[0]]) / (maxValue - minValue)) * radius));
+                        distance = Convert.ToInt32(Convert.ToDecimal(this.data.Rows[index][this.x[0]]) / (maxValue - minValue) * radius);
                     }
                     catch
                     {
@@ -325,73 +325,73 @@ namespace ChartControl
                     // Angles step evenly around the circle, with row 0 at angle 0. Since Y uses
                     // cos and screen Y grows downward, row 0 points straight down. E.g. 4 rows
                     // give 0, 90, 180 and 270 degrees.
-                    double angle = (index * 2.0) * 3.1415926535897931 / ((double) count);
-                    int pointX = Convert.ToInt32((double) (Math.Sin(angle) * distance)) + centerX;
-                    int pointY = Convert.ToInt32((double) (Math.Cos(angle) * distance)) + centerY;
+                    double angle = index * 2.0 * Math.PI / count;
+                    int pointX = Convert.ToInt32(Math.Sin(angle) * distance) + centerX;
+                    int pointY = Convert.ToInt32(Math.Cos(angle) * distance) + centerY;
                     int shadowX = pointX + this.ShadowOffset.X;
                     int shadowY = pointY + this.ShadowOffset.Y;
-                    if (x != -2147483648)
+                    if (lastX != int.MinValue)
                     {
                         if (!full)
                         {
-                            graphics.DrawLine(shadowPen, x, y, shadowX, shadowY);
+                            graphics.DrawLine(shadowPen, lastX, lastY, shadowX, shadowY);
                         }
                         else
                         {
                             // The filled variant shades a wedge from the previous shadow point
                             // through the current one to the center.
-                            graphics.FillPolygon(shadowBrush, new Point[] { new Point(x, y), new Point(shadowX, shadowY), new Point(centerX, centerY) });
+                            graphics.FillPolygon(shadowBrush, new Point[] { new Point(lastX, lastY), new Point(shadowX, shadowY), new Point(centerX, centerY) });
                         }
                     }
-                    x = shadowX;
-                    y = shadowY;
+                    lastX = shadowX;
+                    lastY = shadowY;
                 }
             }
             List<Label> list = new List<Label>();
-            x = -2147483648;
-            y = -2147483648;
+            lastX = int.MinValue;
+            lastY = int.MinValue;
             for (int j = 0; j < (count + 1); j++)
             {
                 int rowIndex = j % count;
                 int distance = 0;
                 try
                 {
-                    distance = Convert.ToInt32((decimal) ((Convert.ToDecimal(this.data.Rows[rowIndex][(string) this.x[0]]) / (maxValue - minValue)) * radius));
+                    distance = Convert.ToInt32(Convert.ToDecimal(this.data.Rows[rowIndex][this.x[0]]) / (maxValue - minValue) * radius);
                 }
                 catch
                 {
                 }
-                double angle = (rowIndex * 2.0) * 3.1415926535897931 / ((double) count);
-                int pointX = Convert.ToInt32((double) (Math.Sin(angle) * distance)) + centerX;
-                int pointY = Convert.ToInt32((double) (Math.Cos(angle) * distance)) + centerY;
-                if (x != -2147483648)
+                double angle = rowIndex * 2.0 * Math.PI / count;
+                int pointX = Convert.ToInt32(Math.Sin(angle) * distance) + centerX;
+                int pointY = Convert.ToInt32(Math.Cos(angle) * distance) + centerY;
+                if (lastX != int.MinValue)
                 {
                     if (!full)
                     {
-                        graphics.DrawLine(pen, x, y, pointX, pointY);
-                        this.xmlChart.addLine(x, y, pointX, pointY, 4, this.col[0].ToString(), this.col[0].color.A);
+                        graphics.DrawLine(pen, lastX, lastY, pointX, pointY);
+                        this.xmlChart.addLine(lastX, lastY, pointX, pointY, 4, this.col[0].ToString(), this.col[0].color.A);
                     }
                     else
                     {
                         // Consecutive wedges meeting at the center together fill the whole radar
                         // area.
-                        graphics.FillPolygon(brush, new Point[] { new Point(x, y), new Point(pointX, pointY), new Point(centerX, centerY) });
-                        this.xmlChart.addTriangle(x, y, pointX, pointY, centerX, centerY, 0, this.col[0].ToString(), this.alpha);
+                        graphics.FillPolygon(brush, new Point[] { new Point(lastX, lastY), new Point(pointX, pointY), new Point(centerX, centerY) });
+                        this.xmlChart.addTriangle(lastX, lastY, pointX, pointY, centerX, centerY, 0, this.col[0].ToString(), this.alpha);
                     }
                     // A 1 px spoke from the center to each point.
                     graphics.DrawLine(borderPen, centerX, centerY, pointX, pointY);
                 }
                 if ((this.ValueLabelsFormatString != null) && (this.ValueLabelsFormatString != string.Empty))
                 {
-                    string str = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(this.data.Rows[rowIndex][(string) this.x[0]]));
+                    string str = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(this.data.Rows[rowIndex][this.x[0]]));
                     SizeF textSize = graphics.MeasureString(str, this.ValueLabelsFont);
                     // The label is centered on its point. The labels are collected and handed to
                     // Label.DrawList after all shapes are drawn.
                     Label item = new Label(str, pointX - (textSize.Width / 2f), pointY - (textSize.Height / 2f), textSize);
                     list.Add(item);
                 }
-                x = pointX;
-                y = pointY;
+                lastX = pointX;
+                lastY = pointY;
             }
             Label.DrawList(list, graphics, this.ValueLabelsFont, Brushes.Black, this.graphWidth, this.graphHeight, 0, 0);
             graphics.Dispose();
@@ -407,8 +407,8 @@ namespace ChartControl
         private Bitmap drawStackedRadar(bool full)
         {
             decimal sum;
-            decimal maxValue = -79228162514264337593543950335M;
-            decimal minValue = 79228162514264337593543950335M;
+            decimal maxValue = decimal.MinValue;
+            decimal minValue = decimal.MaxValue;
             if (this.data == null)
             {
                 throw new Exception("ERROR: No Data Source Found! Use either DataSource or DataSourceID properties to set the datasource.");
@@ -430,11 +430,11 @@ namespace ChartControl
                 sum = 0M;
                 for (int k = 0; k < seriesCount; k++)
                 {
-                    if (row[(string) this.x[k]] == DBNull.Value)
+                    if (row[this.x[k]] == DBNull.Value)
                     {
-                        throw new Exception("ERROR: DataItem '" + (string) this.x[k] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                        throw new Exception("ERROR: DataItem '" + this.x[k] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
                     }
-                    sum += Convert.ToDecimal(row[(string) this.x[k]]);
+                    sum += Convert.ToDecimal(row[this.x[k]]);
                 }
                 if (sum < minValue)
                 {
@@ -462,8 +462,8 @@ namespace ChartControl
             path.AddRectangle(new Rectangle(0, 0, this.graphWidth, this.graphHeight));
             graphics.SetClip(path);
             this.drawRadarAxis(graphics, centerX, centerY, radius, maxValue, rowCount);
-            int x = -2147483648;
-            int y = -2147483648;
+            int lastX = int.MinValue;
+            int lastY = int.MinValue;
             // Only the outline of the row totals casts a shadow, not each series.
             if (this.ShadowIsDrawn)
             {
@@ -473,34 +473,34 @@ namespace ChartControl
                     sum = 0M;
                     for (int m = 0; m < seriesCount; m++)
                     {
-                        sum += Convert.ToDecimal(this.data.Rows[rowIndex][(string) this.x[m]]);
+                        sum += Convert.ToDecimal(this.data.Rows[rowIndex][this.x[m]]);
                     }
                     int distance = 0;
                     try
                     {
-                        distance = Convert.ToInt32((decimal) ((sum / (maxValue - minValue)) * radius));
+                        distance = Convert.ToInt32(sum / (maxValue - minValue) * radius);
                     }
                     catch
                     {
                     }
-                    double angle = (rowIndex * 2.0) * 3.1415926535897931 / ((double) rowCount);
-                    int pointX = Convert.ToInt32((double) (Math.Sin(angle) * distance)) + centerX;
-                    int pointY = Convert.ToInt32((double) (Math.Cos(angle) * distance)) + centerY;
+                    double angle = rowIndex * 2.0 * Math.PI / rowCount;
+                    int pointX = Convert.ToInt32(Math.Sin(angle) * distance) + centerX;
+                    int pointY = Convert.ToInt32(Math.Cos(angle) * distance) + centerY;
                     int shadowX = pointX + this.ShadowOffset.X;
                     int shadowY = pointY + this.ShadowOffset.Y;
-                    if (x != -2147483648)
+                    if (lastX != int.MinValue)
                     {
                         if (!full)
                         {
-                            graphics.DrawLine(shadowPen, x, y, shadowX, shadowY);
+                            graphics.DrawLine(shadowPen, lastX, lastY, shadowX, shadowY);
                         }
                         else
                         {
-                            graphics.FillPolygon(shadowBrush, new Point[] { new Point(x, y), new Point(shadowX, shadowY), new Point(centerX, centerY) });
+                            graphics.FillPolygon(shadowBrush, new Point[] { new Point(lastX, lastY), new Point(shadowX, shadowY), new Point(centerX, centerY) });
                         }
                     }
-                    x = shadowX;
-                    y = shadowY;
+                    lastX = shadowX;
+                    lastY = shadowY;
                 }
             }
             List<Label> list = new List<Label>();
@@ -512,34 +512,34 @@ namespace ChartControl
             int[] curY = new int[seriesCount];
             for (int j = 0; j < seriesCount; j++)
             {
-                prevX[j] = -2147483648;
+                prevX[j] = int.MinValue;
             }
             for (int n = 0; n < (rowCount + 1); n++)
             {
                 int rowIndex = n % rowCount;
                 sum = 0M;
-                double angle = (rowIndex * 2.0) * 3.1415926535897931 / ((double) rowCount);
+                double angle = rowIndex * 2.0 * Math.PI / rowCount;
                 // sum accumulates across series, so each series is placed at the running total.
                 // With non-negative values, series k lies outside series k - 1.
                 for (int series = 0; series < seriesCount; series++)
                 {
-                    sum += Convert.ToDecimal(this.data.Rows[rowIndex][(string) this.x[series]]);
+                    sum += Convert.ToDecimal(this.data.Rows[rowIndex][this.x[series]]);
                     int distance = 0;
                     try
                     {
-                        distance = Convert.ToInt32((decimal) ((sum / (maxValue - minValue)) * radius));
+                        distance = Convert.ToInt32(sum / (maxValue - minValue) * radius);
                     }
                     catch
                     {
                     }
-                    curX[series] = Convert.ToInt32((double) (Math.Sin(angle) * distance)) + centerX;
-                    curY[series] = Convert.ToInt32((double) (Math.Cos(angle) * distance)) + centerY;
-                    if (prevX[series] != -2147483648)
+                    curX[series] = Convert.ToInt32(Math.Sin(angle) * distance) + centerX;
+                    curY[series] = Convert.ToInt32(Math.Cos(angle) * distance) + centerY;
+                    if (prevX[series] != int.MinValue)
                     {
                         // Colors repeat when there are more series than colors. E.g. with 3
                         // colors, series 3 uses col[0].
-                        Brush seriesBrush = new SolidBrush(Color.FromArgb(this.alpha, (Color) this.col[series % this.col.Count]));
-                        Pen seriesPen = new Pen(Color.FromArgb(this.alpha, (Color) this.col[series % this.col.Count]), 5f);
+                        Brush seriesBrush = new SolidBrush(Color.FromArgb(this.alpha, this.col[series % this.col.Count]));
+                        Pen seriesPen = new Pen(Color.FromArgb(this.alpha, this.col[series % this.col.Count]), 5f);
                         if (!full)
                         {
                             graphics.DrawLine(seriesPen, prevX[series], prevY[series], curX[series], curY[series]);
@@ -564,7 +564,7 @@ namespace ChartControl
                         {
                             // The label shows the series' own value, while its position uses the
                             // running total.
-                            string str = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(this.data.Rows[rowIndex][(string) this.x[series]]));
+                            string str = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(this.data.Rows[rowIndex][this.x[series]]));
                             SizeF textSize = graphics.MeasureString(str, this.ValueLabelsFont);
                             Label item = new Label(str, curX[series] - (textSize.Width / 2f), curY[series] - (textSize.Height / 2f), textSize);
                             list.Add(item);

@@ -28,8 +28,8 @@ namespace ChartControl
         {
             // The extremes start at the opposite limits so that the first value read replaces
             // both.
-            decimal ymax = (decimal)Decimal.MinValue,
-                    ymin = (decimal)Decimal.MaxValue;
+            decimal ymax = Decimal.MinValue,
+                    ymin = Decimal.MaxValue;
 
 
             #region Check datasource
@@ -49,17 +49,17 @@ namespace ChartControl
                 for (int i = 0; i < nrData; i++)
                 {
                     // A null cell in any series aborts the whole chart rather than being skipped.
-                    if (dr[(string)x[i]] == DBNull.Value)
-                        throw new Exception("ERROR: DataItem '" + (string)x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    if (dr[x[i]] == DBNull.Value)
+                        throw new Exception("ERROR: DataItem '" + x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 
 
                     // Convert.ToDecimal throws for a cell that is not numeric, so every cell must
                     // convert.
-                    if (Convert.ToDecimal(dr[(string)x[i]]) < ymin)
-                        ymin = Convert.ToDecimal(dr[(string)x[i]]);
+                    if (Convert.ToDecimal(dr[x[i]]) < ymin)
+                        ymin = Convert.ToDecimal(dr[x[i]]);
 
-                    if (Convert.ToDecimal(dr[(string)x[i]]) > ymax)
-                        ymax = Convert.ToDecimal(dr[(string)x[i]]);
+                    if (Convert.ToDecimal(dr[x[i]]) > ymax)
+                        ymax = Convert.ToDecimal(dr[x[i]]);
                 }
             #endregion
             
@@ -138,14 +138,14 @@ namespace ChartControl
             for (int i = 0; i < nrData; i++)
             {
                 // Colors repeat when there are more series than colors.
-                Color c = (Color)col[i % col.Count];
+                Color c = col[i % col.Count];
                 barBrush[i] = new SolidBrush(Color.FromArgb(alpha, c));
                 // Three-quarter alpha, with integer math (255 gives 191). This brush fills the
                 // right side face.
-                barBrushTop[i] = new SolidBrush(Color.FromArgb((int)(alpha * 3 / 4), c));
+                barBrushTop[i] = new SolidBrush(Color.FromArgb(alpha * 3 / 4, c));
                 // Half alpha (255 gives 127). This brush fills the top face of a positive bar and
                 // the baseline end of a negative bar.
-                barBrushBack[i] = new SolidBrush(Color.FromArgb((int)(alpha / 2), c));
+                barBrushBack[i] = new SolidBrush(Color.FromArgb(alpha / 2, c));
             }
             #endregion
 
@@ -196,7 +196,7 @@ namespace ChartControl
                         // catch then leaves the height at 0.
                         bHeight = Convert.ToInt32(
                             ScaleBreaks.ValRec(
-                                data.Rows[i][(string)x[j]],
+                                data.Rows[i][x[j]],
                                 ScaleBreakMin,
                                 ScaleBreakMax) /
                                 (ymax - ymin + ScaleBreakMin - ScaleBreakMax) * (graphHeight - ScaleBreakHeight));
@@ -358,7 +358,7 @@ namespace ChartControl
                         {
                             // The label shows the raw cell value, not the height after the scale
                             // break.
-                            string txt = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][(string)x[j]]));
+                            string txt = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[j]]));
                             SizeF sz = GraphicsChart.MeasureString(txt, ValueLabelsFont);
 
                             // The label is centered on the front face plus half the depth, and

@@ -38,7 +38,7 @@ namespace ChartControl
                 for (int i = 0; i < nrx; i++)
                 {
                     if (row[x[i]] == DBNull.Value)
-                        throw new Exception("ERROR: DataItem '" + (string)x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                        throw new Exception("ERROR: DataItem '" + x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 
                     if (Convert.ToDecimal(row[x[i]]) < min) min = Convert.ToDecimal(row[x[i]]);
                     if (Convert.ToDecimal(row[x[i]]) > max) max = Convert.ToDecimal(row[x[i]]);
@@ -223,7 +223,7 @@ namespace ChartControl
                 for (int i = 0; i < nrx; i++)
                 {
                     if (row[x[i]] == DBNull.Value)
-                        throw new Exception("ERROR: DataItem '" + (string)x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                        throw new Exception("ERROR: DataItem '" + x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 
                     if (Convert.ToDecimal(row[x[i]]) < min) min = Convert.ToDecimal(row[x[i]]);
                     if (Convert.ToDecimal(row[x[i]]) > max) max = Convert.ToDecimal(row[x[i]]);
@@ -424,7 +424,7 @@ namespace ChartControl
                 for (int i = 0; i < nrx; i++)
                 {
                     if (row[x[i]] == DBNull.Value)
-                        throw new Exception("ERROR: DataItem '" + (string)x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                        throw new Exception("ERROR: DataItem '" + x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 
                     if (Convert.ToDecimal(row[x[i]]) < min) min = Convert.ToDecimal(row[x[i]]);
                     if (Convert.ToDecimal(row[x[i]]) > max) max = Convert.ToDecimal(row[x[i]]);

@@ -35,13 +35,13 @@ namespace ChartControl {
 
             foreach (DataRow dr in data.Rows) {
                 for (int i = 0; i < seriesCount; i++) {
-                    if (dr[(string)x[i]] == DBNull.Value)
-                        throw new Exception("ERROR: DataItem '" + (string)x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    if (dr[x[i]] == DBNull.Value)
+                        throw new Exception("ERROR: DataItem '" + x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 
-                    if (Convert.ToDecimal(dr[(string)x[i]]) < yMin)
-                        yMin = Convert.ToDecimal(dr[(string)x[i]]);
-                    if (Convert.ToDecimal(dr[(string)x[i]]) > yMax)
-                        yMax = Convert.ToDecimal(dr[(string)x[i]]);
+                    if (Convert.ToDecimal(dr[x[i]]) < yMin)
+                        yMin = Convert.ToDecimal(dr[x[i]]);
+                    if (Convert.ToDecimal(dr[x[i]]) > yMax)
+                        yMax = Convert.ToDecimal(dr[x[i]]);
 
                 }
             }
@@ -83,10 +83,10 @@ namespace ChartControl {
 
                 Brush colBrush = new SolidBrush(
                     Color.FromArgb(alpha,
-                    (Color)col[i % col.Count]));
+                    col[i % col.Count]));
 
                 Pen colPen = new Pen(Color.FromArgb(alpha,
-                    (Color)col[i % col.Count]), 5);
+                    col[i % col.Count]), 5);
 
                 // The shadow pass runs before the colour pass of the same series, so the series
                 // paints over its own shadow. This pass draws no labels and records nothing in
@@ -101,7 +101,7 @@ namespace ChartControl {
                         // When yMax equals yMin the division throws, and the empty catch leaves
                         // valY at 0, so the point sits on the centre. A negative value gives a
                         // negative valY, which puts the point on the opposite side of the centre.
-                        valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[_row][(string)x[i]]) / (yMax - yMin) * R));
+                        valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[_row][x[i]]) / (yMax - yMin) * R));
                     } catch {
 
                     }
@@ -141,7 +141,7 @@ namespace ChartControl {
                     int valY = 0;
 
                     try {
-                        valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[_row][(string)x[i]]) / (yMax - yMin) * R));
+                        valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[_row][x[i]]) / (yMax - yMin) * R));
                     } catch {
 
                     }
@@ -170,7 +170,7 @@ namespace ChartControl {
 
                     if (ValueLabelsFormatString != null && ValueLabelsFormatString != string.Empty) {
 
-                        string labelText = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[_row][(string)x[i]]));
+                        string labelText = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[_row][x[i]]));
                         SizeF lengthSF = gr.MeasureString(labelText, this.ValueLabelsFont);
 
                         // create new lable
@@ -220,13 +220,13 @@ namespace ChartControl {
 
             foreach (DataRow dr in data.Rows) {
                 
-                    if (dr[(string)x[0]] == DBNull.Value)
-                        throw new Exception("ERROR: DataItem '" + (string)x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    if (dr[x[0]] == DBNull.Value)
+                        throw new Exception("ERROR: DataItem '" + x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 
-                    if (Convert.ToDecimal(dr[(string)x[0]]) < yMin)
-                        yMin = Convert.ToDecimal(dr[(string)x[0]]);
-                    if (Convert.ToDecimal(dr[(string)x[0]]) > yMax)
-                        yMax = Convert.ToDecimal(dr[(string)x[0]]);
+                    if (Convert.ToDecimal(dr[x[0]]) < yMin)
+                        yMin = Convert.ToDecimal(dr[x[0]]);
+                    if (Convert.ToDecimal(dr[x[0]]) > yMax)
+                        yMax = Convert.ToDecimal(dr[x[0]]);
 
                 
             }
@@ -263,7 +263,7 @@ namespace ChartControl {
             drawXAxis(gr, offsetYAxis, (float)xSpace, 0, graphHeight, offsetYTop, Convert.ToInt32(xSpace / 2), true);
 
 
-            Brush colBrush = new SolidBrush(Color.FromArgb(alpha, (Color)col[0]));
+            Brush colBrush = new SolidBrush(Color.FromArgb(alpha, col[0]));
             Brush shadowBrush = new SolidBrush(Color.FromArgb(50, Color.Black));
 
             int lastX = Int32.MinValue;
@@ -284,7 +284,7 @@ namespace ChartControl {
                 int valY = 0;
 
                 try {
-                    valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[i][(string)this.x[0]]) / (yMax - yMin) * graphHeight));
+                    valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[i][this.x[0]]) / (yMax - yMin) * graphHeight));
                 } catch {
 
                 }
@@ -329,14 +329,14 @@ namespace ChartControl {
                     int valY = 0;
 
                     try {
-                        valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[i][(string)this.x[0]]) / (yMax - yMin) * graphHeight));
+                        valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[i][this.x[0]]) / (yMax - yMin) * graphHeight));
                     } catch {
 
                     }
                     int seriesX = Convert.ToInt32((i + 0.5) * xSpace + halfSpace) + offsetYAxis;
                     int seriesY = graphHeight - valY + offsetYTop;
 
-                    string labelText = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][(string)this.x[0]]));
+                    string labelText = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][this.x[0]]));
                     SizeF lengthSF = gr.MeasureString(labelText, this.ValueLabelsFont);
                     gr.DrawString(labelText, ValueLabelsFont, Brushes.Black,
                         seriesX - lengthSF.Width / 2, seriesY - lengthSF.Height + 1);
@@ -377,13 +377,13 @@ namespace ChartControl {
 
             foreach (DataRow dr in data.Rows) {
 
-                if (dr[(string)x[0]] == DBNull.Value)
-                    throw new Exception("ERROR: DataItem '" + (string)x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                if (dr[x[0]] == DBNull.Value)
+                    throw new Exception("ERROR: DataItem '" + x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 
-                if (Convert.ToDecimal(dr[(string)x[0]]) < yMin)
-                    yMin = Convert.ToDecimal(dr[(string)x[0]]);
-                if (Convert.ToDecimal(dr[(string)x[0]]) > yMax)
-                    yMax = Convert.ToDecimal(dr[(string)x[0]]);
+                if (Convert.ToDecimal(dr[x[0]]) < yMin)
+                    yMin = Convert.ToDecimal(dr[x[0]]);
+                if (Convert.ToDecimal(dr[x[0]]) > yMax)
+                    yMax = Convert.ToDecimal(dr[x[0]]);
 
 
             }
@@ -445,7 +445,7 @@ namespace ChartControl {
             // baseline moves with the points.
             offsetYTop -= negativeOffset;
 
-            Brush colBrush = new SolidBrush(Color.FromArgb(alpha, (Color)col[0]));
+            Brush colBrush = new SolidBrush(Color.FromArgb(alpha, col[0]));
 
             Color c = col[0].color;
             // Each channel is cut to about half for the side faces. The integer division comes
@@ -465,7 +465,7 @@ namespace ChartControl {
                 int valY = 0;
 
                 try {
-                    valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[i][(string)this.x[0]]) / (yMax - yMin) * graphHeight));
+                    valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[i][this.x[0]]) / (yMax - yMin) * graphHeight));
                 } catch {
 
                 }
@@ -547,14 +547,14 @@ namespace ChartControl {
                     int valY = 0;
 
                     try {
-                        valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[i][(string)this.x[0]]) / (yMax - yMin) * graphHeight));
+                        valY = Convert.ToInt32((Convert.ToDecimal(data.Rows[i][this.x[0]]) / (yMax - yMin) * graphHeight));
                     } catch {
 
                     }
                     int seriesX = Convert.ToInt32((i + 0.5) * xSpace + halfWidth) + offsetYAxis;
                     int seriesY = graphHeight - valY + offsetYTop;
 
-                    string labelText = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][(string)this.x[0]]));
+                    string labelText = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][this.x[0]]));
                     SizeF lengthSF = gr.MeasureString(labelText, this.ValueLabelsFont);
                     gr.DrawString(labelText, ValueLabelsFont, Brushes.Black,
                         seriesX - lengthSF.Width / 2, seriesY - (lengthSF.Height) + 1);

@@ -45,11 +45,11 @@ namespace ChartControl
                 decimal current = 0;
                 for (int i = 0; i < nrDataSeries; i++)
                 {
-                    if (row[(string)x[i]] == System.DBNull.Value)
+                    if (row[x[i]] == System.DBNull.Value)
                     {
-                        throw new Exception("ERROR: DataItem '" + (string)x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                        throw new Exception("ERROR: DataItem '" + x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
                     }
-                    current += Convert.ToDecimal(row[(string)x[i]]);
+                    current += Convert.ToDecimal(row[x[i]]);
                 }
                 if (current < minYAxisValue)
                     minYAxisValue = current;
@@ -112,7 +112,7 @@ namespace ChartControl
                     // Series colours repeat when there are more series than colours. The faces are
                     // given falling opacity. Example: alpha 200 gives front 200, side 150 and top
                     // 100.
-                    Color c = (Color)col[i % col.Count];
+                    Color c = col[i % col.Count];
                     front[i] = new SolidBrush(Color.FromArgb(alpha, c));
                     left[i] = new SolidBrush(Color.FromArgb(alpha * 3 / 4, c));
                     top[i] = new SolidBrush(Color.FromArgb(alpha / 2, c));
@@ -137,7 +137,7 @@ namespace ChartControl
                 HotSpotCollection ColectieHotspoturi = new HotSpotCollection();
 
                 System.Drawing.Image bImage = LoadImage(string.Format("light{0}.png", effect));
-                System.Drawing.Image bsImage = LoadImage(string.Format("barShadow.png"));
+                System.Drawing.Image bsImage = LoadImage("barShadow.png");
                 List<Label> Labels = new List<Label>();
                 for (int row = 0; row < nrRows; row++)
                 {
@@ -153,7 +153,7 @@ namespace ChartControl
                         {
                             // A failed conversion, or a zero range (max equal to min), leaves the
                             // segment at height 0 instead of stopping the chart.
-                            curHeight = Convert.ToInt32(Convert.ToDecimal(data.Rows[row][(string)x[i]]) / (maxYAxisValue - minYAxisValue) * graphHeight);
+                            curHeight = Convert.ToInt32(Convert.ToDecimal(data.Rows[row][x[i]]) / (maxYAxisValue - minYAxisValue) * graphHeight);
                         }
                         catch
                         {
@@ -193,7 +193,7 @@ namespace ChartControl
                         int curHeight = 0;
                         try
                         {
-                            curHeight = Convert.ToInt32(Convert.ToDecimal(data.Rows[row][(string)x[i]]) / (maxYAxisValue - minYAxisValue) * graphHeight);
+                            curHeight = Convert.ToInt32(Convert.ToDecimal(data.Rows[row][x[i]]) / (maxYAxisValue - minYAxisValue) * graphHeight);
                         }
                         catch
                         {
@@ -253,7 +253,7 @@ namespace ChartControl
                         {
                             // Labels show the running sum up to this segment, not the segment's
                             // own value.
-                            currentValue += Convert.ToDecimal(data.Rows[row][(string)x[i]]);
+                            currentValue += Convert.ToDecimal(data.Rows[row][x[i]]);
                             string sValue = string.Format(ValueLabelsFormatString, currentValue);
                             SizeF labelsSize = g.MeasureString(sValue, ValueLabelsFont);
 
@@ -375,7 +375,7 @@ namespace ChartControl
 
             for (int i = 0; i < nrDataSeries; i++)
             {
-                Color c = (Color)col[i % col.Count];
+                Color c = col[i % col.Count];
                 front[i] = new SolidBrush(Color.FromArgb(alpha, c));
                 left[i] = new SolidBrush(Color.FromArgb(alpha * 3 / 4, c));
                 top[i] = new SolidBrush(Color.FromArgb(alpha / 2, c));
@@ -399,7 +399,7 @@ namespace ChartControl
 
 
             System.Drawing.Image bImage = LoadImage(string.Format("light{0}.png", effect));
-            System.Drawing.Image bsImage = LoadImage(string.Format("barShadow.png"));
+            System.Drawing.Image bsImage = LoadImage("barShadow.png");
             for (int row = 0; row < nrRows; row++)
             {
                 // Row total is the divisor for every segment of this row. A row that adds up to
@@ -407,7 +407,7 @@ namespace ChartControl
                 Decimal total = 0;
                 for (int i = 0; i < nrDataSeries; i++)
                 {
-                    total += Convert.ToDecimal(data.Rows[row][(string)x[i]]);
+                    total += Convert.ToDecimal(data.Rows[row][x[i]]);
                 }
 
 
@@ -441,7 +441,7 @@ namespace ChartControl
                 for (int i = 0; i < nrDataSeries; i++)
                 {
                     // the height of the segment
-                    curHeight = total != 0 ? Convert.ToInt32(Convert.ToDecimal(data.Rows[row][(string)x[i]]) / total * graphHeight) : 0;
+                    curHeight = total != 0 ? Convert.ToInt32(Convert.ToDecimal(data.Rows[row][x[i]]) / total * graphHeight) : 0;
                     // Segments are rounded one by one, so a stack can miss graphHeight by a few
                     // pixels. Example: three equal shares of 100 px give 33 each, 99 in total.
                     currentHeight = graphHeight - curHeight - yOffset + bottomMargin;
@@ -493,7 +493,7 @@ namespace ChartControl
                     {
                         // current is a fraction from 0 to 1, so the format string decides how it
                         // shows as a percent. Example: 30 of 120 gives 0.25.
-                        current = total != 0 ? Convert.ToDecimal(data.Rows[row][(string)x[i]]) / total : 0;
+                        current = total != 0 ? Convert.ToDecimal(data.Rows[row][x[i]]) / total : 0;
                         string sValue = string.Format(ValueLabelsFormatString, current);
 
                         SizeF labelsSize = g.MeasureString(sValue, ValueLabelsFont);
@@ -575,13 +575,13 @@ namespace ChartControl
             foreach (DataRow row in data.Rows)
             {
                 // check if the column is found
-                if (row[(string)x[0]] == System.DBNull.Value)
+                if (row[x[0]] == System.DBNull.Value)
                 {
-                    throw new Exception("ERROR: DataItem '" + (string)x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    throw new Exception("ERROR: DataItem '" + x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
                 }
                 // Only positive values count toward the total.
-                if (Convert.ToDouble(row[(string)x[0]]) > 0)
-                    total += Convert.ToDouble(row[(string)x[0]]);
+                if (Convert.ToDouble(row[x[0]]) > 0)
+                    total += Convert.ToDouble(row[x[0]]);
             }
 
 
@@ -606,7 +606,7 @@ namespace ChartControl
             float currentAngle = 0;
 
             System.Drawing.Image bImage = LoadImage(string.Format("pieLight{0}.png", effect));
-            System.Drawing.Image bsImage = LoadImage(string.Format("pieShadow.png"));
+            System.Drawing.Image bsImage = LoadImage("pieShadow.png");
 
             if (ShadowIsDrawn)
             {
@@ -621,10 +621,10 @@ namespace ChartControl
                 // GDI+ sweeps clockwise from the positive x axis. Example: a value of 25 out of
                 // 100 gives 90 degrees. A value of 0 or less, left out of the total, sweeps
                 // nothing, so no slice runs backwards and a zero total divides nothing.
-                double value = Convert.ToDouble(data.Rows[i][(string)x[0]]);
+                double value = Convert.ToDouble(data.Rows[i][x[0]]);
                 float currValueAngle = value > 0 ? (float)(value / total * 360) : 0;
 
-                using (SolidBrush sliceBrush = new SolidBrush((Color)col[i % col.Count]))
+                using (SolidBrush sliceBrush = new SolidBrush(col[i % col.Count]))
                     g.FillPie(sliceBrush, startY, startX, size, size, currentAngle, currValueAngle);
                 g.DrawPie(BorderPen, startY, startX, size, size, currentAngle, currValueAngle);
 

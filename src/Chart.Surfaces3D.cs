@@ -37,14 +37,14 @@ namespace ChartControl
                 for (int i = 0; i < noSeries; i++)
                 {
                     // An empty cell stops the chart instead of being drawn as zero.
-                    if (r[(string)x[i]] == DBNull.Value)
-                        throw new Exception("ERROR: DataItem '" + (string)x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    if (r[x[i]] == DBNull.Value)
+                        throw new Exception("ERROR: DataItem '" + x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 
-                    if (Convert.ToDecimal(r[(string)x[i]]) < minVal)
-                        minVal = Convert.ToDecimal(r[(string)x[i]]);
+                    if (Convert.ToDecimal(r[x[i]]) < minVal)
+                        minVal = Convert.ToDecimal(r[x[i]]);
 
-                    if (Convert.ToDecimal(r[(string)x[i]]) > maxVal)
-                        maxVal = Convert.ToDecimal(r[(string)x[i]]);
+                    if (Convert.ToDecimal(r[x[i]]) > maxVal)
+                        maxVal = Convert.ToDecimal(r[x[i]]);
                 }//foreach
 
             if (minVal > Decimal.Zero)
@@ -99,7 +99,7 @@ namespace ChartControl
                 // Colours repeat when there are more series than colours.
                 int index = seriesNo % col.Count;
                 Color clr = col[index].color;
-                brushArray[seriesNo] = new SolidBrush(Color.FromArgb(alpha, (Color)col[index]));
+                brushArray[seriesNo] = new SolidBrush(Color.FromArgb(alpha, col[index]));
                 // Each channel is integer-divided by 10 and then multiplied by 5, which is roughly
                 // half. For example, 255 becomes 125.
                 Color clrDark = Color.FromArgb(clr.R / 10 * 5, clr.G / 10 * 5, clr.B / 10 * 5);
@@ -131,7 +131,7 @@ namespace ChartControl
                         // height, e.g. 50 / (100 − 0) × 400 = 200 px. A negative value gives a
                         // negative height, which lands below the baseline. If max equals min, the
                         // division throws, and the empty catch leaves the height at 0.
-                        height = Convert.ToInt32((Convert.ToDecimal(data.Rows[seriesNo][(string)x[row]]) / (maxVal - minVal)) * (decimal)graphHeight);
+                        height = Convert.ToInt32((Convert.ToDecimal(data.Rows[seriesNo][x[row]]) / (maxVal - minVal)) * graphHeight);
                     }
                     catch
                     {
@@ -213,7 +213,7 @@ namespace ChartControl
                     }
                     if (ValueLabelsFormatString != string.Empty)
                     {
-                        string label = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[seriesNo][(string)x[row]]));
+                        string label = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[seriesNo][x[row]]));
                         SizeF sz = g.MeasureString(label, ValueLabelsFont);
                         labels.Add(new Label(label, posX - sz.Width / 2, posY, sz));
                     }
@@ -260,11 +260,11 @@ namespace ChartControl
                 decimal totalInRow = 0;
                 for (int i = 0; i < noSeries; i++)
                 {
-                    if (r[(string)x[i]] == DBNull.Value)
-                        throw new Exception("ERROR: DataItem '" + (string)x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    if (r[x[i]] == DBNull.Value)
+                        throw new Exception("ERROR: DataItem '" + x[i] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 
                     // Negative values lower the row total and so the stack height.
-                    totalInRow += Convert.ToDecimal(r[(string)x[i]]);
+                    totalInRow += Convert.ToDecimal(r[x[i]]);
                 }
                 if (totalInRow > maxVal)
                     maxVal = totalInRow;
@@ -309,7 +309,7 @@ namespace ChartControl
             {
                 int index = seriesNo % col.Count;
                 Color clr = col[index].color;
-                brushArray[seriesNo] = new SolidBrush(Color.FromArgb(alpha, (Color)col[index]));
+                brushArray[seriesNo] = new SolidBrush(Color.FromArgb(alpha, col[index]));
                 // Same darkening as the face colour: 255 becomes 125.
                 Color clrDark = Color.FromArgb(clr.R / 10 * 5, clr.G / 10 * 5, clr.B / 10 * 5);
                 brushArrayDark[seriesNo] = new SolidBrush(Color.FromArgb(alpha, Color.FromArgb(alpha, clrDark)));
@@ -337,7 +337,7 @@ namespace ChartControl
                 for (int row = 0; row < noSeries; row++)
                 {
                     // Running total of this column so far.
-                    totalInRow += Convert.ToDecimal(data.Rows[seriesNo][(string)x[row]]);
+                    totalInRow += Convert.ToDecimal(data.Rows[seriesNo][x[row]]);
 
                     int height = 0;
                     try
@@ -345,7 +345,7 @@ namespace ChartControl
                         // Height comes from the running total, so each band's top sits on the
                         // bands below it. For example, totals 30 then 70 with max 100 and height
                         // 400 give tops of 120 px and 280 px above the baseline.
-                        height = Convert.ToInt32((totalInRow / (maxVal - minVal)) * (decimal)graphHeight);
+                        height = Convert.ToInt32((totalInRow / (maxVal - minVal)) * graphHeight);
                     }
                     catch
                     {

@@ -36,14 +36,14 @@ namespace ChartControl
 
 			foreach (DataRow ds in data.Rows)
 			{
-				if (ds[(string)x[0]] == DBNull.Value)
+				if (ds[x[0]] == DBNull.Value)
 				{
-					throw new Exception("ERROR: DataItem '"+(string)x[0]+"' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+					throw new Exception("ERROR: DataItem '"+x[0]+"' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
 				}
-				if (Convert.ToDecimal(ds[(string)x[0]]) < minValY)
-					minValY = Convert.ToDecimal(ds[(string)x[0]]);
-				if (Convert.ToDecimal(ds[(string)x[0]]) > maxValY)
-					maxValY = Convert.ToDecimal(ds[(string)x[0]]);
+				if (Convert.ToDecimal(ds[x[0]]) < minValY)
+					minValY = Convert.ToDecimal(ds[x[0]]);
+				if (Convert.ToDecimal(ds[x[0]]) > maxValY)
+					maxValY = Convert.ToDecimal(ds[x[0]]);
 			}
 			// Clamping the minimum to zero keeps zero as the baseline, so an all-positive series
 			// is still scaled from zero.
@@ -73,7 +73,7 @@ namespace ChartControl
 			HotSpotCollection colHotSpots = new HotSpotCollection(); 
 
 			System.Drawing.Image img1 = LoadImage(String.Format("light{0}.png",this.effect));
-			System.Drawing.Image img2 = LoadImage(String.Format("barShadow.png"));
+			System.Drawing.Image img2 = LoadImage("barShadow.png");
 			
 			// This is a first estimate, used only to size the axes. For example, a width of 600
 			// with 10 rows and Percent3D 0.5 gives 600/11.5, about 52.
@@ -101,7 +101,7 @@ namespace ChartControl
 			// use it after.
 			maxinornaw -=negativeOffset;
 
-			Color c = (Color)col[0];
+			Color c = col[0];
 			Brush b = new SolidBrush(Color.FromArgb(alpha,c)) ;
 			// The front uses full alpha and the two depth faces use 3/4 and 1/2 of it. For
 			// example, alpha 200 gives 150 and 100.
@@ -118,7 +118,7 @@ namespace ChartControl
 				{
 					// If the conversion or division fails, val stays 0 and the row is skipped
 					// below.
-					val = Convert.ToInt32((ScaleBreaks.ValRec(data.Rows[i][(string)x[0]], ScaleBreakMin, ScaleBreakMax) / (maxValY - minValY + ScaleBreakMin - ScaleBreakMax)) * (graphHeight - ScaleBreakHeight));
+					val = Convert.ToInt32((ScaleBreaks.ValRec(data.Rows[i][x[0]], ScaleBreakMin, ScaleBreakMax) / (maxValY - minValY + ScaleBreakMin - ScaleBreakMax)) * (graphHeight - ScaleBreakHeight));
 				}
 				catch { }
 
@@ -249,7 +249,7 @@ namespace ChartControl
 
 				if (ValueLabelsFormatString != String.Empty)
 				{
-					string sss = String.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][(string)x[0]]));
+					string sss = String.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[0]]));
 					SizeF siz = g.MeasureString(sss, ValueLabelsFont);
 
 					// The label is centred over the front face plus its depth, and raised by half

@@ -285,14 +285,14 @@ namespace ChartControl
                 {
                     // A single null in the first series aborts the whole chart. Non-numeric values
                     // throw from Convert.ToDecimal.
-                    if (row[(string)x[0]] == DBNull.Value) throw new Exception("ERROR: DataItem '" + (string)x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
-                    if (Convert.ToDecimal(row[(string)x[0]]) < minValue)
+                    if (row[x[0]] == DBNull.Value) throw new Exception("ERROR: DataItem '" + x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    if (Convert.ToDecimal(row[x[0]]) < minValue)
                     {
-                        minValue = Convert.ToDecimal(row[(string)x[0]]);
+                        minValue = Convert.ToDecimal(row[x[0]]);
                     }
-                    if (Convert.ToDecimal(row[(string)x[0]]) > maxValue)
+                    if (Convert.ToDecimal(row[x[0]]) > maxValue)
                     {
-                        maxValue = Convert.ToDecimal(row[(string)x[0]]);
+                        maxValue = Convert.ToDecimal(row[x[0]]);
                     }
                 }
 
@@ -344,7 +344,7 @@ namespace ChartControl
                 //set the shadow offset
                 ShadowOffset.X = Convert.ToInt32(0.5*width);
 
-                Brush brush = new SolidBrush(Color.FromArgb(alpha, (Color)col[0]));
+                Brush brush = new SolidBrush(Color.FromArgb(alpha, col[0]));
 
 
                 // compute a transparent light effect that will be colorful
@@ -371,7 +371,7 @@ namespace ChartControl
                     try
                     {
                         // compute the height of the bar using double formula to match the actual datasource value with the scale of Y axis
-                        height = Convert.ToInt32(ScaleBreaks.ValRec(data.Rows[i][(string)x[0]], ScaleBreakMin, ScaleBreakMax) / (maxValue - minValue + ScaleBreakMin - ScaleBreakMax) * (this.graphHeight - this.ScaleBreakHeight));
+                        height = Convert.ToInt32(ScaleBreaks.ValRec(data.Rows[i][x[0]], ScaleBreakMin, ScaleBreakMax) / (maxValue - minValue + ScaleBreakMin - ScaleBreakMax) * (this.graphHeight - this.ScaleBreakHeight));
                     }
                     catch
                     {
@@ -432,7 +432,7 @@ namespace ChartControl
                         // top.
                         if (this.ValueLabelsFormatString != string.Empty)
                         {
-                            string all = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][(string)this.x[0]]));
+                            string all = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][this.x[0]]));
                             SizeF size = graphics.MeasureString(all, ValueLabelsFont);
                             labels.Add(new Label(all, x + (width - size.Width) / 2, y - size.Height + 1, size));
                         }
@@ -491,14 +491,14 @@ namespace ChartControl
 
                 foreach (DataRow row in data.Rows)
                 {
-                    if (row[(string)x[0]] == DBNull.Value) throw new Exception("ERROR: DataItem '" + (string)x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
-                    if (Convert.ToDecimal(row[(string)x[0]]) < minValue)
+                    if (row[x[0]] == DBNull.Value) throw new Exception("ERROR: DataItem '" + x[0] + "' not found! Check the DataSeries property elements or setDataSeries method to set the corect series that will appear on the Y axis.");
+                    if (Convert.ToDecimal(row[x[0]]) < minValue)
                     {
-                        minValue = Convert.ToDecimal(row[(string)x[0]]);
+                        minValue = Convert.ToDecimal(row[x[0]]);
                     }
-                    if (Convert.ToDecimal(row[(string)x[0]]) > maxValue)
+                    if (Convert.ToDecimal(row[x[0]]) > maxValue)
                     {
-                        maxValue = Convert.ToDecimal(row[(string)x[0]]);
+                        maxValue = Convert.ToDecimal(row[x[0]]);
                     }
                 }
 
@@ -535,7 +535,7 @@ namespace ChartControl
                 drawXAxis(graphics, offsetXLeft, (float)distance, cylinderHeight, graphHeight, offsetTop, distanceToLeave, false);
                 offsetTop -= negativeOffset;
 
-                Brush brush = new SolidBrush(Color.FromArgb(alpha, (Color)col[0]));
+                Brush brush = new SolidBrush(Color.FromArgb(alpha, col[0]));
 
                 //compute a transparent light effect that will be colorful
 			    ColorMatrix cm = new ColorMatrix(new float[][]{new float[] {1,0,0,0,0},
@@ -562,7 +562,7 @@ namespace ChartControl
                     {
                         // Same height formula as the flat bar chart; a failure leaves height 0 and
                         // the cylinder is skipped.
-                        height = Convert.ToInt32(ScaleBreaks.ValRec(data.Rows[i][(string)x[0]], ScaleBreakMin, ScaleBreakMax) / (maxValue - minValue + ScaleBreakMin - ScaleBreakMax) * (this.graphHeight - this.ScaleBreakHeight));
+                        height = Convert.ToInt32(ScaleBreaks.ValRec(data.Rows[i][x[0]], ScaleBreakMin, ScaleBreakMax) / (maxValue - minValue + ScaleBreakMin - ScaleBreakMax) * (this.graphHeight - this.ScaleBreakHeight));
                     }
                     catch
                     {
@@ -636,7 +636,7 @@ namespace ChartControl
                         // show the label for value label, if set so
                         if (this.ValueLabelsFormatString != string.Empty)
                         {
-                            string all = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][(string)this.x[0]]));
+                            string all = string.Format(this.ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][this.x[0]]));
                             SizeF size = graphics.MeasureString(all, ValueLabelsFont);
                             // The label sits a full ellipse height above y, clear of the top
                             // ellipse.

@@ -197,7 +197,7 @@ namespace ChartControl
             }
             // n-th root of the product, e.g. 2, 8 gives 16^(1/2) = 4. A negative product gives
             // NaN, and a very large one can overflow to infinity before the root is taken.
-            ar = Math.Pow(ar, (double)1 / dt.Rows.Count);
+            ar = Math.Pow(ar, 1.0 / dt.Rows.Count);
 
             foreach (DataRow dr in dt.Rows)
             {
@@ -239,7 +239,7 @@ namespace ChartControl
             }
             // Mean of the reciprocals, e.g. 1, 2, 4 gives 1.75 / 3 ≈ 0.583, so the result is ≈
             // 1.714. Only a mean of 0 is not inverted on the next line; it is written as is.
-            if (dt.Rows.Count > 0) ar = ((double)1 / dt.Rows.Count) * ar;
+            if (dt.Rows.Count > 0) ar = (1.0 / dt.Rows.Count) * ar;
             //daca e 0 de eroare  1/0!!
             if (ar != 0) ar = 1 / ar;
 
@@ -416,7 +416,7 @@ namespace ChartControl
             int n, k;
             // An unparsable window yields null here instead of an exception.
             try { k = tmp.IndexOf("_"); n = int.Parse(tmp.Substring(0, k)); } catch { return null; }
-            return tmp = tmp.Substring(k + 1);
+            return tmp.Substring(k + 1);
 
         }
     }
@@ -446,7 +446,6 @@ namespace ChartControl
             {
                 Regression r = new Regression(pct);
                 r.rezolva(Regression.RegresionType.Exponential, 0);
-                bool ndef = r.valid;
                 // ix is reused as an index into pct, not as the x value. This matters for the fits
                 // whose x starts at 1.
                 ix = 0;
@@ -493,7 +492,6 @@ namespace ChartControl
             {
                 Regression r = new Regression(pct);
                 r.rezolva(Regression.RegresionType.Linear, 0);
-                bool ndef = r.valid;
                 ix = 0;
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -538,7 +536,6 @@ namespace ChartControl
             {
                 Regression r = new Regression(pct);
                 r.rezolva(Regression.RegresionType.Logarithmic, f);
-                bool ndef = r.valid;
                 ix = 0;
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -588,7 +585,6 @@ namespace ChartControl
             {
                 Regression r = new Regression(pct);
                 r.rezolva(Regression.RegresionType.PowerCurve, f);
-                bool ndef = r.valid;
                 ix = 0;
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -640,7 +636,6 @@ namespace ChartControl
             {
                 Regression r = new Regression(pct);
                 r.rezolva(Regression.RegresionType.Polynomial, ord);
-                bool ndef = r.valid;
                 ix = 0;
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -691,7 +686,6 @@ namespace ChartControl
             {
                 Regression r = new Regression(pct);
                 r.rezolva(Regression.RegresionType.Parabolic, 0);
-                bool ndef = r.valid;
                 ix = 0;
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -734,7 +728,6 @@ namespace ChartControl
             {
                 Regression r = new Regression(pct);
                 r.rezolva(Regression.RegresionType.Hyperbolic, 0);
-                bool ndef = r.valid;
                 ix = 0;
                 foreach (DataRow dr in dt.Rows)
                 {
