@@ -6,11 +6,11 @@ namespace ChartControl
     /// </summary>
     public enum ChartTypes
     {
-        Columns = 0,
-        Bars = 2,
-        StackedColumns = 4,
-        StackedBars = 11,
-        Lines = 12,
-        Areas = 32
+        Bars = 0,
+        Bars3D = 2,
+        MultiBars = 4,
+        MultiBars3D = 11,
+        Cylinders = 12,
+        WideBars3D = 32
     }
 }

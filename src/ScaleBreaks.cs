@@ -71,12 +71,12 @@ namespace ChartControl
         public static bool UsesScaleBreaks(int ChartType)
         {
             // Any other chart type gets no scale breaks.
-            if (ChartType == (int)ChartTypes.Columns ||
-                ChartType == (int)ChartTypes.StackedColumns ||
-                ChartType == (int)ChartTypes.Bars ||
-                ChartType == (int)ChartTypes.StackedBars ||
-                ChartType == (int)ChartTypes.Lines ||
-                ChartType == (int)ChartTypes.Areas)
+            if (ChartType == (int)ChartTypes.Bars ||
+                ChartType == (int)ChartTypes.MultiBars ||
+                ChartType == (int)ChartTypes.Bars3D ||
+                ChartType == (int)ChartTypes.MultiBars3D ||
+                ChartType == (int)ChartTypes.Cylinders ||
+                ChartType == (int)ChartTypes.WideBars3D)
             {
                 return true;
             }
