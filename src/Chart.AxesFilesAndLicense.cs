@@ -173,17 +173,17 @@ namespace ChartControl
                 }
                 else
                 {
-                    Pen striptPen = new Pen(stripe.BrushColor, 3f);
-                    g.DrawLine(striptPen,
+                    Pen stripePen = new Pen(stripe.BrushColor, 3f);
+                    g.DrawLine(stripePen,
                                    new Point(xAxis + 5,maxYstripe),
                                    new Point(xAxis + 5 + depth,maxYstripe - depth));
                     xmlChart.addLine(xAxis + 5,  maxYstripe, xAxis + 5 + depth, maxYstripe - depth, 3, new ColorItem(stripe.BrushColor).ToString(), stripe.BrushColor.A);
                     
-                    g.DrawLine(striptPen,
+                    g.DrawLine(stripePen,
                             new Point(xAxis + 5+depth, maxYstripe - depth),
                             new Point(xAxis + 5 + graphWidth + offsetX - depth, maxYstripe - depth));
                     xmlChart.addLine(xAxis + 5 + depth, maxYstripe - depth, xAxis + 5 + graphWidth + offsetX - depth, maxYstripe - depth, 3, new ColorItem(stripe.BrushColor).ToString(), stripe.BrushColor.A);
-                    striptPen.Dispose();
+                    stripePen.Dispose();
                 }
             }
 
@@ -632,12 +632,12 @@ namespace ChartControl
                     }
                     else
                     {
-                        Pen striptPen = new Pen(stripe.BrushColor, 3f);
-                        g.DrawLine(striptPen,
+                        Pen stripePen = new Pen(stripe.BrushColor, 3f);
+                        g.DrawLine(stripePen,
                             new Point(Convert.ToInt32(xc + Math.Sin(tetha) * minY), Convert.ToInt32(yc + Math.Cos(tetha) * minY)),
                             new Point(Convert.ToInt32(xc + Math.Sin(tetha_phi) * minY), Convert.ToInt32(yc + Math.Cos(tetha_phi) * minY)));
                         xmlChart.addLine(Convert.ToInt32(xc + Math.Sin(tetha) * minY), Convert.ToInt32(yc + Math.Cos(tetha) * minY), Convert.ToInt32(xc + Math.Sin(tetha_phi) * minY), Convert.ToInt32(yc + Math.Cos(tetha_phi) * minY), 3, new ColorItem(stripe.BrushColor).ToString(), stripe.BrushColor.A);
-                        striptPen.Dispose();
+                        stripePen.Dispose();
                     }
                 }               
                 

@@ -85,7 +85,7 @@ namespace ChartControl
             // The axes are drawn before the clip is set, so they lie outside the plot area and are
             // not cut.
             drawYAxis(g, min, max, offsetYTop, offsetYBottom, offsetYleft, 0);
-            drawXAxis(g, offsetYleft, (float)stepping, 0, graphHeight, offsetYTop, Convert.ToInt32(stepping / 2), true);
+            drawXAxis(g, offsetYleft, (float)stepping, 0, graphHeight, offsetYTop, sp, true);
 
             Brush shadowBrush = new SolidBrush(Color.FromArgb(50, Color.Black));
             Pen pSh = new Pen(shadowBrush, LineGraphsLineSize + 1);
@@ -253,7 +253,7 @@ namespace ChartControl
 
 
             drawYAxis(g, min, max, offsetYTop, offsetYBottom, offsetYleft, 0);
-            drawXAxis(g, offsetYleft, (float)stepping, 0, graphHeight, offsetYTop, Convert.ToInt32(stepping / 2), true);
+            drawXAxis(g, offsetYleft, (float)stepping, 0, graphHeight, offsetYTop, sp, true);
 
             Brush shadowBrush = new SolidBrush(Color.FromArgb(50, Color.Black));
 
@@ -405,7 +405,7 @@ namespace ChartControl
             graphHeight -= offsetYBottom + offsetYTop;
 
             drawYAxis(g, min, max, offsetYTop, offsetYBottom, offsetYleft, 0);
-            drawXAxis(g, offsetYleft, (float)stepping, 0, graphHeight, offsetYTop, Convert.ToInt32(stepping / 2), true);
+            drawXAxis(g, offsetYleft, (float)stepping, 0, graphHeight, offsetYTop, sp, true);
 
             GraphicsPath clippingPath = new GraphicsPath();
             clippingPath.AddRectangle(new RectangleF(offsetYleft, offsetYTop, graphWidth, graphHeight));

@@ -162,8 +162,8 @@ namespace ChartControl
                     // half of the top ellipse untouched.
                     GraphicsPath path = new GraphicsPath();
                     path.AddRectangle(new Rectangle(cylinderPosX, cylinderY, cylinderWidth, cylinderH));
-                    path.AddPie(cylinderPosX, cylinderY + cylinderH - cylinderHeight / 2, cylinderWidth, cylinderHeight, 00, 180);
-                    path.AddPie(cylinderPosX, cylinderY - cylinderHeight / 2, cylinderWidth, cylinderHeight, 00, 180);
+                    path.AddPie(cylinderPosX, cylinderY + cylinderH - cylinderHeight / 2, cylinderWidth, cylinderHeight, 0, 180);
+                    path.AddPie(cylinderPosX, cylinderY - cylinderHeight / 2, cylinderWidth, cylinderHeight, 0, 180);
 
                     g.SetClip(path);
                     g.FillRectangle(br[i], cylinderPosX, cylinderY, cylinderWidth, cylinderH + cylinderHeight / 2);
@@ -354,8 +354,8 @@ namespace ChartControl
                     // This is why the filling was not easy...clipping  
                     GraphicsPath path = new GraphicsPath();
                     path.AddRectangle(new Rectangle(cylinderPosX, cylinderY, cylinderWidth, cylinderH));
-                    path.AddPie(cylinderPosX, cylinderY + cylinderH - cylinderHeight / 2f, cylinderWidth, cylinderHeight, 00, 180);
-                    path.AddPie(cylinderPosX, cylinderY - cylinderHeight / 2f, cylinderWidth, cylinderHeight, 00, 180);
+                    path.AddPie(cylinderPosX, cylinderY + cylinderH - cylinderHeight / 2f, cylinderWidth, cylinderHeight, 0, 180);
+                    path.AddPie(cylinderPosX, cylinderY - cylinderHeight / 2f, cylinderWidth, cylinderHeight, 0, 180);
 
                     g.SetClip(path);
                     g.FillRectangle(br[i], cylinderPosX, cylinderY, cylinderWidth, cylinderH + cylinderHeight / 2);
@@ -549,8 +549,8 @@ namespace ChartControl
                             path.AddRectangle(new Rectangle(cylinderPosX, cylinderY, cylinderWidth, cylinderH));
                         else
                             path.AddRectangle(new Rectangle(cylinderPosX, cylinderY + cylinderH, cylinderWidth, -cylinderH));
-                        path.AddPie(cylinderPosX, cylinderY + cylinderH, cylinderWidth, cylinderHeight, 00, 180);
-                        path.AddPie(cylinderPosX, cylinderY, cylinderWidth, cylinderHeight, 00, 180);
+                        path.AddPie(cylinderPosX, cylinderY + cylinderH, cylinderWidth, cylinderHeight, 0, 180);
+                        path.AddPie(cylinderPosX, cylinderY, cylinderWidth, cylinderHeight, 0, 180);
 
                         g.SetClip(path);
                         if (cylinderH > 0)

@@ -52,7 +52,7 @@ namespace ChartControl
         }
       }
 
-      int d, d0, dd0, x1, y1, H3D;
+      int d, d0, x1, y1, H3D;
 
 
       Bitmap bm = new Bitmap(graphWidth, graphHeight);
@@ -71,7 +71,7 @@ namespace ChartControl
 
       Pen pen = new Pen(Color.FromArgb(alpha, ForeColor));
       Pen dimBorderPen = new Pen(Color.FromArgb(alpha / 2, ForeColor));
-      Brush Shadow = new SolidBrush(Color.FromArgb(100, Color.Black));
+      Brush shadowBrush = new SolidBrush(Color.FromArgb(100, Color.Black));
 
       // A 10 pixel margin is kept, and the diameter shrinks by twice the explosion so exploded
       // slices stay inside. For example, 400x300 with explosion 0.1 gives mindim 290, exp 29 and d
@@ -79,7 +79,6 @@ namespace ChartControl
       double mindim = Math.Min(graphWidth, graphHeight) - 10;
       double exp = mindim * explosion;
       d = Convert.ToInt32(mindim - 2 * exp);
-      int dOriginal = d;
       d0 = Convert.ToInt32(d * donoughtHole);
       // Clamped to at least 1 so the inner arc keeps a size when donoughtHole is 0, as in a plain
       // pie.
@@ -87,17 +86,12 @@ namespace ChartControl
       {
         d0 = 1;
       }
-      dd0 = Convert.ToInt32(dOriginal * donoughtHole);
-      if (dd0 == 0)
-      {
-        dd0 = 1;
-      }
       x1 = (graphWidth - d) / 2;
-      y1 = graphHeight - dOriginal / 2;
+      y1 = graphHeight - d / 2;
 
       // Half of the slice thickness: the top face sits at -H3D and the bottom at +H3D. With
-      // Percent3D 1 and dOriginal 232 it is 116 / 8 = 14.
-      H3D = Convert.ToInt32(Percent3D * dOriginal / 2) / 8;
+      // Percent3D 1 and d 232 it is 116 / 8 = 14.
+      H3D = Convert.ToInt32(Percent3D * d / 2) / 8;
 
       LoadImage("pieLight" + effect + ".png");
       LoadImage("pieShadow.png");
@@ -136,8 +130,8 @@ namespace ChartControl
         StartAngle += SweepAngle;
       }
 
-      int cx = x1 + dOriginal / 2;
-      int cy = y1 + dOriginal / 2;
+      int cx = x1 + d / 2;
+      int cy = y1 + d / 2;
 
       if (ShadowIsDrawn)
       {
@@ -152,20 +146,20 @@ namespace ChartControl
           int px = Convert.ToInt32(exp * Math.Cos(ar));
           int py = Convert.ToInt32(exp * Math.Sin(ar));
 
-          int x2 = Convert.ToInt32(dOriginal / 2 * Math.Cos((StartAngle + sa) / 180 * Math.PI)) + px;
-          int y2 = Convert.ToInt32(dOriginal / 2 * Math.Sin((StartAngle + sa) / 180 * Math.PI)) + py;
+          int x2 = Convert.ToInt32(d / 2 * Math.Cos((StartAngle + sa) / 180 * Math.PI)) + px;
+          int y2 = Convert.ToInt32(d / 2 * Math.Sin((StartAngle + sa) / 180 * Math.PI)) + py;
 
           int xx2 = Convert.ToInt32(d0 / 2 * Math.Cos((StartAngle + sa) / 180 * Math.PI)) + px;
-          int yy2 = Convert.ToInt32(dd0 / 2 * Math.Sin((StartAngle + sa) / 180 * Math.PI)) + py;
+          int yy2 = Convert.ToInt32(d0 / 2 * Math.Sin((StartAngle + sa) / 180 * Math.PI)) + py;
 
           GraphicsPath gp = new GraphicsPath();
 
-          gp.AddArc(x1 + px + ShadowOffset.X, y1 + H3D + py + ShadowOffset.Y, dOriginal, dOriginal, StartAngle, sa);
+          gp.AddArc(x1 + px + ShadowOffset.X, y1 + H3D + py + ShadowOffset.Y, d, d, StartAngle, sa);
           gp.AddLine(cx + x2 + ShadowOffset.X, cy + H3D + y2 + ShadowOffset.Y, cx + xx2 + ShadowOffset.X, cy + H3D + yy2 + ShadowOffset.Y);
-          gp.AddArc(x1 + px + (dOriginal - d0) / 2 + ShadowOffset.X, y1 + H3D + py + (dOriginal - d0) / 2 + ShadowOffset.Y, d0, d0, StartAngle + sa, -sa);
+          gp.AddArc(x1 + px + (d - d0) / 2 + ShadowOffset.X, y1 + H3D + py + (d - d0) / 2 + ShadowOffset.Y, d0, d0, StartAngle + sa, -sa);
           gp.CloseFigure();
 
-          g.FillPath(Shadow, gp);
+          g.FillPath(shadowBrush, gp);
           gp.Dispose();
         }
       }
@@ -183,11 +177,11 @@ namespace ChartControl
         int px = Convert.ToInt32(exp * Math.Cos(ar));
         int py = Convert.ToInt32(exp * Math.Sin(ar));
 
-        int x2 = Convert.ToInt32(dOriginal / 2 * Math.Cos((StartAngle + sa) / 180 * Math.PI)) + px;
-        int y2 = Convert.ToInt32(dOriginal / 2 * Math.Sin((StartAngle + sa) / 180 * Math.PI)) + py;
+        int x2 = Convert.ToInt32(d / 2 * Math.Cos((StartAngle + sa) / 180 * Math.PI)) + px;
+        int y2 = Convert.ToInt32(d / 2 * Math.Sin((StartAngle + sa) / 180 * Math.PI)) + py;
 
-        int x3 = Convert.ToInt32(dOriginal / 2 * Math.Cos((StartAngle) / 180 * Math.PI)) + px;
-        int y3 = Convert.ToInt32(dOriginal / 2 * Math.Sin((StartAngle) / 180 * Math.PI)) + py;
+        int x3 = Convert.ToInt32(d / 2 * Math.Cos((StartAngle) / 180 * Math.PI)) + px;
+        int y3 = Convert.ToInt32(d / 2 * Math.Sin((StartAngle) / 180 * Math.PI)) + py;
 
         int xx2 = Convert.ToInt32(d0 / 2 * Math.Cos((StartAngle + sa) / 180 * Math.PI)) + px;
         int yy2 = Convert.ToInt32(d0 / 2 * Math.Sin((StartAngle + sa) / 180 * Math.PI)) + py;
@@ -203,16 +197,16 @@ namespace ChartControl
         region.Union(new Region(gp));
 
         gp = new GraphicsPath();
-        gp.AddArc(x1 + px, y1 + H3D + py, dOriginal, dOriginal, StartAngle, sa);
+        gp.AddArc(x1 + px, y1 + H3D + py, d, d, StartAngle, sa);
         gp.AddLine(cx + x2, cy + y2 + H3D, cx + x2, cy + y2 - H3D);
-        gp.AddArc(x1 + px, y1 - H3D + py, dOriginal, dOriginal, StartAngle + sa, -sa);
+        gp.AddArc(x1 + px, y1 - H3D + py, d, d, StartAngle + sa, -sa);
         gp.CloseFigure();
         region.Union(new Region(gp));
 
         gp = new GraphicsPath();
-        gp.AddArc(x1 + px + (dOriginal - d0) / 2, y1 + H3D + py + (dOriginal - d0) / 2, d0, d0, StartAngle, sa);
+        gp.AddArc(x1 + px + (d - d0) / 2, y1 + H3D + py + (d - d0) / 2, d0, d0, StartAngle, sa);
         gp.AddLine(cx + xx2, cy + yy2 + H3D, cx + xx2, cy + yy2 - H3D);
-        gp.AddArc(x1 + px + (dOriginal - d0) / 2, y1 - H3D + py + (dOriginal - d0) / 2, d0, d0, StartAngle + sa, -sa);
+        gp.AddArc(x1 + px + (d - d0) / 2, y1 - H3D + py + (d - d0) / 2, d0, d0, StartAngle + sa, -sa);
         gp.CloseFigure();
         region.Union(new Region(gp));
 
@@ -220,7 +214,7 @@ namespace ChartControl
         // gets its own vertical edge.
         if (StartAngle < 0 && StartAngle + sa > 0)
         {
-          int ax = dOriginal / 2 + px;
+          int ax = d / 2 + px;
           int ay = py;
           int axx = d0 / 2 + px;
           int ayy = py;
@@ -229,9 +223,9 @@ namespace ChartControl
           gp.AddPolygon(new PointF[] { new PointF(cx + axx, cy + ayy - H3D), new PointF(cx + axx, cy + ayy + H3D), new PointF(cx + ax, cy + ay + H3D), new PointF(cx + ax, cy + ay - H3D) });
           region.Union(new Region(gp));
           gp = new GraphicsPath();
-          gp.AddArc(x1 + px, y1 + H3D + py, dOriginal, dOriginal, StartAngle, -StartAngle);
+          gp.AddArc(x1 + px, y1 + H3D + py, d, d, StartAngle, -StartAngle);
           gp.AddLine(cx + ax, cy + ay + H3D, cx + ax, cy + ay - H3D);
-          gp.AddArc(x1 + px, y1 - H3D + py, dOriginal, dOriginal, 0, StartAngle);
+          gp.AddArc(x1 + px, y1 - H3D + py, d, d, 0, StartAngle);
           gp.CloseFigure();
           region.Union(new Region(gp));
 
@@ -240,7 +234,7 @@ namespace ChartControl
 
         if (StartAngle < 180 && StartAngle + sa > 180)
         {
-          int ax = -dOriginal / 2 + px;
+          int ax = -d / 2 + px;
           int ay = py;
           int axx = -d0 / 2 + px;
           int ayy = py;
@@ -254,9 +248,9 @@ namespace ChartControl
 
         // The top face is built last so its outline is stroked with the full pen.
         gp = new GraphicsPath();
-        gp.AddArc(x1 + px, y1 - H3D + py, dOriginal, dOriginal, StartAngle, sa);
+        gp.AddArc(x1 + px, y1 - H3D + py, d, d, StartAngle, sa);
         gp.AddLine(cx + x2, cy + y2 - H3D, cx + xx2, cy + yy2 - H3D);
-        gp.AddArc(x1 + px + (dOriginal - d0) / 2, y1 - H3D + py + (dOriginal - d0) / 2, d0, d0, StartAngle + sa, -sa);
+        gp.AddArc(x1 + px + (d - d0) / 2, y1 - H3D + py + (d - d0) / 2, d0, d0, StartAngle + sa, -sa);
         gp.CloseFigure();
         region.Union(new Region(gp));
 
@@ -266,8 +260,8 @@ namespace ChartControl
         g.DrawPath(pen, gp);
 
         // Bottom edges use the half-alpha pen.
-        g.DrawArc(dimBorderPen, x1 + px, y1 + H3D + py, dOriginal, dOriginal, StartAngle, sa);
-        g.DrawArc(dimBorderPen, x1 + px + (dOriginal - d0) / 2, y1 + H3D + py + (dOriginal - d0) / 2, d0, d0, StartAngle, sa);
+        g.DrawArc(dimBorderPen, x1 + px, y1 + H3D + py, d, d, StartAngle, sa);
+        g.DrawArc(dimBorderPen, x1 + px + (d - d0) / 2, y1 + H3D + py + (d - d0) / 2, d0, d0, StartAngle, sa);
         g.DrawLine(dimBorderPen, cx + x2, cy + y2 + H3D, cx + xx2, cy + yy2 + H3D);
         g.DrawLine(dimBorderPen, cx + x3, cy + y3 + H3D, cx + xx3, cy + yy3 + H3D);
 
@@ -321,20 +315,20 @@ namespace ChartControl
 
         // Adding 90 makes the angles count from the top. atan2(sin, -cos) maps an angle θ to 180 -
         // θ, folded into (-180, 180].
-        double x_y1 = StartAngle + 90;
-        double x_y2 = StartAngle + 90 + sa;
+        double startFromTop = StartAngle + 90;
+        double endFromTop = StartAngle + 90 + sa;
 
-        double sinOfx_y1 = Math.Sin(x_y1 / 180 * Math.PI);
-        double sinOfx_y2 = Math.Sin(x_y2 / 180 * Math.PI);
-        double cosOfx_y1 = Math.Cos(x_y1 / 180 * Math.PI);
-        double cosOfx_y2 = Math.Cos(x_y2 / 180 * Math.PI);
+        double sinStart = Math.Sin(startFromTop / 180 * Math.PI);
+        double sinEnd = Math.Sin(endFromTop / 180 * Math.PI);
+        double cosStart = Math.Cos(startFromTop / 180 * Math.PI);
+        double cosEnd = Math.Cos(endFromTop / 180 * Math.PI);
 
-        double radStart = Math.Atan2(sinOfx_y1, -cosOfx_y1);
+        double radStart = Math.Atan2(sinStart, -cosStart);
         if (radStart == -Math.PI)
         {
           radStart += 2 * Math.PI;
         }
-        double radSweep = Math.Atan2(sinOfx_y2, -cosOfx_y2);
+        double radSweep = Math.Atan2(sinEnd, -cosEnd);
         if (radSweep == -Math.PI)
         {
           radSweep += 2 * Math.PI;
@@ -354,7 +348,7 @@ namespace ChartControl
         }
 
 
-        xmlChart.AddDonut3D(sStart, sSweep, dOriginal / 2, d0 / 2, 2 * H3D, cx + px, cy + py, col[itemNo % col.Count], alpha, getNavigateUrl(getID(itemNo) + "||" + itemNo), getToolTip(itemNo));
+        xmlChart.AddDonut3D(sStart, sSweep, d / 2, d0 / 2, 2 * H3D, cx + px, cy + py, col[itemNo % col.Count], alpha, getNavigateUrl(getID(itemNo) + "||" + itemNo), getToolTip(itemNo));
 
         if (ValueLabelsFont != null && ValueLabelsFormatString != string.Empty)
         {
@@ -364,8 +358,8 @@ namespace ChartControl
           SizeF labelSize = g.MeasureString(label, ValueLabelsFont);
 
           // The label sits on the top face, midway between the inner and outer radius.
-          int lx = cx + Convert.ToInt32((dOriginal + d0) / 4 * Math.Cos((StartAngle + sa / 2) / 180 * Math.PI)) + px;
-          int ly = cy - H3D + Convert.ToInt32((dd0 + dOriginal) / 4 * Math.Sin((StartAngle + sa / 2) / 180 * Math.PI)) + py;
+          int lx = cx + Convert.ToInt32((d + d0) / 4 * Math.Cos((StartAngle + sa / 2) / 180 * Math.PI)) + px;
+          int ly = cy - H3D + Convert.ToInt32((d0 + d) / 4 * Math.Sin((StartAngle + sa / 2) / 180 * Math.PI)) + py;
 
           labels.Add(new Label(label, lx - labelSize.Width / 2, ly - labelSize.Height / 2 + 1, labelSize));
         }
@@ -376,7 +370,7 @@ namespace ChartControl
       g.Dispose();
       pen.Dispose();
       dimBorderPen.Dispose();
-      Shadow.Dispose();
+      shadowBrush.Dispose();
 
       return bm;
     }

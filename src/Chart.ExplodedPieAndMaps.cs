@@ -74,15 +74,15 @@ namespace ChartControl
 			xmlChart.CurrentPhase = Phase.Ellements;
 			Pen pen = new Pen(Color.Black);
 			// Both the explosion offset and the diameter come from the smaller side. At 400x300
-			// with explosion 0.1, this gives regionExploded 30, penx 300-10-60=230, px 85 and py
+			// with explosion 0.1, this gives regionExploded 30, diameter 300-10-60=230, px 85 and py
 			// 35. So a slice pushed outward still fits with a 5 px margin.
 			int regionExploded = Convert.ToInt32(Math.Min(graphWidth, graphHeight) * explosion);
-			int penx = Math.Min(graphWidth, graphHeight) - 10 - 2 * regionExploded;
-			int px = (graphWidth - penx) / 2;
-			int py = (graphHeight - penx) / 2;
+			int diameter = Math.Min(graphWidth, graphHeight) - 10 - 2 * regionExploded;
+			int px = (graphWidth - diameter) / 2;
+			int py = (graphHeight - diameter) / 2;
 			float stAngle = 0;
 
-			Image NASPicture = LoadImage("pieLight" + effect.ToString() + ".png");
+			Image pieLight = LoadImage("pieLight" + effect.ToString() + ".png");
 
 			#region DrawShadow
 			if (ShadowIsDrawn)
@@ -92,14 +92,14 @@ namespace ChartControl
                 {
                     // A value of 0 or less, left out of the total, sweeps nothing.
                     double value = Convert.ToDouble(data.Rows[i][x[0]]);
-                    float sweept = value > 0 ? Convert.ToSingle(value / TotalData * 360) : 0;
+                    float sweep = value > 0 ? Convert.ToSingle(value / TotalData * 360) : 0;
                     // The slice is moved along its bisector. GDI+ angles run clockwise because y
                     // points down, so a positive sine moves the slice downward, matching FillPie.
-                    double alfa = ((stAngle + sweept / 2) * Math.PI) / 180;
-                    int a1 = Convert.ToInt32(regionExploded * Math.Cos(alfa));
-                    int a2 = Convert.ToInt32(regionExploded * Math.Sin(alfa));
-                    g.FillPie(backgroundBrush, px + a1 + ShadowOffset.X, py + a2 + ShadowOffset.Y, penx, penx, stAngle, sweept);
-                    stAngle += sweept;
+                    double alfa = ((stAngle + sweep / 2) * Math.PI) / 180;
+                    int dx = Convert.ToInt32(regionExploded * Math.Cos(alfa));
+                    int dy = Convert.ToInt32(regionExploded * Math.Sin(alfa));
+                    g.FillPie(backgroundBrush, px + dx + ShadowOffset.X, py + dy + ShadowOffset.Y, diameter, diameter, stAngle, sweep);
+                    stAngle += sweep;
                 }
                 backgroundBrush.Dispose();
 			}
@@ -112,22 +112,22 @@ namespace ChartControl
 				// A value of 0 or less, left out of the total, sweeps nothing.
 				double value = Convert.ToDouble(data.Rows[i][x[0]]);
 				float sweep = value > 0 ? Convert.ToSingle(value / TotalData * 360) : 0;
-				double alpha = ((stAngle + sweep / 2) * Math.PI) / 180;
-                int x1 = Convert.ToInt32(regionExploded * Math.Cos(alpha));
-                int x2 = Convert.ToInt32(regionExploded * Math.Sin(alpha));
-                g.FillPie(new SolidBrush(col[i % col.Count]), px + x1, py + x2, penx, penx, stAngle, sweep);
-                g.DrawPie(pen, px + x1, py + x2, penx, penx, stAngle, sweep);
+				double alfa = ((stAngle + sweep / 2) * Math.PI) / 180;
+                int dx = Convert.ToInt32(regionExploded * Math.Cos(alfa));
+                int dy = Convert.ToInt32(regionExploded * Math.Sin(alfa));
+                g.FillPie(new SolidBrush(col[i % col.Count]), px + dx, py + dy, diameter, diameter, stAngle, sweep);
+                g.DrawPie(pen, px + dx, py + dy, diameter, diameter, stAngle, sweep);
 
 				GraphicsPath path = new GraphicsPath();
-				path.AddPie(px + x1,py + x2, penx, penx, stAngle, sweep);
+				path.AddPie(px + dx,py + dy, diameter, diameter, stAngle, sweep);
 
 				// The XML output gets the GDI+ angles negated and shifted by 90 degrees. A GDI+
 				// slice from 0 to 90 is written as 0 to 90, and one from 90 to 180 as -90 to 0.
-				xmlChart.AddDonut(-stAngle - sweep + 90, -stAngle + 90, penx / 2, 0, px + penx / 2 + x1, py + penx / 2 + x2, col[i % col.Count], this.alpha, getNavigateUrl(getID(i) + "||" + i), 1, false, getToolTip(i));
+				xmlChart.AddDonut(-stAngle - sweep + 90, -stAngle + 90, diameter / 2, 0, px + diameter / 2 + dx, py + diameter / 2 + dy, col[i % col.Count], this.alpha, getNavigateUrl(getID(i) + "||" + i), 1, false, getToolTip(i));
                 
                 //adaugam imagini
                 g.SetClip(path);
-                g.DrawImage(NASPicture, new Rectangle(px + x1, py + x2, penx, penx), new Rectangle(0, 0, NASPicture.Width, NASPicture.Height), GraphicsUnit.Pixel);
+                g.DrawImage(pieLight, new Rectangle(px + dx, py + dy, diameter, diameter), new Rectangle(0, 0, pieLight.Width, pieLight.Height), GraphicsUnit.Pixel);
 				// The clip is removed before the next slice is drawn.
 				g.ResetClip();
 
@@ -139,12 +139,12 @@ namespace ChartControl
 					// holding a quarter of the total formats as 0.25.
 					string text = string.Format(ValueLabelsFormatString, sweep / 360);
 					SizeF sizef = g.MeasureString(text, ValueLabelsFont);
-					// The label sits penx/3 from the slice centre, which is two thirds of the
-					// radius. With penx 230, that is 76 px out from a centre 115 px in. Both
+					// The label sits diameter/3 from the slice centre, which is two thirds of the
+					// radius. With diameter 230, that is 76 px out from a centre 115 px in. Both
 					// divisions are integer divisions.
-					int c1 = Convert.ToInt32(px + x1 + penx / 2 + penx / 3 * Math.Cos(((stAngle + sweep / 2) * Math.PI) / 180));
-					int c2 = Convert.ToInt32(py + x2 + penx / 2 + penx / 3 * Math.Sin(((stAngle + sweep / 2) * Math.PI) / 180));
-					labels.Add(new Label(text, c1 - sizef.Width / 2, c2 - sizef.Height / 2 + 1, sizef));
+					int labelX = Convert.ToInt32(px + dx + diameter / 2 + diameter / 3 * Math.Cos(((stAngle + sweep / 2) * Math.PI) / 180));
+					int labelY = Convert.ToInt32(py + dy + diameter / 2 + diameter / 3 * Math.Sin(((stAngle + sweep / 2) * Math.PI) / 180));
+					labels.Add(new Label(text, labelX - sizef.Width / 2, labelY - sizef.Height / 2 + 1, sizef));
 				}
 				stAngle += sweep;
 				path.Dispose();
@@ -156,7 +156,7 @@ namespace ChartControl
 			#endregion
 			g.Dispose();
 			pen.Dispose();
-			NASPicture.Dispose();
+			pieLight.Dispose();
 
 			return graphImg;
 		}
@@ -253,7 +253,7 @@ namespace ChartControl
 
             #region Color Remapping
             /////////////////////////
-			List<ColorMap> lcm = new List<ColorMap>();
+			List<ColorMap> colorMaps = new List<ColorMap>();
 			for (int i = 0; i < noData; i++)
 			{
 				string key = data.Rows[i][IDField].ToString();
@@ -286,7 +286,7 @@ namespace ChartControl
 					{
 						cm.NewColor = Color.FromArgb(valoare, col[0]);
 					}
-					lcm.Add(cm);
+					colorMaps.Add(cm);
 					// Matched rows are removed, so the loop below sees only regions with no data.
 					// If an ID appears twice in the data, the second lookup finds nothing and the
 					// first row's colour wins.
@@ -300,27 +300,27 @@ namespace ChartControl
 				// Regions without data are remapped to alpha 0, so the background colour shows
 				// through them.
 				cm.NewColor = Color.FromArgb(0, col[0]);
-				lcm.Add(cm);
+				colorMaps.Add(cm);
 			}
 			#endregion
-			Image NASPicture;
+			Image mapPicture;
 			if (WinUserImage != null)
 			{
-				NASPicture = WinUserImage as Image;
+				mapPicture = WinUserImage as Image;
 			}
 			else
 			{
-				NASPicture = Image.FromFile(userImagePath);
+				mapPicture = Image.FromFile(userImagePath);
 			}
-            ColorMap[] tempA = new ColorMap[lcm.Count];
-			for (int i = 0; i < lcm.Count; i++)
+            ColorMap[] remapTable = new ColorMap[colorMaps.Count];
+			for (int i = 0; i < colorMaps.Count; i++)
 			{
-                tempA[i] = lcm[i];
+                remapTable[i] = colorMaps[i];
 			}
 			ImageAttributes attr = new ImageAttributes();
-            attr.SetRemapTable(tempA);
+            attr.SetRemapTable(remapTable);
   
-			g.DrawImage(NASPicture, new Rectangle(0, 0, graphWidth, graphHeight), 0, 0, NASPicture.Width, NASPicture.Height, GraphicsUnit.Pixel, attr);
+			g.DrawImage(mapPicture, new Rectangle(0, 0, graphWidth, graphHeight), 0, 0, mapPicture.Width, mapPicture.Height, GraphicsUnit.Pixel, attr);
 
             #region AddLabels
             /////////////////////
@@ -365,18 +365,18 @@ namespace ChartControl
 								// The integer product is divided before the half width is
 								// subtracted. With X 500, a picture 1000 wide and graphWidth 400,
 								// this gives 200 minus half the label width.
-								int X = Convert.ToInt32((int)dr["X"] * graphWidth / NASPicture.Width - sizef.Width / 2); //find the position
+								int X = Convert.ToInt32((int)dr["X"] * graphWidth / mapPicture.Width - sizef.Width / 2); //find the position
 								// Name labels sit above the point, and value labels start at the
 								// point and go below it.
-								int Y = Convert.ToInt32((int)dr["Y"] * graphHeight / NASPicture.Height - sizef.Height);
+								int Y = Convert.ToInt32((int)dr["Y"] * graphHeight / mapPicture.Height - sizef.Height);
 								g.DrawString(label, LabelsFont, blackBrush, new PointF(X, Y)); //place it
 							}
 							if (ValueLabelsFormatString != null && ValueLabelsFormatString != string.Empty) // if value labels are set
 							{
 								string text = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[0]]));
 								SizeF sizef = g.MeasureString(text, LabelsFont);
-								int X = Convert.ToInt32((int)dr["X"] * graphWidth / NASPicture.Width - sizef.Width / 2);
-								int Y = Convert.ToInt32((int)dr["Y"] * graphHeight / NASPicture.Height);
+								int X = Convert.ToInt32((int)dr["X"] * graphWidth / mapPicture.Width - sizef.Width / 2);
+								int Y = Convert.ToInt32((int)dr["Y"] * graphHeight / mapPicture.Height);
 								g.DrawString(text, LabelsFont, blackBrush, new PointF(X, Y));
 							}
 							// Removing the row means a repeated ID is labelled only once. If
@@ -395,7 +395,7 @@ namespace ChartControl
 			// A picture read from its file here is released, so the file is not kept locked.
 			if (WinUserImage == null)
 			{
-				NASPicture.Dispose();
+				mapPicture.Dispose();
 			}
 
 			return graphImg;
@@ -466,9 +466,9 @@ namespace ChartControl
                     graphImg = new Bitmap(graphWidth, graphHeight);
                     g = Graphics.FromImage(graphImg);
                     g.SmoothingMode = smoothingMode;
-                    Image NASAImage = Image.FromFile(userImagePath); //image may be very very large
-                    g.DrawImage(NASAImage, new Rectangle(0, 0, graphWidth, graphHeight), 0, 0, NASAImage.Width, NASAImage.Height, GraphicsUnit.Pixel);
-                    NASAImage.Dispose();
+                    Image userPicture = Image.FromFile(userImagePath); //image may be very very large
+                    g.DrawImage(userPicture, new Rectangle(0, 0, graphWidth, graphHeight), 0, 0, userPicture.Width, userPicture.Height, GraphicsUnit.Pixel);
+                    userPicture.Dispose();
                 }
             }
             else //Windows Control
@@ -483,10 +483,10 @@ namespace ChartControl
             #endregion
             #region Color and Category Setup
             //////////////////////////////////
-            Brush[] Brushes = new SolidBrush[col.Count];
+            Brush[] markerBrushes = new SolidBrush[col.Count];
             for (int i = 0; i < col.Count; i++)
             {
-                Brushes[i] = new SolidBrush(col[i]);
+                markerBrushes[i] = new SolidBrush(col[i]);
             }
             Image[] imgList;
             if (windowsControl)
@@ -511,7 +511,7 @@ namespace ChartControl
                     imgList[i] = Image.FromFile(pointImagesReal[i].Image);
                 }
             }
-            Brush shadowImage = new SolidBrush(Color.FromArgb(100, Color.Black));
+            Brush shadowBrush = new SolidBrush(Color.FromArgb(100, Color.Black));
             Brush blackBrush = new SolidBrush(Color.Black);
             Pen blackPen = new Pen(Color.Black, 1);
             #endregion
@@ -534,7 +534,7 @@ namespace ChartControl
                 // A shadow is drawn only under square markers, never under image markers.
                 if (ShadowIsDrawn && imgList.Length == 0)
                 {
-                    g.FillRectangle(shadowImage, new Rectangle(posX - 3 + ShadowOffset.X, posY - 3 - ShadowOffset.Y, 7, 7));
+                    g.FillRectangle(shadowBrush, new Rectangle(posX - 3 + ShadowOffset.X, posY - 3 - ShadowOffset.Y, 7, 7));
                 }
                 //Draw Images
                 if (imgList.Length == 0)
@@ -543,11 +543,11 @@ namespace ChartControl
                     {
                         int indexCat = IDCategories.IndexOf(data.Rows[i][IDCategory].ToString());
                         // Each square marker is 7x7, centred on the point from posX-3 to posX+3.
-                        g.FillRectangle(Brushes[indexCat % col.Count], new Rectangle(posX - 3, posY - 3, 7, 7));
+                        g.FillRectangle(markerBrushes[indexCat % col.Count], new Rectangle(posX - 3, posY - 3, 7, 7));
                     }
                     else
                     {
-                        g.FillRectangle(Brushes[0], new Rectangle(posX - 3, posY - 3, 7, 7));
+                        g.FillRectangle(markerBrushes[0], new Rectangle(posX - 3, posY - 3, 7, 7));
                     }
                     g.DrawRectangle(blackPen, new Rectangle(posX - 3, posY - 3, 7, 7));
                     if (XAxisLabels != null && XAxisLabels != string.Empty)

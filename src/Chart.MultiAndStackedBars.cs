@@ -145,13 +145,13 @@ namespace ChartControl
 
             // This matrix leaves RGB unchanged and multiplies only alpha by effectopacity, so the
             // light overlay is blended over the bar colour.
-            float[][] ptsArray ={ new float[] {1, 0, 0, 0, 0},
+            float[][] matrixItems ={ new float[] {1, 0, 0, 0, 0},
                new float[] {0, 1, 0, 0, 0},
                new float[] {0, 0, 1, 0, 0},
                new float[] {0, 0, 0, (float)effectopacity, 0},
                new float[] {0, 0, 0, 0, 1}};
 
-            ColorMatrix colorMatrix = new ColorMatrix(ptsArray);
+            ColorMatrix colorMatrix = new ColorMatrix(matrixItems);
             ImageAttributes imageAttributes = new ImageAttributes();
 
             imageAttributes.SetColorMatrix(
@@ -161,7 +161,7 @@ namespace ChartControl
 
             HotSpotCollection hsc = new HotSpotCollection();
             Image imgLight = LoadImage(String.Format("light{0}.png", effect));
-            Image imgGreyLight = LoadImage("barShadow.png");
+            Image imgShadow = LoadImage("barShadow.png");
             for (i = 0; i < nrRows; i++)
             {
                 for (j = 0; j < nrBars; j++)
@@ -202,10 +202,10 @@ namespace ChartControl
                             {
                                 // A bar shorter than the shadow image gets a cropped shadow; a
                                 // taller one gets the whole image stretched.
-                                if (height < imgGreyLight.Height)
-                                    g1.DrawImage(imgGreyLight, new Rectangle(posX + ShadowOffset.X, y + ShadowOffset.Y, barWidth, height - ShadowOffset.Y),
-                                    new Rectangle(0, 0, imgGreyLight.Width, height - ShadowOffset.Y), GraphicsUnit.Pixel);
-                                else g1.DrawImage(imgGreyLight, new Rectangle(posX + ShadowOffset.X, y + ShadowOffset.Y, barWidth, height - ShadowOffset.Y));
+                                if (height < imgShadow.Height)
+                                    g1.DrawImage(imgShadow, new Rectangle(posX + ShadowOffset.X, y + ShadowOffset.Y, barWidth, height - ShadowOffset.Y),
+                                    new Rectangle(0, 0, imgShadow.Width, height - ShadowOffset.Y), GraphicsUnit.Pixel);
+                                else g1.DrawImage(imgShadow, new Rectangle(posX + ShadowOffset.X, y + ShadowOffset.Y, barWidth, height - ShadowOffset.Y));
                             }
                             g1.FillRectangle(brush[j], posX, y, barWidth, height);
                             g1.DrawImage(imgLight, new Rectangle(posX, y, barWidth, height), 0, 0, imgLight.Width, imgLight.Height, GraphicsUnit.Pixel, imageAttributes);
@@ -218,10 +218,10 @@ namespace ChartControl
                         else
                         {
                             if (ShadowIsDrawn)
-                                if (-height < imgGreyLight.Height)
-                                    g1.DrawImage(imgGreyLight, new Rectangle(posX + ShadowOffset.X, y + height + ShadowOffset.Y, barWidth, -height - ShadowOffset.Y),
-                                        new Rectangle(0, 0, imgGreyLight.Width, -height - ShadowOffset.Y), GraphicsUnit.Pixel);
-                                else g1.DrawImage(imgGreyLight, new Rectangle(posX + ShadowOffset.X, y + height + ShadowOffset.Y, barWidth, -height - ShadowOffset.Y));
+                                if (-height < imgShadow.Height)
+                                    g1.DrawImage(imgShadow, new Rectangle(posX + ShadowOffset.X, y + height + ShadowOffset.Y, barWidth, -height - ShadowOffset.Y),
+                                        new Rectangle(0, 0, imgShadow.Width, -height - ShadowOffset.Y), GraphicsUnit.Pixel);
+                                else g1.DrawImage(imgShadow, new Rectangle(posX + ShadowOffset.X, y + height + ShadowOffset.Y, barWidth, -height - ShadowOffset.Y));
                             g1.FillRectangle(brush[j], posX, y + height, barWidth, -height);
                             g1.DrawImage(imgLight, new Rectangle(posX, y + height, barWidth, -height), 0, 0, imgLight.Width, imgLight.Height, GraphicsUnit.Pixel, imageAttributes);
                             
@@ -231,16 +231,16 @@ namespace ChartControl
 
                         #region Hotspot
                         //Save the current rectangle
-                        RectangleHotSpot hs2 = new RectangleHotSpot();
+                        RectangleHotSpot hotSpot = new RectangleHotSpot();
 
-                        if (XAxisLabels != string.Empty && XAxisLabels != null) hs2.AlternateText = data.Rows[i][XAxisLabels].ToString();
+                        if (XAxisLabels != string.Empty && XAxisLabels != null) hotSpot.AlternateText = data.Rows[i][XAxisLabels].ToString();
 
-                        hs2.PostBackValue = getID(i) + "|" + x[j].str + "|" + i;
-                        hs2.Left = posX;
-                        hs2.Right = posX + barWidth;
-                        hs2.Top = y + graphstartsY;
-                        hs2.Bottom = y + height + graphstartsY;
-                        hsc.Add(hs2);
+                        hotSpot.PostBackValue = getID(i) + "|" + x[j].str + "|" + i;
+                        hotSpot.Left = posX;
+                        hotSpot.Right = posX + barWidth;
+                        hotSpot.Top = y + graphstartsY;
+                        hotSpot.Bottom = y + height + graphstartsY;
+                        hsc.Add(hotSpot);
                         #endregion
                     }//End If	
                 }//End For (j)
@@ -308,7 +308,7 @@ namespace ChartControl
             g1.Dispose();
             imageAttributes.Dispose();
             imgLight.Dispose();
-            imgGreyLight.Dispose();
+            imgShadow.Dispose();
             foreach (Brush barBrush in brush)
                 barBrush.Dispose();
             return b; //return the canvas
@@ -438,13 +438,13 @@ namespace ChartControl
             }//End For (i)
 
             #region Draw Graph
-            float[][] ptsArray ={ new float[] {1, 0, 0, 0, 0},
+            float[][] matrixItems ={ new float[] {1, 0, 0, 0, 0},
                new float[] {0, 1, 0, 0, 0},
                new float[] {0, 0, 1, 0, 0},
                new float[] {0, 0, 0, (float) effectopacity, 0},
                new float[] {0, 0, 0, 0, 1}};
 
-            ColorMatrix colorMatrix = new ColorMatrix(ptsArray);
+            ColorMatrix colorMatrix = new ColorMatrix(matrixItems);
 
             ImageAttributes imageAttributes = new ImageAttributes();
 
@@ -455,7 +455,7 @@ namespace ChartControl
 
             HotSpotCollection hsc = new HotSpotCollection();
             Image imgLight = LoadImage(String.Format("light{0}.png", effect));
-            Image imgGreyLight = LoadImage("barShadow.png");
+            Image imgShadow = LoadImage("barShadow.png");
             // The first pass over the series only measures the stack: it leaves the total height
             // in currUnitPosY and the top in currPosY, so one shadow can be drawn behind the whole
             // stack before any segment.
@@ -482,11 +482,11 @@ namespace ChartControl
                 int currPosX = Convert.ToInt32((i + 0.5) * presetWidth) + offsetYLeft;
 
                 if (ShadowIsDrawn)
-                    if (currUnitPosY < imgGreyLight.Height)
-                        g1.DrawImage(imgGreyLight, new Rectangle(currPosX + ShadowOffset.X, currPosY + ShadowOffset.Y, barWidth, (int)currUnitPosY - ShadowOffset.Y),
-                        new Rectangle(0, 0, imgGreyLight.Width, (int)currUnitPosY - ShadowOffset.Y), GraphicsUnit.Pixel);
+                    if (currUnitPosY < imgShadow.Height)
+                        g1.DrawImage(imgShadow, new Rectangle(currPosX + ShadowOffset.X, currPosY + ShadowOffset.Y, barWidth, (int)currUnitPosY - ShadowOffset.Y),
+                        new Rectangle(0, 0, imgShadow.Width, (int)currUnitPosY - ShadowOffset.Y), GraphicsUnit.Pixel);
                     else
-                        g1.DrawImage(imgGreyLight, new Rectangle(currPosX + ShadowOffset.X, currPosY + ShadowOffset.Y, barWidth, (int)currUnitPosY - ShadowOffset.Y));
+                        g1.DrawImage(imgShadow, new Rectangle(currPosX + ShadowOffset.X, currPosY + ShadowOffset.Y, barWidth, (int)currUnitPosY - ShadowOffset.Y));
 
                 // Resets the cumulative height so the second pass draws from the baseline again.
                 currUnitPosY = 0;
@@ -548,7 +548,7 @@ namespace ChartControl
             g1.Dispose();
             imageAttributes.Dispose();
             imgLight.Dispose();
-            imgGreyLight.Dispose();
+            imgShadow.Dispose();
             foreach (Brush barBrush in brush)
                 barBrush.Dispose();
             return b; //return the canvas

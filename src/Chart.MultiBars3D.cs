@@ -133,8 +133,8 @@ namespace ChartControl
 
             #region Create the brushes for the bars' faces
             Brush[] barBrush = new Brush[nrData];
+            Brush[] barBrushSide = new Brush[nrData];
             Brush[] barBrushTop = new Brush[nrData];
-            Brush[] barBrushBack = new Brush[nrData];
             for (int i = 0; i < nrData; i++)
             {
                 // Colors repeat when there are more series than colors.
@@ -142,10 +142,10 @@ namespace ChartControl
                 barBrush[i] = new SolidBrush(Color.FromArgb(alpha, c));
                 // Three-quarter alpha, with integer math (255 gives 191). This brush fills the
                 // right side face.
-                barBrushTop[i] = new SolidBrush(Color.FromArgb(alpha * 3 / 4, c));
+                barBrushSide[i] = new SolidBrush(Color.FromArgb(alpha * 3 / 4, c));
                 // Half alpha (255 gives 127). This brush fills the top face of a positive bar and
                 // the baseline end of a negative bar.
-                barBrushBack[i] = new SolidBrush(Color.FromArgb(alpha / 2, c));
+                barBrushTop[i] = new SolidBrush(Color.FromArgb(alpha / 2, c));
             }
             #endregion
 
@@ -174,7 +174,7 @@ namespace ChartControl
             #endregion
             
             
-            System.Web.UI.WebControls.HotSpotCollection chotspotcol =
+            System.Web.UI.WebControls.HotSpotCollection hotSpots =
                                 new HotSpotCollection();
             
             System.Drawing.Image effectImg = LoadImage(string.Format("light{0}.png", effect));
@@ -265,7 +265,7 @@ namespace ChartControl
                                 0, 0, effectImg.Width, effectImg.Height,
                                 GraphicsUnit.Pixel,
                                 ImageAtt);
-                            Point[] mid1 = {
+                            Point[] sideFace = {
                                 new Point(bX+bWidth,bY),
                                 new Point(bX+bWidth,bY + bHeight),
                                 new Point(bX+bWidth+bDepth,bY + bHeight - bDepth),
@@ -275,29 +275,29 @@ namespace ChartControl
                             // With three points, DrawImage maps the image's upper-left,
                             // upper-right and lower-left corners onto them, which skews the light
                             // image onto the slanted face.
-                            Point[] outside1 = {	mid1[0],
-                                                    mid1[3],
-                                                     mid1[1]};
+                            Point[] sideLight = {	sideFace[0],
+                                                    sideFace[3],
+                                                     sideFace[1]};
 
-                            GraphicsChart.FillPolygon(barBrushTop[j], mid1);
-                            GraphicsChart.DrawImage(effectImg, outside1,
+                            GraphicsChart.FillPolygon(barBrushSide[j], sideFace);
+                            GraphicsChart.DrawImage(effectImg, sideLight,
                                 new System.Drawing.Rectangle(0, 0, effectImg.Width, effectImg.Height),
                                 GraphicsUnit.Pixel, ImageAtt);
 
 
-                            Point[] mid2 =  {
+                            Point[] topFace =  {
                                                 new Point(bX+bWidth,bY),
                                                 new Point(bX+bWidth+bDepth,bY-bDepth),
                                                 new Point(bX+bDepth,bY-bDepth),
                                                 new Point(bX,bY)
                                             };
 
-                            Point[] outside2 = {    mid2[0],
-                                                    mid2[3],
-                                                     mid2[1]};
+                            Point[] topLight = {    topFace[0],
+                                                    topFace[3],
+                                                     topFace[1]};
 
-                            GraphicsChart.FillPolygon(barBrushBack[j], mid2);
-                            GraphicsChart.DrawImage(effectImg, outside2,
+                            GraphicsChart.FillPolygon(barBrushTop[j], topFace);
+                            GraphicsChart.DrawImage(effectImg, topLight,
                                 new System.Drawing.Rectangle(0, 0, effectImg.Width, effectImg.Height),
                                 GraphicsUnit.Pixel, ImageAtt);
 
@@ -310,34 +310,34 @@ namespace ChartControl
                                 new Rectangle(bX, bY + bHeight, bWidth, -(bHeight)),
                                 0, 0, effectImg.Width, effectImg.Height,
                                 GraphicsUnit.Pixel, ImageAtt);
-                            Point[] mid1 = {
+                            Point[] sideFace = {
                                     new Point(bX + bWidth, bY),
                                     new Point(bX + bWidth, bY + bHeight),
                                     new Point(bX + bWidth + bDepth, bY + bHeight - bDepth),
                                     new Point(bX + bWidth + bDepth, bY - bDepth)
                                 };
-                            Point[] outside1 = {	mid1[0],
-                                                    mid1[3],
-                                                     mid1[1]};
+                            Point[] sideLight = {	sideFace[0],
+                                                    sideFace[3],
+                                                     sideFace[1]};
 
-                            GraphicsChart.FillPolygon(barBrushTop[j], mid1);
-                            GraphicsChart.DrawImage(effectImg, outside1,
+                            GraphicsChart.FillPolygon(barBrushSide[j], sideFace);
+                            GraphicsChart.DrawImage(effectImg, sideLight,
                                 new System.Drawing.Rectangle(0, 0, effectImg.Width, effectImg.Height),
                                 GraphicsUnit.Pixel, ImageAtt);
 
                             // For a negative bar the top face sits at the baseline end, bY +
                             // bHeight, which is the upper end on screen.
-                            Point[] mid2 = { new Point(bX+ bWidth,bY+ bHeight),
+                            Point[] topFace = { new Point(bX+ bWidth,bY+ bHeight),
                                              new Point(bX+ bWidth + bDepth, bY +bHeight- bDepth),
                                              new Point(bX+ bDepth, bY +bHeight- bDepth),
                                              new Point(bX, bY +bHeight) };
 
-                            Point[] outside2 = {	mid2[0],
-                                                    mid2[3],
-                                                     mid2[1]};
+                            Point[] topLight = {	topFace[0],
+                                                    topFace[3],
+                                                     topFace[1]};
 
-                            GraphicsChart.FillPolygon(barBrushBack[j], mid2);
-                            GraphicsChart.DrawImage(effectImg, outside2,
+                            GraphicsChart.FillPolygon(barBrushTop[j], topFace);
+                            GraphicsChart.DrawImage(effectImg, topLight,
                                 new System.Drawing.Rectangle(0, 0, effectImg.Width, effectImg.Height),
                                 GraphicsUnit.Pixel, ImageAtt);
                         }
@@ -387,7 +387,7 @@ namespace ChartControl
                         // Only the vertical edges are shifted, by graphstartsY.
                         hs.Top = bY + graphstartsY;
                         hs.Bottom = bY + bHeight + graphstartsY;
-                        chotspotcol.Add(hs);
+                        hotSpots.Add(hs);
                         #endregion
                     }
                 }
@@ -416,10 +416,10 @@ namespace ChartControl
 
             //save the hotspots to the session
             if (HttpContext.Current != null)
-                HttpContext.Current.Session[rez] = chotspotcol;
+                HttpContext.Current.Session[rez] = hotSpots;
             else
                 if (colectieHotspoturi != null)
-                    this.colectieHotspoturi = chotspotcol;
+                    this.colectieHotspoturi = hotSpots;
 
             GraphicsChart.Dispose();
             ImageAtt.Dispose();
@@ -428,8 +428,8 @@ namespace ChartControl
             for (int i = 0; i < nrData; i++)
             {
                 barBrush[i].Dispose();
+                barBrushSide[i].Dispose();
                 barBrushTop[i].Dispose();
-                barBrushBack[i].Dispose();
             }
             return BitmapChart;
         }

@@ -57,11 +57,11 @@ namespace ChartControl
                 int offsetXLeft = ComputeYAxisSpace(g, max);
                 graphWidth -= offsetXLeft;
 
-                // One extra slot is reserved. Together with negativeWidthOverFlow of half a slot,
+                // One extra slot is reserved. Together with halfBarWidth of half a slot,
                 // point i lands at about (i + 1) * barWidth. Example: graphWidth 500 and 4 rows
                 // give barWidth 100 and points at 100, 200, 300 and 400 past offsetXLeft.
                 double barWidth = graphWidth / (nrBars + 1.0f);
-                int negativeWidthOverFlow = Convert.ToInt32(barWidth / 2);
+                int halfBarWidth = Convert.ToInt32(barWidth / 2);
                 int offsetYTop = 10;
                 // The x-axis label space depends on the slot width, so this call must follow the
                 // barWidth calculation.
@@ -71,7 +71,7 @@ namespace ChartControl
                    
                 drawYAxis(g, min, max, offsetYTop, offsetYBottom, offsetXLeft, 0);
                     
-                drawXAxis(g, offsetXLeft, (float)barWidth,0,graphHeight,offsetYTop, Convert.ToInt32(barWidth / 2.0), true);
+                drawXAxis(g, offsetXLeft, (float)barWidth,0,graphHeight,offsetYTop, halfBarWidth, true);
                     
 
 //------------------------------------DRAW MULTISURFACE CHART----------------
@@ -115,7 +115,7 @@ namespace ChartControl
                         }
 
 
-                        int pointx = Convert.ToInt32((i + .5f) * (barWidth) + negativeWidthOverFlow) + offsetXLeft;
+                        int pointx = Convert.ToInt32((i + .5f) * (barWidth) + halfBarWidth) + offsetXLeft;
                         int pointy = (graphHeight - ysize) + offsetYTop;
                         // The first point only records its position. Each later point closes a
                         // quadrilateral from the previous point down to the baseline, so n rows
@@ -177,7 +177,7 @@ namespace ChartControl
                             }
 
 
-                            int pointx = Convert.ToInt32((i + .5f) * (barWidth) + negativeWidthOverFlow) + offsetXLeft;
+                            int pointx = Convert.ToInt32((i + .5f) * (barWidth) + halfBarWidth) + offsetXLeft;
                             int pointy = (graphHeight - ysize) + offsetYTop;
                             string vtext = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[j]]));
                             SizeF vsize = g.MeasureString(vtext, ValueLabelsFont);
@@ -238,7 +238,7 @@ namespace ChartControl
             graphWidth -= offsetXLeft;
 
             double barWidth = graphWidth / (nrBars + 1.0f);
-            int negativeWidthOverFlow = Convert.ToInt32(barWidth / 2);
+            int halfBarWidth = Convert.ToInt32(barWidth / 2);
 
             int offsetYTop = 10;
             offsetYBottom = ComputeXAxisSpace(g, Convert.ToInt32(barWidth));
@@ -246,7 +246,7 @@ namespace ChartControl
             graphHeight -= offsetYBottom + offsetYTop;
 
             drawYAxis(g, min, max, offsetYTop, offsetYBottom, offsetXLeft, 0);
-            drawXAxis(g, offsetXLeft, (float)barWidth, 0, graphHeight, offsetYTop, Convert.ToInt32(barWidth / 2.0), true);
+            drawXAxis(g, offsetXLeft, (float)barWidth, 0, graphHeight, offsetYTop, halfBarWidth, true);
 
 
             //------------------------------------DRAW MULTILINE CHART----------------
@@ -285,7 +285,7 @@ namespace ChartControl
                         }
 
 
-                        int pointx = Convert.ToInt32((i + .5f) * (barWidth) + negativeWidthOverFlow) + offsetXLeft;
+                        int pointx = Convert.ToInt32((i + .5f) * (barWidth) + halfBarWidth) + offsetXLeft;
                         int pointy = (graphHeight - ysize) + offsetYTop;
                         if(ShadowIsDrawn == true)
                         {
@@ -366,7 +366,7 @@ namespace ChartControl
                             }
 
 
-                            int pointx = Convert.ToInt32((i + .5f) * (barWidth) + negativeWidthOverFlow) + offsetXLeft;
+                            int pointx = Convert.ToInt32((i + .5f) * (barWidth) + halfBarWidth) + offsetXLeft;
                             int pointy = (graphHeight - ysize) + offsetYTop;
                             string vtext = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[j]]));
                             SizeF vsize = g.MeasureString(vtext, ValueLabelsFont);
@@ -440,7 +440,7 @@ namespace ChartControl
 
             // The nrx extra slots leave room on the right for the depth shift of the back series.
             double barWidth = graphWidth / (nrBars + nrx * 1.0f);
-            int negativeWidthOverFlow = Convert.ToInt32(barWidth / 2);
+            int halfBarWidth = Convert.ToInt32(barWidth / 2);
 
             // Each series takes one zOffset of depth. The total depth, nrx * zOffset, is reserved
             // above the plot and passed to both axes.
@@ -453,7 +453,7 @@ namespace ChartControl
             graphHeight -= offsetYBottom + offsetYTop;
 
             drawYAxis(g, min, max, offsetYTop, offsetYBottom, offsetXLeft, nrx * zOffset);
-            drawXAxis(g, offsetXLeft, (float)barWidth, nrx * zOffset, graphHeight, offsetYTop, Convert.ToInt32(barWidth / 2.0), true);
+            drawXAxis(g, offsetXLeft, (float)barWidth, nrx * zOffset, graphHeight, offsetYTop, halfBarWidth, true);
 
 
 
@@ -488,7 +488,7 @@ namespace ChartControl
                     }
 
 
-                    int pointx = Convert.ToInt32((i + .5f) * (barWidth) + negativeWidthOverFlow) + offsetXLeft;
+                    int pointx = Convert.ToInt32((i + .5f) * (barWidth) + halfBarWidth) + offsetXLeft;
                     int pointy = (graphHeight - ysize) + offsetYTop;
 
                     if (lastPointx != int.MinValue)
@@ -546,7 +546,7 @@ namespace ChartControl
                         }
 
 
-                        int pointx = Convert.ToInt32((i + .5f) * (barWidth) + negativeWidthOverFlow) + offsetXLeft;
+                        int pointx = Convert.ToInt32((i + .5f) * (barWidth) + halfBarWidth) + offsetXLeft;
                         int pointy = (graphHeight - ysize) + offsetYTop;
                         string vtext = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[j]]));
                         SizeF vsize = g.MeasureString(vtext, ValueLabelsFont);

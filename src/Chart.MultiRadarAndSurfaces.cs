@@ -51,8 +51,8 @@ namespace ChartControl {
             if (yMin > 0)
                 yMin = 0;
 
-            Bitmap imgMap = new Bitmap(graphWidth, graphHeight);
-            Graphics gr = Graphics.FromImage(imgMap);
+            Bitmap img = new Bitmap(graphWidth, graphHeight);
+            Graphics gr = Graphics.FromImage(img);
             gr.SmoothingMode = smoothingMode;
 
             // The radius leaves 40 pixels around the smaller side. For example, 400x300 gives R =
@@ -193,7 +193,7 @@ namespace ChartControl {
             shadowpen.Dispose();
             spokesPen.Dispose();
             gp.Dispose();
-            return imgMap;
+            return img;
         }
 
         /// <summary>
@@ -235,8 +235,8 @@ namespace ChartControl {
 
 
 
-            Bitmap imgMap = new Bitmap(graphWidth, graphHeight);
-            Graphics gr = Graphics.FromImage(imgMap);
+            Bitmap img = new Bitmap(graphWidth, graphHeight);
+            Graphics gr = Graphics.FromImage(img);
             gr.SmoothingMode = smoothingMode;
             // get number of pixels needed for drawing the XAxis labels
             int offsetYAxis = ComputeYAxisSpace(gr, yMax);
@@ -260,7 +260,7 @@ namespace ChartControl {
             drawYAxis(gr, yMin, yMax, offsetYTop, offsetYBottom, offsetYAxis, 0);
 
             // DRAW X AXIS
-            drawXAxis(gr, offsetYAxis, (float)xSpace, 0, graphHeight, offsetYTop, Convert.ToInt32(xSpace / 2), true);
+            drawXAxis(gr, offsetYAxis, (float)xSpace, 0, graphHeight, offsetYTop, halfSpace, true);
 
 
             Brush colBrush = new SolidBrush(Color.FromArgb(alpha, col[0]));
@@ -349,7 +349,7 @@ namespace ChartControl {
             colBrush.Dispose();
             shadowBrush.Dispose();
             gp.Dispose();
-            return imgMap;
+            return img;
 
         }
 
@@ -392,8 +392,8 @@ namespace ChartControl {
 
 
 
-            Bitmap imgMap = new Bitmap(graphWidth, graphHeight);
-            Graphics gr = Graphics.FromImage(imgMap);
+            Bitmap img = new Bitmap(graphWidth, graphHeight);
+            Graphics gr = Graphics.FromImage(img);
             gr.SmoothingMode = smoothingMode;
 
   
@@ -566,7 +566,7 @@ namespace ChartControl {
             shadowBrush.Dispose();
             black.Dispose();
             gp.Dispose();
-            return imgMap;
+            return img;
         }
     }
 }

@@ -120,7 +120,7 @@ namespace ChartControl
 
                 // Prepare Light Effect;
 
-                float[][] array = { new float[] { 1, 0, 0, 0, 0 },
+                float[][] matrixItems = { new float[] { 1, 0, 0, 0, 0 },
 				      new float[] { 0, 1, 0, 0, 0 },
 				      new float[] { 0, 0, 1, 0, 0 },
 				      new float[] { 0, 0, 0, (float) effectopacity, 0 },
@@ -131,10 +131,10 @@ namespace ChartControl
 
                 // Only the alpha row is scaled, so the light image keeps its colours and is
                 // blended at effectopacity.
-                ColorMatrix matrix = new ColorMatrix(array);
+                ColorMatrix matrix = new ColorMatrix(matrixItems);
                 ImageAttributes attributes = new ImageAttributes();
                 attributes.SetColorMatrix(matrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-                HotSpotCollection ColectieHotspoturi = new HotSpotCollection();
+                HotSpotCollection hotSpots = new HotSpotCollection();
 
                 System.Drawing.Image bImage = LoadImage(string.Format("light{0}.png", effect));
                 System.Drawing.Image bsImage = LoadImage("barShadow.png");
@@ -209,7 +209,7 @@ namespace ChartControl
 
 
                         // Side face: the front's right edge shifted right and up by offset3D.
-                        Point[] array3 ={
+                        Point[] sideFace ={
                         new Point (xCoord+barWidth,currentHeight),
                         new Point (xCoord+barWidth,currentHeight+curHeight),
                         new Point (xCoord+barWidth+offset3D,currentHeight+curHeight-offset3D),
@@ -219,29 +219,29 @@ namespace ChartControl
                         // DrawImage with three points maps the source's upper-left, upper-right
                         // and lower-left corners. This skews the light image onto the
                         // parallelogram.
-                        Point[] ImagePointsArrayArray3 = {new Point (array3[0].X,array3[0].Y),new Point (array3[3].X,array3[3].Y)
-                                                     ,new Point (array3[1].X,array3[1].Y)};
+                        Point[] sideLight = {new Point (sideFace[0].X,sideFace[0].Y),new Point (sideFace[3].X,sideFace[3].Y)
+                                                     ,new Point (sideFace[1].X,sideFace[1].Y)};
 
 
-                        g.FillPolygon(left[i], array3);
+                        g.FillPolygon(left[i], sideFace);
                         // A segment of no height has a flat side face, onto which the light cannot
                         // be mapped (libgdiplus aborts the process).
                         if (curHeight != 0)
-                            g.DrawImage(bImage, ImagePointsArrayArray3, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
+                            g.DrawImage(bImage, sideLight, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
 
 
-                        Point[] array2 ={
+                        Point[] topFace ={
                         new Point (xCoord+barWidth,currentHeight),
                         new Point (xCoord+barWidth+offset3D,currentHeight-offset3D),
                        	new Point(xCoord+offset3D,currentHeight-offset3D),
                         new Point (xCoord,currentHeight)
                        	};
-                        Point[] ImagePointsArray = {new Point (array2[0].X,array2[0].Y),new Point (array2[3].X,array2[3].Y)
-                                                     ,new Point (array2[1].X,array2[1].Y)};
+                        Point[] topLight = {new Point (topFace[0].X,topFace[0].Y),new Point (topFace[3].X,topFace[3].Y)
+                                                     ,new Point (topFace[1].X,topFace[1].Y)};
 
 
-                        g.FillPolygon(top[i], array2);
-                        g.DrawImage(bImage, ImagePointsArray, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
+                        g.FillPolygon(top[i], topFace);
+                        g.DrawImage(bImage, topLight, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
 
 
                         yOffset += curHeight;
@@ -278,7 +278,7 @@ namespace ChartControl
                         hotSpot.Right = xCoord + barWidth + offset3D;
                         hotSpot.Top = currentHeight + graphstartsY;
                         hotSpot.Bottom = currentHeight + curHeight + graphstartsY;
-                        ColectieHotspoturi.Add(hotSpot);
+                        hotSpots.Add(hotSpot);
 
                     }
                 }
@@ -287,12 +287,12 @@ namespace ChartControl
                 // replaced only when it already holds a collection, and a null field stays null.
                 if (HttpContext.Current != null)
                 {
-                    HttpContext.Current.Session[rez] = ColectieHotspoturi;
+                    HttpContext.Current.Session[rez] = hotSpots;
                 }
                 else
                 {
                     if (colectieHotspoturi != null)
-                        colectieHotspoturi = ColectieHotspoturi;
+                        colectieHotspoturi = hotSpots;
                 }
 
                 g.Dispose();
@@ -383,7 +383,7 @@ namespace ChartControl
 
             // Prepare Light Effect;
 
-            float[][] array = { new float[] { 1, 0, 0, 0, 0 },
+            float[][] matrixItems = { new float[] { 1, 0, 0, 0, 0 },
 				      new float[] { 0, 1, 0, 0, 0 },
 				      new float[] { 0, 0, 1, 0, 0 },
 				      new float[] { 0, 0, 0, (float) effectopacity, 0 },
@@ -392,10 +392,10 @@ namespace ChartControl
 
 
 
-            ColorMatrix matrix = new ColorMatrix(array);
+            ColorMatrix matrix = new ColorMatrix(matrixItems);
             ImageAttributes attributes = new ImageAttributes();
             attributes.SetColorMatrix(matrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-            HotSpotCollection ColectieHotspoturi = new HotSpotCollection();
+            HotSpotCollection hotSpots = new HotSpotCollection();
 
 
             System.Drawing.Image bImage = LoadImage(string.Format("light{0}.png", effect));
@@ -451,35 +451,35 @@ namespace ChartControl
                     g.DrawImage(bImage, new Rectangle(xCoord, currentHeight, barWidth, curHeight), 0, 0, bImage.Width, bImage.Height, GraphicsUnit.Pixel, attributes);
 
 
-                    Point[] array3 ={
+                    Point[] sideFace ={
                         new Point (xCoord+barWidth,currentHeight),
                         new Point (xCoord+barWidth,currentHeight+curHeight),
                         new Point (xCoord+barWidth+offset3D,currentHeight+curHeight-offset3D),
                         new Point (xCoord+barWidth+offset3D,currentHeight-offset3D)
                                         };
 
-                    Point[] ImagePointsArrayArray3 = {new Point (array3[0].X,array3[0].Y),new Point (array3[3].X,array3[3].Y)
-                                                     ,new Point (array3[1].X,array3[1].Y)};
+                    Point[] sideLight = {new Point (sideFace[0].X,sideFace[0].Y),new Point (sideFace[3].X,sideFace[3].Y)
+                                                     ,new Point (sideFace[1].X,sideFace[1].Y)};
 
 
-                    g.FillPolygon(left[i], array3);
+                    g.FillPolygon(left[i], sideFace);
                     // As in drawStackedBars3D, a flat side face gets no light.
                     if (curHeight != 0)
-                        g.DrawImage(bImage, ImagePointsArrayArray3, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
+                        g.DrawImage(bImage, sideLight, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
 
 
-                    Point[] array2 ={
+                    Point[] topFace ={
                         new Point (xCoord+barWidth,currentHeight),
                         new Point (xCoord+barWidth+offset3D,currentHeight-offset3D),
                        	new Point(xCoord+offset3D,currentHeight-offset3D),
                         new Point (xCoord,currentHeight)
                        	};
-                    Point[] ImagePointsArray = { new Point(array2[0].X, array2[0].Y), new Point(array2[3].X, array2[3].Y)
-                                                     , new Point(array2[1].X, array2[1].Y)};
+                    Point[] topLight = { new Point(topFace[0].X, topFace[0].Y), new Point(topFace[3].X, topFace[3].Y)
+                                                     , new Point(topFace[1].X, topFace[1].Y)};
 
 
-                    g.FillPolygon(top[i], array2);
-                    g.DrawImage(bImage, ImagePointsArray, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
+                    g.FillPolygon(top[i], topFace);
+                    g.DrawImage(bImage, topLight, new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel, attributes);
 
 
                     yOffset += curHeight;
@@ -522,7 +522,7 @@ namespace ChartControl
                     hotSpot.Right = xCoord + barWidth + offset3D;
                     hotSpot.Top = currentHeight + graphstartsY;
                     hotSpot.Bottom = currentHeight + curHeight + graphstartsY;
-                    ColectieHotspoturi.Add(hotSpot);
+                    hotSpots.Add(hotSpot);
 
 
 
@@ -531,12 +531,12 @@ namespace ChartControl
             }
             if (HttpContext.Current != null)
             {
-                HttpContext.Current.Session[rez] = ColectieHotspoturi;
+                HttpContext.Current.Session[rez] = hotSpots;
             }
             else
             {
                 if (colectieHotspoturi != null)
-                    colectieHotspoturi = ColectieHotspoturi;
+                    colectieHotspoturi = hotSpots;
             }
             g.Dispose();
             attributes.Dispose();
@@ -598,11 +598,10 @@ namespace ChartControl
             xmlChart.CurrentPhase = Phase.Ellements;
             Pen BorderPen = new Pen(Color.Black);
 
-            // startY is the horizontal offset here and startX the vertical one. Example: 400 x 300
-            // gives size 290, startY 55, startX 5.
+            // The pie is centred: 400 x 300 gives size 290, startX 55, startY 5.
             int size = Math.Min(graphWidth, graphHeight) - 10;
-            int startY = (graphWidth - size) / 2;
-            int startX = (graphHeight - size) / 2;
+            int startX = (graphWidth - size) / 2;
+            int startY = (graphHeight - size) / 2;
             float currentAngle = 0;
 
             System.Drawing.Image bImage = LoadImage(string.Format("pieLight{0}.png", effect));
@@ -611,7 +610,7 @@ namespace ChartControl
             if (ShadowIsDrawn)
             {
                 // The shadow is 10 px larger than the pie and drawn first, so the slices cover it.
-                g.DrawImage(bsImage, new Rectangle(startY + ShadowOffset.X, startX - ShadowOffset.Y, size + 10, size + 10), new Rectangle(0, 0, bsImage.Width, bsImage.Height), GraphicsUnit.Pixel);
+                g.DrawImage(bsImage, new Rectangle(startX + ShadowOffset.X, startY - ShadowOffset.Y, size + 10, size + 10), new Rectangle(0, 0, bsImage.Width, bsImage.Height), GraphicsUnit.Pixel);
             }
             List<Label> Labels = new List<Label>();
             for (int i = 0; i < nrItems; i++)
@@ -625,12 +624,12 @@ namespace ChartControl
                 float currValueAngle = value > 0 ? (float)(value / total * 360) : 0;
 
                 using (SolidBrush sliceBrush = new SolidBrush(col[i % col.Count]))
-                    g.FillPie(sliceBrush, startY, startX, size, size, currentAngle, currValueAngle);
-                g.DrawPie(BorderPen, startY, startX, size, size, currentAngle, currValueAngle);
+                    g.FillPie(sliceBrush, startX, startY, size, size, currentAngle, currValueAngle);
+                g.DrawPie(BorderPen, startX, startY, size, size, currentAngle, currValueAngle);
 
                 // add the new bar to the code-behind control
                 xmlChart.AddDonut(-(currentAngle + currValueAngle) + 90, -currentAngle + 90,
-                    size / 2, 0, startY + size / 2, startX + size / 2,
+                    size / 2, 0, startX + size / 2, startY + size / 2,
                     col[i % col.Count], alpha, getNavigateUrl(getID(i) + "||" + i), 1, false, getToolTip(i));
 
                 if (ValueLabelsFormatString != null)
@@ -642,8 +641,8 @@ namespace ChartControl
                         SizeF labelsSize = g.MeasureString(sValue, ValueLabelsFont);
                         // Labels sit on the slice's middle angle at a third of the diameter from
                         // the centre. Example: size 290 gives 290 / 3 = 96 px.
-                        int x1 = Convert.ToInt32(startY + size / 2 + (size / 3) * Math.Cos((currentAngle + currValueAngle / 2) * Math.PI / 180));
-                        int y1 = Convert.ToInt32(startX + size / 2 + (size / 3) * Math.Sin((currentAngle + currValueAngle / 2) * Math.PI / 180));
+                        int x1 = Convert.ToInt32(startX + size / 2 + (size / 3) * Math.Cos((currentAngle + currValueAngle / 2) * Math.PI / 180));
+                        int y1 = Convert.ToInt32(startY + size / 2 + (size / 3) * Math.Sin((currentAngle + currValueAngle / 2) * Math.PI / 180));
 
                         Labels.Add(new Label(sValue, x1 - labelsSize.Width / 2.0f, y1 - labelsSize.Height / 2.0f + 1, labelsSize));
 
@@ -652,7 +651,7 @@ namespace ChartControl
             }
             Label.DrawList(Labels, g, ValueLabelsFont, Brushes.Black, graphWidth, graphHeight, 0, 0);
             // The light image is drawn last, so it also covers the slices and labels.
-            g.DrawImage(bImage, new Rectangle(startY, startX, size, size), new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel);
+            g.DrawImage(bImage, new Rectangle(startX, startY, size, size), new Rectangle(0, 0, bImage.Width, bImage.Height), GraphicsUnit.Pixel);
             g.Dispose();
             BorderPen.Dispose();
             return imag;

@@ -79,11 +79,11 @@ namespace ChartControl
             graphWidth -= offsetXLeft;
             cubeSize = graphWidth / (no + 1 + Percent3D);
             intCubeSize = Convert.ToInt32(cubeSize);
-            int cubeSizeAndAHalf = intCubeSize / 2;
+            int halfCube = intCubeSize / 2;
             percentOfCube = Convert.ToInt32(cubeSize * Percent3D);
 
             drawYAxis(g, minVal, maxVal, offsetYTop, offsetYBottom, offsetXLeft, percentOfCube);
-            drawXAxis(g, offsetXLeft, (float)cubeSize, percentOfCube, graphHeight, offsetYTop, cubeSizeAndAHalf, false);
+            drawXAxis(g, offsetXLeft, (float)cubeSize, percentOfCube, graphHeight, offsetYTop, halfCube, false);
             // The axes were drawn with the unshifted top. Only the areas below use the shifted
             // top.
             offsetYTop -= negativeOffset;
@@ -113,7 +113,7 @@ namespace ChartControl
 
             // The outer loop runs over series, one layer each, and the inner loop runs over data
             // rows.
-            for (int row = 0; row < noSeries; row++)
+            for (int seriesNo = 0; seriesNo < noSeries; seriesNo++)
             {
                 // Int32.MinValue marks "no previous point": the first data row only records its
                 // position, and drawing starts with the second. cyClose is this layer's baseline,
@@ -121,8 +121,8 @@ namespace ChartControl
                 // furthest back and is painted first, and later series cover it.
                 int prevX = Int32.MinValue,
                     prevY = Int32.MinValue,
-                    cyClose = offsetYTop + graphHeight - (noSeries - 1 - row) * percentOfCube;
-                for (int seriesNo = 0; seriesNo < no; seriesNo++)
+                    cyClose = offsetYTop + graphHeight - (noSeries - 1 - seriesNo) * percentOfCube;
+                for (int row = 0; row < no; row++)
                 {
                     int height = 0;
                     try
@@ -131,7 +131,7 @@ namespace ChartControl
                         // height, e.g. 50 / (100 − 0) × 400 = 200 px. A negative value gives a
                         // negative height, which lands below the baseline. If max equals min, the
                         // division throws, and the empty catch leaves the height at 0.
-                        height = Convert.ToInt32((Convert.ToDecimal(data.Rows[seriesNo][x[row]]) / (maxVal - minVal)) * graphHeight);
+                        height = Convert.ToInt32((Convert.ToDecimal(data.Rows[row][x[seriesNo]]) / (maxVal - minVal)) * graphHeight);
                     }
                     catch
                     {
@@ -139,29 +139,29 @@ namespace ChartControl
                     // Centre of the column plus half a cube, then shifted right by this layer's
                     // depth step. For example, with cubeSize 92, column 1 and no shift: 92 × 1.5 +
                     // 46 = 184 px past the left offset.
-                    int posX = Convert.ToInt32(((cubeSize * (seriesNo + 0.5)) + cubeSizeAndAHalf)) + offsetXLeft + (noSeries - 1 - row) * percentOfCube, posY = graphHeight - height + offsetYTop - (noSeries - 1 - row) * percentOfCube;
+                    int posX = Convert.ToInt32(((cubeSize * (row + 0.5)) + halfCube)) + offsetXLeft + (noSeries - 1 - seriesNo) * percentOfCube, posY = graphHeight - height + offsetYTop - (noSeries - 1 - seriesNo) * percentOfCube;
 
                     if (prevX != Int32.MinValue)
                     {
-                        int prevObjX, objX;
+                        int prevShadowY, shadowY;
                         if (ShadowIsDrawn)
                         {
-                            prevObjX = prevY - ShadowOffset.Y;
-                            objX = posY - ShadowOffset.Y;
+                            prevShadowY = prevY - ShadowOffset.Y;
+                            shadowY = posY - ShadowOffset.Y;
 
                             // The shadow is filled before the faces so the faces paint over it.
                             g.FillPolygon(
                                     shadowBrush,
                                     new Point[] {
-                                        new Point(prevX + ShadowOffset.X + percentOfCube, prevObjX - percentOfCube),
-                                        new Point(posX + ShadowOffset.X + percentOfCube, objX - percentOfCube),
+                                        new Point(prevX + ShadowOffset.X + percentOfCube, prevShadowY - percentOfCube),
+                                        new Point(posX + ShadowOffset.X + percentOfCube, shadowY - percentOfCube),
                                         new Point(posX + ShadowOffset.X + percentOfCube, cyClose - percentOfCube),
                                         new Point(prevX + ShadowOffset.X + percentOfCube, cyClose - percentOfCube)});
                         }
                         // Faces are painted back to front: back, bottom, left cap, top slope,
                         // right side, then the front face last so it covers the others.
                         g.FillPolygon(
-                                brushArray[row],
+                                brushArray[seriesNo],
                                 new Point[] {
                                     new Point(prevX + percentOfCube, prevY - percentOfCube),
                                     new Point(posX + percentOfCube, posY - percentOfCube),
@@ -169,18 +169,18 @@ namespace ChartControl
                                     new Point(prevX + percentOfCube, cyClose - percentOfCube)});
 
                         g.FillPolygon(
-                                brushArrayDark[row],
+                                brushArrayDark[seriesNo],
                                 new Point[] {
                                     new Point(prevX + percentOfCube, cyClose - percentOfCube),
                                     new Point(posX + percentOfCube, cyClose - percentOfCube),
                                     new Point(posX, cyClose),
                                     new Point(prevX, cyClose)});
 
-                        // seriesNo 1 is the first segment that has a previous point, so the left
+                        // row 1 is the first segment that has a previous point, so the left
                         // end cap is drawn only once per layer.
-                        if (seriesNo == 1)
+                        if (row == 1)
                             g.FillPolygon(
-                                brushArrayDark[row],
+                                brushArrayDark[seriesNo],
                                 new Point[] {
                                     new Point(prevX + percentOfCube, prevY - percentOfCube),
                                     new Point(prevX, prevY),
@@ -188,7 +188,7 @@ namespace ChartControl
                                     new Point(prevX + percentOfCube, cyClose- percentOfCube)});
 
                         g.FillPolygon(
-                                brushArrayDark[row],
+                                brushArrayDark[seriesNo],
                                 new Point[] {
                                     new Point(prevX + percentOfCube, prevY - percentOfCube),
                                     new Point(posX + percentOfCube, posY - percentOfCube),
@@ -196,7 +196,7 @@ namespace ChartControl
                                     new Point(prevX, prevY)});
 
                         g.FillPolygon(
-                                brushArrayDark[row],
+                                brushArrayDark[seriesNo],
                                 new Point[] {
                                     new Point(posX + percentOfCube, posY - percentOfCube),
                                     new Point(posX, posY),
@@ -204,7 +204,7 @@ namespace ChartControl
                                     new Point(posX + percentOfCube, cyClose- percentOfCube)});
 
                         g.FillPolygon(
-                                brushArray[row],
+                                brushArray[seriesNo],
                                 new Point[] {
                                     new Point(prevX, prevY),
                                     new Point(posX, posY),
@@ -213,7 +213,7 @@ namespace ChartControl
                     }
                     if (ValueLabelsFormatString != string.Empty)
                     {
-                        string label = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[seriesNo][x[row]]));
+                        string label = string.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[row][x[seriesNo]]));
                         SizeF sz = g.MeasureString(label, ValueLabelsFont);
                         labels.Add(new Label(label, posX - sz.Width / 2, posY, sz));
                     }
@@ -293,11 +293,11 @@ namespace ChartControl
             graphWidth -= offsetXLeft;
             cubeSize = graphWidth / (no + 1 + Percent3D);
             intCubeSize = Convert.ToInt32(cubeSize);
-            int cubeSizeAndAHalf = intCubeSize / 2;
+            int halfCube = intCubeSize / 2;
             percentOfCube = Convert.ToInt32(cubeSize * Percent3D);
 
             drawYAxis(g, minVal, maxVal, offsetYTop, offsetYBottom, offsetXLeft, percentOfCube);
-            drawXAxis(g, offsetXLeft, (float)cubeSize, percentOfCube, graphHeight, offsetYTop, cubeSizeAndAHalf, false);
+            drawXAxis(g, offsetXLeft, (float)cubeSize, percentOfCube, graphHeight, offsetYTop, halfCube, false);
 
             // Shadows in this chart always fall to the right. This overwrites the ShadowOffset
             // member itself.
@@ -331,13 +331,13 @@ namespace ChartControl
 
             // The outer loop runs over data rows (columns), and the inner loop stacks the series
             // bottom-up.
-            for (int seriesNo = 0; seriesNo < no; seriesNo++)
+            for (int row = 0; row < no; row++)
             {
                 decimal totalInRow = 0;
-                for (int row = 0; row < noSeries; row++)
+                for (int seriesNo = 0; seriesNo < noSeries; seriesNo++)
                 {
                     // Running total of this column so far.
-                    totalInRow += Convert.ToDecimal(data.Rows[seriesNo][x[row]]);
+                    totalInRow += Convert.ToDecimal(data.Rows[row][x[seriesNo]]);
 
                     int height = 0;
                     try
@@ -352,159 +352,159 @@ namespace ChartControl
                     }
                     // Every series in one column shares the same x; stacked bands have no depth
                     // shift of their own.
-                    posX[row] = Convert.ToInt32(((cubeSize * (seriesNo + 0.5)) + cubeSizeAndAHalf)) + offsetXLeft;
-                    posY[row] = graphHeight - height + offsetYTop;
-                    val[row] = totalInRow;
+                    posX[seriesNo] = Convert.ToInt32(((cubeSize * (row + 0.5)) + halfCube)) + offsetXLeft;
+                    posY[seriesNo] = graphHeight - height + offsetYTop;
+                    val[seriesNo] = totalInRow;
 
 
                     if (prevX[0] != Int32.MinValue)
                     {
-                        int cyObj;
+                        int baseY;
 
                         if (ShadowIsDrawn)
                         {
                             // An upper band's shadow spans from its own top to the top of the band
                             // below. That band's current position is already set because the inner
                             // loop runs bottom-up.
-                            if (row > 0)
+                            if (seriesNo > 0)
                             {
                                 g.FillPolygon(
                                     shadowBrush,
                                     new Point[] {
-                                        new Point(posX[row] + ShadowOffset.X + percentOfCube, posY[row] + ShadowOffset.Y - percentOfCube),
-                                        new Point(prevX[row] + ShadowOffset.X + percentOfCube, prevY[row] + ShadowOffset.Y -percentOfCube),
-                                        new Point(prevX[row-1] + ShadowOffset.X + percentOfCube, prevY[row-1] + ShadowOffset.Y - percentOfCube),
-                                        new Point(posX[row-1] + ShadowOffset.X + percentOfCube, posY[row-1] + ShadowOffset.Y - percentOfCube)});
+                                        new Point(posX[seriesNo] + ShadowOffset.X + percentOfCube, posY[seriesNo] + ShadowOffset.Y - percentOfCube),
+                                        new Point(prevX[seriesNo] + ShadowOffset.X + percentOfCube, prevY[seriesNo] + ShadowOffset.Y -percentOfCube),
+                                        new Point(prevX[seriesNo-1] + ShadowOffset.X + percentOfCube, prevY[seriesNo-1] + ShadowOffset.Y - percentOfCube),
+                                        new Point(posX[seriesNo-1] + ShadowOffset.X + percentOfCube, posY[seriesNo-1] + ShadowOffset.Y - percentOfCube)});
                             }
                             else
                             {
-                                cyObj = graphHeight + offsetYTop;
+                                baseY = graphHeight + offsetYTop;
                                 g.FillPolygon(
                                         shadowBrush,
                                         new Point[] {
-                                            new Point(posX[row] + ShadowOffset.X + percentOfCube, posY[row] + ShadowOffset.Y - percentOfCube),
-                                            new Point(prevX[row] + ShadowOffset.X + percentOfCube, prevY[row]+ ShadowOffset.Y - percentOfCube),
-                                            new Point(prevX[row] + ShadowOffset.X + percentOfCube, cyObj),
-                                            new Point(posX[row] + ShadowOffset.X + percentOfCube, cyObj)});
+                                            new Point(posX[seriesNo] + ShadowOffset.X + percentOfCube, posY[seriesNo] + ShadowOffset.Y - percentOfCube),
+                                            new Point(prevX[seriesNo] + ShadowOffset.X + percentOfCube, prevY[seriesNo]+ ShadowOffset.Y - percentOfCube),
+                                            new Point(prevX[seriesNo] + ShadowOffset.X + percentOfCube, baseY),
+                                            new Point(posX[seriesNo] + ShadowOffset.X + percentOfCube, baseY)});
                             }
                         }
 
                         // A band above the first only needs its top slope, its right side and a
                         // front face reaching down to the top of the band below. Only the bottom
                         // band is drawn as a full box down to the baseline.
-                        if (row > 0)
+                        if (seriesNo > 0)
                         {
                             g.FillPolygon(
-                                    brushArrayDark[row],
+                                    brushArrayDark[seriesNo],
                                     new Point[] {
-                                        new Point(prevX[row] + percentOfCube, prevY[row] - percentOfCube),
-                                        new Point(posX[row] + percentOfCube, posY[row] - percentOfCube),
-                                        new Point(posX[row], posY[row]),
-                                        new Point(prevX[row], prevY[row])});
+                                        new Point(prevX[seriesNo] + percentOfCube, prevY[seriesNo] - percentOfCube),
+                                        new Point(posX[seriesNo] + percentOfCube, posY[seriesNo] - percentOfCube),
+                                        new Point(posX[seriesNo], posY[seriesNo]),
+                                        new Point(prevX[seriesNo], prevY[seriesNo])});
 
                             g.FillPolygon(
-                                    brushArrayDark[row],
+                                    brushArrayDark[seriesNo],
                                     new Point[] {
-                                        new Point(posX[row] + percentOfCube, posY[row] - percentOfCube),
-                                        new Point(posX[row], posY[row]),
-                                        new Point(posX[row], posY[row - 1]),
-                                        new Point(posX[row] + percentOfCube, posY[row - 1] - percentOfCube)});
+                                        new Point(posX[seriesNo] + percentOfCube, posY[seriesNo] - percentOfCube),
+                                        new Point(posX[seriesNo], posY[seriesNo]),
+                                        new Point(posX[seriesNo], posY[seriesNo - 1]),
+                                        new Point(posX[seriesNo] + percentOfCube, posY[seriesNo - 1] - percentOfCube)});
 
                             g.FillPolygon(
-                                brushArray[row],
+                                brushArray[seriesNo],
                                 new Point[] {
-                                    new Point(prevX[row], prevY[row]),
-                                    new Point(posX[row], posY[row]),
-                                    new Point(posX[row], posY[row - 1]),
-                                    new Point(prevX[row], prevY[row - 1])});
+                                    new Point(prevX[seriesNo], prevY[seriesNo]),
+                                    new Point(posX[seriesNo], posY[seriesNo]),
+                                    new Point(posX[seriesNo], posY[seriesNo - 1]),
+                                    new Point(prevX[seriesNo], prevY[seriesNo - 1])});
 
                             // Records the front face of this band for the image map, cornered on
                             // the tops of the band below and this band, with the depth and both
                             // colours.
-                            xmlChart.addQuadrilater3D(prevX[row - 1], prevY[row - 1], prevX[row], prevY[row], posX[row], posY[row], posX[row - 1], posY[row - 1], 0, col[row % col.Count].ToString(), alpha, percentOfCube, new ColorItem(((SolidBrush)brushArrayDark[row]).Color).ToString());
+                            xmlChart.addQuadrilater3D(prevX[seriesNo - 1], prevY[seriesNo - 1], prevX[seriesNo], prevY[seriesNo], posX[seriesNo], posY[seriesNo], posX[seriesNo - 1], posY[seriesNo - 1], 0, col[seriesNo % col.Count].ToString(), alpha, percentOfCube, new ColorItem(((SolidBrush)brushArrayDark[seriesNo]).Color).ToString());
                         }
                         else
                         {
                             // Baseline at the bottom of the plot area.
-                            cyObj = graphHeight + offsetYTop;
+                            baseY = graphHeight + offsetYTop;
                             g.FillPolygon(
-                                    brushArray[row],
+                                    brushArray[seriesNo],
                                     new Point[] {
-                                        new Point(prevX[row] + percentOfCube, prevY[row] - percentOfCube),
-                                        new Point(posX[row] + percentOfCube, posY[row] - percentOfCube),
-                                        new Point(posX[row] + percentOfCube, cyObj - percentOfCube),
-                                        new Point(prevX[row] + percentOfCube, cyObj - percentOfCube)});
+                                        new Point(prevX[seriesNo] + percentOfCube, prevY[seriesNo] - percentOfCube),
+                                        new Point(posX[seriesNo] + percentOfCube, posY[seriesNo] - percentOfCube),
+                                        new Point(posX[seriesNo] + percentOfCube, baseY - percentOfCube),
+                                        new Point(prevX[seriesNo] + percentOfCube, baseY - percentOfCube)});
 
                             g.FillPolygon(
-                                    brushArrayDark[row],
+                                    brushArrayDark[seriesNo],
                                     new Point[] {
-                                        new Point(prevX[row] + percentOfCube, cyObj - percentOfCube),
-                                        new Point(posX[row] + percentOfCube, cyObj - percentOfCube),
-                                        new Point(posX[row], cyObj),
-                                        new Point(prevX[row], cyObj)});
+                                        new Point(prevX[seriesNo] + percentOfCube, baseY - percentOfCube),
+                                        new Point(posX[seriesNo] + percentOfCube, baseY - percentOfCube),
+                                        new Point(posX[seriesNo], baseY),
+                                        new Point(prevX[seriesNo], baseY)});
 
                             // The left end cap is drawn only on the first segment, the one at
-                            // seriesNo 1.
-                            if (seriesNo == 1)
+                            // row 1.
+                            if (row == 1)
                                 g.FillPolygon(
-                                    brushArrayDark[row],
+                                    brushArrayDark[seriesNo],
                                     new Point[] {
-                                        new Point(prevX[row] + percentOfCube, cyObj - percentOfCube),
-                                        new Point(prevX[row], cyObj),
-                                        new Point(prevX[row], prevY[row]),
-                                        new Point(prevX[row] + percentOfCube, prevY[row] - percentOfCube)});
+                                        new Point(prevX[seriesNo] + percentOfCube, baseY - percentOfCube),
+                                        new Point(prevX[seriesNo], baseY),
+                                        new Point(prevX[seriesNo], prevY[seriesNo]),
+                                        new Point(prevX[seriesNo] + percentOfCube, prevY[seriesNo] - percentOfCube)});
 
                             g.FillPolygon(
-                                    brushArrayDark[row],
+                                    brushArrayDark[seriesNo],
                                     new Point[] {
-                                        new Point(prevX[row] + percentOfCube, prevY[row] - percentOfCube),
-                                        new Point(posX[row] + percentOfCube, posY[row] - percentOfCube),
-                                        new Point(posX[row], posY[row]),
-                                        new Point(prevX[row], prevY[row])});
+                                        new Point(prevX[seriesNo] + percentOfCube, prevY[seriesNo] - percentOfCube),
+                                        new Point(posX[seriesNo] + percentOfCube, posY[seriesNo] - percentOfCube),
+                                        new Point(posX[seriesNo], posY[seriesNo]),
+                                        new Point(prevX[seriesNo], prevY[seriesNo])});
 
                             g.FillPolygon(
-                                    brushArrayDark[row],
+                                    brushArrayDark[seriesNo],
                                     new Point[] {
-                                        new Point(posX[row] + percentOfCube, posY[row] - percentOfCube),
-                                        new Point(posX[row], posY[row]),
-                                        new Point(posX[row], cyObj),
-                                        new Point(posX[row] + percentOfCube, cyObj - percentOfCube)});
+                                        new Point(posX[seriesNo] + percentOfCube, posY[seriesNo] - percentOfCube),
+                                        new Point(posX[seriesNo], posY[seriesNo]),
+                                        new Point(posX[seriesNo], baseY),
+                                        new Point(posX[seriesNo] + percentOfCube, baseY - percentOfCube)});
 
                             g.FillPolygon(
-                                    brushArray[row],
+                                    brushArray[seriesNo],
                                     new Point[] {
-                                        new Point(prevX[row], prevY[row]),
-                                        new Point(posX[row], posY[row]),
-                                        new Point(posX[row], cyObj),
-                                        new Point(prevX[row], cyObj)});
+                                        new Point(prevX[seriesNo], prevY[seriesNo]),
+                                        new Point(posX[seriesNo], posY[seriesNo]),
+                                        new Point(posX[seriesNo], baseY),
+                                        new Point(prevX[seriesNo], baseY)});
 
-                            xmlChart.addQuadrilater3D(prevX[row], cyObj, prevX[row], prevY[row], posX[row], posY[row], posX[row], cyObj, 0, col[row % col.Count].ToString(), alpha, percentOfCube, new ColorItem(((SolidBrush)brushArrayDark[row]).Color).ToString());
+                            xmlChart.addQuadrilater3D(prevX[seriesNo], baseY, prevX[seriesNo], prevY[seriesNo], posX[seriesNo], posY[seriesNo], posX[seriesNo], baseY, 0, col[seriesNo % col.Count].ToString(), alpha, percentOfCube, new ColorItem(((SolidBrush)brushArrayDark[seriesNo]).Color).ToString());
                         }
                     }
                     // Labels show the running total at the previous column, not the series' own
                     // value.
                     if (ValueLabelsFormatString != string.Empty)
                     {
-                        string label = string.Format(ValueLabelsFormatString, currentValues[row]);
+                        string label = string.Format(ValueLabelsFormatString, currentValues[seriesNo]);
                         SizeF sz = g.MeasureString(label, ValueLabelsFont);
-                        labels.Add(new Label(label, prevX[row] - sz.Width / 2, prevY[row] + 1, sz));
+                        labels.Add(new Label(label, prevX[seriesNo] - sz.Width / 2, prevY[seriesNo] + 1, sz));
                     }
                     // The top band also gets a label at the current column.
-                    if (row == noSeries - 1 && ValueLabelsFormatString != string.Empty)
+                    if (seriesNo == noSeries - 1 && ValueLabelsFormatString != string.Empty)
                     {
-                        string label = string.Format(ValueLabelsFormatString, val[row]);
+                        string label = string.Format(ValueLabelsFormatString, val[seriesNo]);
                         SizeF sz = g.MeasureString(label, ValueLabelsFont);
-                        labels.Add(new Label(label, posX[row] - sz.Width / 2, posY[row] + 1, sz));
+                        labels.Add(new Label(label, posX[seriesNo] - sz.Width / 2, posY[seriesNo] + 1, sz));
                     }
                 }
                 // Positions are copied only after every series of this column is drawn. A band
                 // above the first reads prevX/prevY of the band below, so copying inside the inner
                 // loop would overwrite those values before they are used.
-                for (int row = 0; row < noSeries; row++)
+                for (int seriesNo = 0; seriesNo < noSeries; seriesNo++)
                 {
-                    prevX[row] = posX[row];
-                    prevY[row] = posY[row];
-                    currentValues[row] = val[row];
+                    prevX[seriesNo] = posX[seriesNo];
+                    prevY[seriesNo] = posY[seriesNo];
+                    currentValues[seriesNo] = val[seriesNo];
                 }
             }
             // All labels are drawn once, after every band, so no band can cover them.

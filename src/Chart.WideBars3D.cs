@@ -72,41 +72,41 @@ namespace ChartControl
 
 			HotSpotCollection colHotSpots = new HotSpotCollection(); 
 
-			System.Drawing.Image img1 = LoadImage(String.Format("light{0}.png",this.effect));
-			System.Drawing.Image img2 = LoadImage("barShadow.png");
+			System.Drawing.Image lightImage = LoadImage(String.Format("light{0}.png",this.effect));
+			System.Drawing.Image shadowImage = LoadImage("barShadow.png");
 			
 			// This is a first estimate, used only to size the axes. For example, a width of 600
 			// with 10 rows and Percent3D 0.5 gives 600/11.5, about 52.
 			double barWidth = graphWidth/(noColumns+1.0f+Percent3D);
 			int barWidthI = Convert.ToInt32(barWidth * PercentWidth);
-			int offsetX = Convert.ToInt32(barWidthI * Percent3D); 
-			int yAxisSpace = ComputeYAxisSpace(g, maxValY) + offsetX;
-			int maxinornaw = offsetX + 10;
+			int offset3D = Convert.ToInt32(barWidthI * Percent3D); 
+			int yAxisSpace = ComputeYAxisSpace(g, maxValY) + offset3D;
+			int offsetTop = offset3D + 10;
 
 			offsetYBottom = ComputeXAxisSpace(g, Convert.ToInt32(barWidth));
 			// These members are reduced in place, so from here on they hold only the plot area.
-			graphHeight -= offsetYBottom + maxinornaw;
+			graphHeight -= offsetYBottom + offsetTop;
 			graphWidth -= yAxisSpace;
 			// Recomputed because the axis space has now been taken off the width.
 			barWidth = graphWidth / (noColumns + 1 + Percent3D);
 			barWidthI = Convert.ToInt32(barWidth * PercentWidth);
 			ShadowOffset.X = Convert.ToInt32(0.5 * barWidthI);
-			offsetX = Convert.ToInt32(barWidthI * Percent3D); 
+			offset3D = Convert.ToInt32(barWidthI * Percent3D); 
 			Int32 startx = Convert.ToInt32(barWidth - barWidthI) / 2;
 
-			drawYAxis(g, minValY, maxValY, maxinornaw, offsetYBottom, yAxisSpace, offsetX);
-			drawXAxis(g, yAxisSpace, (float)barWidth, offsetX, graphHeight, maxinornaw,startx,false);
+			drawYAxis(g, minValY, maxValY, offsetTop, offsetYBottom, yAxisSpace, offset3D);
+			drawXAxis(g, yAxisSpace, (float)barWidth, offset3D, graphHeight, offsetTop,startx,false);
 
 			// The axes above use the margin before negativeOffset is applied, and the bars below
 			// use it after.
-			maxinornaw -=negativeOffset;
+			offsetTop -=negativeOffset;
 
 			Color c = col[0];
-			Brush b = new SolidBrush(Color.FromArgb(alpha,c)) ;
+			Brush frontBrush = new SolidBrush(Color.FromArgb(alpha,c)) ;
 			// The front uses full alpha and the two depth faces use 3/4 and 1/2 of it. For
 			// example, alpha 200 gives 150 and 100.
-			Brush b1 = new SolidBrush(Color.FromArgb(alpha * 3 / 4, c));
-			Brush b2 = new SolidBrush(Color.FromArgb(alpha / 2, c));
+			Brush sideBrush = new SolidBrush(Color.FromArgb(alpha * 3 / 4, c));
+			Brush topBrush = new SolidBrush(Color.FromArgb(alpha / 2, c));
 			Pen p=new Pen(ForeColor,1);
 
 			List<Label> labels = new List<Label>();
@@ -128,7 +128,7 @@ namespace ChartControl
 				}
 
 				int left = Convert.ToInt32((i + 0.5) * barWidth) + yAxisSpace;
-				int top = graphHeight - val+maxinornaw;
+				int top = graphHeight - val+offsetTop;
 
 				// A bar that reaches above the break grows by the break height, so it spans the
 				// gap.
@@ -142,48 +142,76 @@ namespace ChartControl
 				if (ShadowIsDrawn)
 				{
 					//add bitmap shadow
-					if (val < img2.Height)
-						g.DrawImage(img2, new Rectangle(left + ShadowOffset.X, top + ShadowOffset.Y, Convert.ToInt32(barWidth), val - ShadowOffset.Y - offsetX), new Rectangle(0, 0, img2.Width, val - ShadowOffset.Y - offsetX), GraphicsUnit.Pixel);
+					if (val < shadowImage.Height)
+						g.DrawImage(shadowImage, new Rectangle(left + ShadowOffset.X, top + ShadowOffset.Y, Convert.ToInt32(barWidth), val - ShadowOffset.Y - offset3D), new Rectangle(0, 0, shadowImage.Width, val - ShadowOffset.Y - offset3D), GraphicsUnit.Pixel);
 					else
-						g.DrawImage(img2, new Rectangle(left + ShadowOffset.X, top + ShadowOffset.Y, Convert.ToInt32(barWidth), val - ShadowOffset.Y - offsetX));
+						g.DrawImage(shadowImage, new Rectangle(left + ShadowOffset.X, top + ShadowOffset.Y, Convert.ToInt32(barWidth), val - ShadowOffset.Y - offset3D));
 				}
 				//end add
 
 				if (val > 0)
 				{
-					g.FillRectangle(b, left, top, barWidthI, val); //front
+					g.FillRectangle(frontBrush, left, top, barWidthI, val); //front
 
-					g.DrawImage(img1, new Rectangle(left, top , barWidthI, val), 0, 0, img1.Width, img1.Height, GraphicsUnit.Pixel, imgAtt);
+					g.DrawImage(lightImage, new Rectangle(left, top , barWidthI, val), 0, 0, lightImage.Width, lightImage.Height, GraphicsUnit.Pixel, imgAtt);
 
 					g.DrawRectangle(p, left, top, barWidthI, val); //front
 
-					// This face is shifted offsetX right and up to give the depth.
-					Point[] Top = new Point[]{
+					// This face is shifted offset3D right and up to give the depth.
+					Point[] Side = new Point[]{
 						new Point(left + barWidthI, top),
 						new Point(left + barWidthI, top + val),
-						new Point(left + barWidthI+offsetX, top + val - offsetX),
-						new Point(left + barWidthI+offsetX, top- offsetX)
+						new Point(left + barWidthI+offset3D, top + val - offset3D),
+						new Point(left + barWidthI+offset3D, top- offset3D)
 					};	
 
 					// For DrawImage, the three points are the destination's upper-left,
 					// upper-right and lower-left corners.
+					Point[] Side1 = new Point[]{
+						Side[0],
+						Side[3],
+						Side[1],
+					};
+
+					g.FillPolygon(sideBrush, Side); //side
+
+					g.DrawImage(lightImage, Side1, new Rectangle(0, 0, lightImage.Width, lightImage.Height), GraphicsUnit.Pixel, imgAtt);
+
+					g.DrawPolygon(p, Side); //side
+
+					Point[] Top = new Point[]{
+						new Point(left + barWidthI, top),
+						new Point(left + barWidthI + offset3D, top - offset3D),
+						new Point(left+ offset3D, top - offset3D),
+						new Point(left, top)
+					};
+
 					Point[] Top1 = new Point[]{
 						Top[0],
 						Top[3],
 						Top[1],
 					};
+					g.FillPolygon(topBrush, Top); //top
 
-					g.FillPolygon(b1, Top); //top
-
-					g.DrawImage(img1, Top1, new Rectangle(0, 0, img1.Width, img1.Height), GraphicsUnit.Pixel, imgAtt);
+					g.DrawImage(lightImage, Top1, new Rectangle(0, 0, lightImage.Width, lightImage.Height), GraphicsUnit.Pixel, imgAtt);
 
 					g.DrawPolygon(p, Top); //top
+				}
+				else
+				{
+					// For negative values the rectangle starts at top+val, so that GDI+ gets a
+					// positive height.
+					g.FillRectangle(frontBrush, left, top + val, barWidthI, -val); //front
+
+					g.DrawImage(lightImage, new Rectangle(left, top + val, barWidthI, -val), 0, 0, lightImage.Width, lightImage.Height, GraphicsUnit.Pixel, imgAtt);
+
+					g.DrawRectangle(p, left, top + val, barWidthI, -val); //front
 
 					Point[] Side = new Point[]{
 						new Point(left + barWidthI, top),
-						new Point(left + barWidthI + offsetX, top - offsetX),
-						new Point(left+ offsetX, top - offsetX),
-						new Point(left, top)
+						new Point(left + barWidthI, top + val),
+						new Point(left + barWidthI+offset3D, top + val - offset3D),
+						new Point(left + barWidthI+offset3D, top- offset3D)
 					};
 
 					Point[] Side1 = new Point[]{
@@ -191,93 +219,65 @@ namespace ChartControl
 						Side[3],
 						Side[1],
 					};
-					g.FillPolygon(b2, Side); //side
+					g.FillPolygon(sideBrush, Side); //side
 
-					g.DrawImage(img1, Side1, new Rectangle(0, 0, img1.Width, img1.Height), GraphicsUnit.Pixel, imgAtt);
+					g.DrawImage(lightImage, Side1, new Rectangle(0, 0, lightImage.Width, lightImage.Height), GraphicsUnit.Pixel, imgAtt);
 
 					g.DrawPolygon(p, Side); //side
-				}
-				else
-				{
-					// For negative values the rectangle starts at top+val, so that GDI+ gets a
-					// positive height.
-					g.FillRectangle(b, left, top + val, barWidthI, -val); //front
-
-					g.DrawImage(img1, new Rectangle(left, top + val, barWidthI, -val), 0, 0, img1.Width, img1.Height, GraphicsUnit.Pixel, imgAtt);
-
-					g.DrawRectangle(p, left, top + val, barWidthI, -val); //front
 
 					Point[] Top = new Point[]{
-						new Point(left + barWidthI, top),
-						new Point(left + barWidthI, top + val),
-						new Point(left + barWidthI+offsetX, top + val - offsetX),
-						new Point(left + barWidthI+offsetX, top- offsetX)
+						new Point(left+barWidthI, top+val),
+						new Point(left+barWidthI+offset3D, top+val-offset3D),
+						new Point(left+offset3D, top+val-offset3D),
+						new Point(left,top+val)
 					};
 
-					Point[] Top1 = new Point[]{
+					 Point[] Top1 = new Point[]{
 						Top[0],
 						Top[3],
 						Top[1],
 					};
-					g.FillPolygon(b1, Top); //top
+					g.FillPolygon(topBrush, Top); //top
 
-					g.DrawImage(img1, Top1, new Rectangle(0, 0, img1.Width, img1.Height), GraphicsUnit.Pixel, imgAtt);
+					g.DrawImage(lightImage, Top1, new Rectangle(0, 0, lightImage.Width, lightImage.Height), GraphicsUnit.Pixel, imgAtt);
 
 					g.DrawPolygon(p, Top); //top
 
-					Point[] Side = new Point[]{
-						new Point(left+barWidthI, top+val),
-						new Point(left+barWidthI+offsetX, top+val-offsetX),
-						new Point(left+offsetX, top+val-offsetX),
-						new Point(left,top+val)
-					};
-
-					 Point[] Side1 = new Point[]{
-						Side[0],
-						Side[3],
-						Side[1],
-					};
-					g.FillPolygon(b2, Side); //side
-
-					g.DrawImage(img1, Side1, new Rectangle(0, 0, img1.Width, img1.Height), GraphicsUnit.Pixel, imgAtt);
-
-					g.DrawPolygon(p, Side); //side
-
 				}
 				// Both the scale-break-adjusted height and the top are recorded.
-				xmlChart.addBar(val, barWidthI, left, top, new ColorItem(((SolidBrush)b).Color).ToString(), ((SolidBrush)b).Color.A, offsetX, 0, getNavigateUrl(getID(i) + "||" + i), getToolTip(i));
+				xmlChart.addBar(val, barWidthI, left, top, new ColorItem(((SolidBrush)frontBrush).Color).ToString(), ((SolidBrush)frontBrush).Color.A, offset3D, 0, getNavigateUrl(getID(i) + "||" + i), getToolTip(i));
 
 				if (ValueLabelsFormatString != String.Empty)
 				{
-					string sss = String.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[0]]));
-					SizeF siz = g.MeasureString(sss, ValueLabelsFont);
+					string label = String.Format(ValueLabelsFormatString, Convert.ToDecimal(data.Rows[i][x[0]]));
+					SizeF labelSize = g.MeasureString(label, ValueLabelsFont);
 
 					// The label is centred over the front face plus its depth, and raised by half
 					// the depth.
-					labels.Add(new Label(sss, left + (barWidthI - siz.Width + offsetX) / 2, top - siz.Height + 1.0f-offsetX/2, siz));
+					labels.Add(new Label(label, left + (barWidthI - labelSize.Width + offset3D) / 2, top - labelSize.Height + 1.0f-offset3D/2, labelSize));
 				}
 
-				RectangleHotSpot a = new RectangleHotSpot();
+				RectangleHotSpot hotSpot = new RectangleHotSpot();
 				if (XAxisLabels != string.Empty && XAxisLabels!=null)
 				{
-					a.AlternateText = data.Rows[i][XAxisLabels].ToString();
+					hotSpot.AlternateText = data.Rows[i][XAxisLabels].ToString();
 				}
 				// This uses the same "id||index" key that is passed to getNavigateUrl.
-				a.PostBackValue = getID(i) + "||" + i;
-				a.Left = left;
-				a.Right = left + barWidthI + offsetX;
+				hotSpot.PostBackValue = getID(i) + "||" + i;
+				hotSpot.Left = left;
+				hotSpot.Right = left + barWidthI + offset3D;
 				// Shifted by graphstartsY to move from bitmap coordinates to page-image
 				// coordinates.
-				a.Top = top + graphstartsY;
-				a.Bottom = top + val + graphstartsY;
-				colHotSpots.Add(a);
+				hotSpot.Top = top + graphstartsY;
+				hotSpot.Bottom = top + val + graphstartsY;
+				colHotSpots.Add(hotSpot);
 			}
 
 			if (ScaleBreakMax > ScaleBreakMin)
 			{
-				ScaleBreaks.drawScaleBreak(xmlChart, g, BackColor2, ScaleBreakPos, ScaleBreakHeight, yAxisSpace-1, graphWidth, offsetX);
+				ScaleBreaks.drawScaleBreak(xmlChart, g, BackColor2, ScaleBreakPos, ScaleBreakHeight, yAxisSpace-1, graphWidth, offset3D);
 			}
-			Label.DrawList(labels, g, ValueLabelsFont, Brushes.Black,graphWidth,graphHeight,yAxisSpace,maxinornaw);
+			Label.DrawList(labels, g, ValueLabelsFont, Brushes.Black,graphWidth,graphHeight,yAxisSpace,offsetTop);
 			if (HttpContext.Current != null)
 			{
 				// The hotspots are kept in the session under rez so that postbacks can map clicks
@@ -292,11 +292,11 @@ namespace ChartControl
 			}
 			g.Dispose();
 			imgAtt.Dispose();
-			img1.Dispose();
-			img2.Dispose();
-			b.Dispose();
-			b1.Dispose();
-			b2.Dispose();
+			lightImage.Dispose();
+			shadowImage.Dispose();
+			frontBrush.Dispose();
+			sideBrush.Dispose();
+			topBrush.Dispose();
 			p.Dispose();
 			return bm;
 		}

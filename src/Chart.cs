@@ -137,7 +137,7 @@ namespace ChartControl
             Graphics graphics = Graphics.FromImage(bitmap);
             graphics.SmoothingMode = this.smoothingMode;
 
-            Brush nb = new SolidBrush(Color.Black);
+            Brush blackBrush = new SolidBrush(Color.Black);
 	        //draw background
             graphics.FillRectangle(new SolidBrush(this.BackColor2), -5, -5, width+10, height+10); 
             // The background extends 5 px past each edge and is also recorded in the XML as the
@@ -145,7 +145,7 @@ namespace ChartControl
             xmlChart.addBar(height + 10, width + 10, -5, -5, new ColorItem(this.BackColor2).ToString(), this.BackColor2.A, 0, 0 ,string.Empty,null);
             //draw title
             SizeF sizeTitle = graphics.MeasureString(Title, TitleFont);
-            graphics.DrawString(Title, TitleFont, nb, (width-sizeTitle.Width)/2, 10);
+            graphics.DrawString(Title, TitleFont, blackBrush, (width-sizeTitle.Width)/2, 10);
             xmlChart.AddLabel(Title, (width - sizeTitle.Width) / 2 , 10, 0, TitleFont, false);
             // The 20 px is the 10 px title offset plus 10 px below it. For example, 500 - 20 - 18
             // gives 462.
@@ -175,11 +175,10 @@ namespace ChartControl
 
             //prepare the part of width and height to use for drawing chart
             graphWidth = width - 10 - legend.Width;
-            // x holds the plot height and y the plot width, captured now because the chart methods
-            // below shrink graphHeight and graphWidth for axes and margins. The final DrawImage
-            // needs the original size.
-            int x = graphHeight;
-            int y = graphWidth;
+            // The plot size is captured now because the chart methods below shrink graphHeight and
+            // graphWidth for axes and margins. The final DrawImage needs the original size.
+            int plotHeight = graphHeight;
+            int plotWidth = graphWidth;
 
             graphstartsY = Convert.ToInt32(20 + sizeTitle.Height);
             // XML coordinates of chart items are made relative to where b is drawn, at (3,
@@ -236,14 +235,14 @@ namespace ChartControl
                 default: b = drawBars(); break; //by default draw a bar chart
             }
 			
-            //draw the produced 'b' bitmap to 'a' bitmap
-            graphics.DrawImage(b, new RectangleF(3, graphstartsY, y, x));
+            //draw the produced 'b' bitmap onto 'bitmap'
+            graphics.DrawImage(b, new RectangleF(3, graphstartsY, plotWidth, plotHeight));
             
             // The offsets are reset because the legend and license text use full-image
             // coordinates.
             xmlChart.OffsetY = 0;
             xmlChart.OffsetX = 0;
-            graphics.DrawImage(legend, new RectangleF(10+b.Width, Convert.ToInt32(20 + sizeTitle.Height), legend.Width, legend.Height), new RectangleF(0, 0, legend.Width, legend.Height), GraphicsUnit.Pixel);
+            graphics.DrawImage(legend, new RectangleF(10+b.Width, graphstartsY, legend.Width, legend.Height), new RectangleF(0, 0, legend.Width, legend.Height), GraphicsUnit.Pixel);
 
             // check licence
             if (!checkLicense())
@@ -257,7 +256,7 @@ namespace ChartControl
             else
                 xmlChart.addCode(0, 0, ValueLabelsFont, true);
             graphics.Dispose();
-            nb.Dispose();
+            blackBrush.Dispose();
             legend.Dispose();
             // The map with points hands back the Windows control's own picture, which stays.
             if (b != WinUserImage)
